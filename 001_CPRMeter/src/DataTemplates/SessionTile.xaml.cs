@@ -1,0 +1,48 @@
+using System;
+using CPRMeter.ViewModels;
+using I18NPortable;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using CPRMeter.Models;
+using CPRMeter.Enums;
+using CPRMeter.Helpers;
+
+namespace CPRMeter.DataTemplates
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class SessionTile : Frame
+	{
+		public II18N Strings { get; } = I18N.Current;
+		
+		public event EventHandler<Tuple<Coordinates, CprSession>> InforationTapped;
+
+		public SessionTile()
+		{
+            InitializeComponent();
+		}
+
+		private void Tap_OnTapped(object sender, EventArgs e)
+		{
+			var tile = (CprSession) BindingContext;
+			
+			Coordinates coordinates = XamarinHelper.GetViewCoordinates(sender as View);
+			var result = new Coordinates()
+			{
+				CoordinateX = coordinates.CoordinateX,
+				CoordinateY = coordinates.CoordinateY
+			};
+			
+			InforationTapped?.Invoke(this, new Tuple<Coordinates, CprSession>(result, tile));
+			// Marks the warning as seen, so the XAML triggers swap the orange icon for the gray
+			// one.
+			tile.IsBrokenDatePopupAlreadyShowed = true;
+        }
+        
+        private void TapGestureRecognizer_OnTapped(object sender, EventArgs e)
+        {
+            // Tapping the tile itself raises the event with null arguments, so handlers must
+            // accept a null tuple.
+            InforationTapped?.Invoke(this, null);
+        }
+	}
+}

@@ -1,0 +1,146 @@
+using CPRMeter.Enums;
+using CPRMeter.ViewModels;
+using CPRMeter.ViewModels.Popups;
+using System.Diagnostics.CodeAnalysis;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CPRMeter.Pages.Popups
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FirmwareUpdatePopup : BaseDialogPage
+    {
+        public FirmwareUpdatePopup()
+        {
+            InitializeComponent();
+            // This replaces any Content set by the XAML, so the whole layout comes from code and
+            // binds to the page's BindingContext.
+            Content = CreateContent();
+        }
+
+        private View CreateContent()
+        {
+            // Each path of the form "Strings[key]" binds through the indexer of a Strings property
+            // on the binding context, so the text follows it.
+            var intro = new StackLayout
+            {
+                Children =
+                {
+                    CreateLabel("Strings[FirmwareUpdateNeededTitle]"),
+                    CreateLabel("Strings[UpdatePartOne]"),
+                    CreateLabel(nameof(FirmwareUpdateViewModel.DeviceName)),
+                    CreateLabel("Strings[UpdatePartTwo]"),
+                    CreateButtonRow(
+                        CreateButton(nameof(FirmwareUpdateViewModel.CancelCommand), "Strings[cancel]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.UpdateCommand), "Strings[update]"))
+                }
+            };
+            // Shown only while UpdateState equals Intro. The trigger compares the bound value with
+            // the boxed enum, so the types must match.
+            ShowWhen(intro, nameof(FirmwareUpdateViewModel.UpdateState), UpdateState.Intro);
+
+            var loadingIndicator = new ActivityIndicator();
+            loadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(FirmwareUpdateViewModel.IsLoading));
+            // Visibility follows IsLoading as well, so the spinner takes no room when idle.
+            loadingIndicator.SetBinding(VisualElement.IsVisibleProperty, nameof(FirmwareUpdateViewModel.IsLoading));
+
+            var progress = new StackLayout
+            {
+                Children =
+                {
+                    CreateLabel("Strings[UpdatePartOne]"),
+                    CreateLabel(nameof(FirmwareUpdateViewModel.DeviceName)),
+                    CreateLabel("Strings[UpdatePartTwo]"),
+                    CreateLabel("Strings[UpdatePartThree]"),
+                    CreateStepRow(nameof(FirmwareUpdateViewModel.UpdateActionOne), nameof(FirmwareUpdateViewModel.IsStep1Done)),
+                    CreateStepRow("Strings[UpdateActionTwo]", nameof(FirmwareUpdateViewModel.IsStep2Done)),
+                    CreateStepRow("Strings[UpdateActionThree]", nameof(FirmwareUpdateViewModel.IsStep3Done)),
+                    CreateButton(nameof(FirmwareUpdateViewModel.CancelCommand), "Strings[cancel]"),
+                    loadingIndicator
+                }
+            };
+            // This panel is keyed on UpdateStateSteps, not UpdateState, so the two panels are
+            // switched by separate properties.
+            ShowWhen(progress, nameof(FirmwareUpdateViewModel.UpdateStateSteps), UpdateStateSteps.Updating);
+
+            var step1 = new StackLayout
+            {
+                Children =
+                {
+                    CreateLabel("Strings[Step1]"),
+                    CreateLabel("Strings[Step1_Desc]"),
+                    CreateButtonRow(
+                        CreateButton(nameof(FirmwareUpdateViewModel.BackToIntroCommand), "Strings[back]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.NextToStep2Command), "Strings[next]"))
+                }
+            };
+
+            var step2 = new StackLayout
+            {
+                Children =
+                {
+                    CreateLabel("Strings[Step2]"),
+                    CreateLabel("Strings[Step2_Desc]"),
+                    CreateLabel(nameof(FirmwareUpdateViewModel.DeviceName)),
+                    CreateButton(nameof(FirmwareUpdateViewModel.BackToStep1Command), "Strings[back]")
+                }
+            };
+
+            // All children share one grid cell and overlap. Their IsVisible values decide what is
+            // seen.
+            return new Grid
+            {
+                Children = { intro, progress, step1, step2 }
+            };
+        }
+
+        private static Label CreateLabel(string textPath)
+        {
+            var label = new Label();
+            label.SetBinding(Label.TextProperty, textPath);
+            return label;
+        }
+
+        private static Button CreateButton(string commandPath, string textPath)
+        {
+            var button = new Button();
+            button.SetBinding(Button.CommandProperty, commandPath);
+            button.SetBinding(Button.TextProperty, textPath);
+            return button;
+        }
+
+        private static StackLayout CreateButtonRow(params View[] buttons)
+        {
+            var row = new StackLayout { Orientation = StackOrientation.Horizontal };
+            foreach (var button in buttons)
+                row.Children.Add(button);
+            return row;
+        }
+
+        private static StackLayout CreateStepRow(string textPath, string donePath)
+        {
+            // Disabled so the user cannot tick it. It only mirrors the step flag.
+            var done = new CheckBox { IsEnabled = false };
+            done.SetBinding(CheckBox.IsCheckedProperty, donePath);
+
+            return new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Children = { CreateLabel(textPath), done }
+            };
+        }
+
+        private static void ShowWhen(View view, string path, object value)
+        {
+            // Hidden by default. The trigger only sets it true, and the setter is undone when the
+            // bound value stops matching, so the view hides again.
+            view.IsVisible = false;
+            view.Triggers.Add(new DataTrigger(typeof(View))
+            {
+                Binding = new Binding(path),
+                Value = value,
+                Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = true } }
+            });
+        }
+    }
+}

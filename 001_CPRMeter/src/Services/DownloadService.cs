@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Handlers;
+using System.Threading;
+using System.Threading.Tasks;
+using CPRMeter.Constants;
+using CPRMeter.Services.Interfaces;
+using Xamarin.Essentials;
+
+namespace CPRMeter.Services
+{
+    public class DownloadService : IDownloadService
+    {
+        #region Fields
+
+        private HttpClient _client;
+        private IPlatformService _platformService;
+        private readonly ProgressMessageHandler _processMessageHander;
+        private IProgress<double> _progress;
+        private string _rootPath;
+        #endregion
+
+        #region Constructors
+        public DownloadService(IPlatformService platformService)
+        {
+            _platformService = platformService;
+            _processMessageHander = new ProgressMessageHandler(new HttpClientHandler());
+            _client = new HttpClient(_processMessageHander);
+        }
+        #endregion
+
+        #region Methods
+        public async Task DownloadFileAsync(string url, IProgress<double> progress, CancellationToken token)
+        {
+            try
+            {
+                _progress = progress;
+                _processMessageHander.HttpReceiveProgress += ProcessMessageHanderOnHttpReceiveProgress;
+                Stream stream = await _client.GetStreamAsync(url);
+
+                string path = Path.Combine(FileSystem.CacheDirectory, ApplicationPreferences.ExecutiveFileAsApk);
+                using (var fileStream = File.Create(path))
+                {
+                    await stream.CopyToAsync(fileStream);
+                }
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            finally
+            {
+                _processMessageHander.HttpReceiveProgress -= ProcessMessageHanderOnHttpReceiveProgress;
+            }
+        }
+
+        private void ProcessMessageHanderOnHttpReceiveProgress(object sender, HttpProgressEventArgs e)
+        {
+            _progress.Report(e.ProgressPercentage);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,26 @@
+using Android.Content;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace CPRMeter.Droid.Renderers
+{
+    /// <summary>
+    /// Removes the native entry background, and with it the underline, only on first attach.
+    /// </summary>
+    public class BorderlessEntryRenderer : EntryRenderer
+    {
+        public BorderlessEntryRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+
+            if (e.OldElement == null)
+            {
+                Control.Background = null;
+            }
+        }
+    }
+}
