@@ -1,0 +1,10 @@
+// Stand-in for Zalrevel.LifeDesign (the meter maker's design components, not served here): the limit range
+// LimitsSettingsModel holds.
+namespace Zalrevel.LifeDesign.XamarinQcpr.Components.Common
+{
+    public class Limits
+    {
+        public double Lower { get; set; }
+        public double Upper { get; set; }
+    }
+}

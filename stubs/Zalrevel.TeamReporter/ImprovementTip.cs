@@ -1,0 +1,9 @@
+// Stand-in for Zalrevel.TeamReporter (the meter maker's reporter, not served here): the tip type
+// TraningSessionDataModel lists.
+namespace Zalrevel.TeamReporter.SummaryVideoLabelCreator.Improvement
+{
+    public class ImprovementTip
+    {
+        public string Text { get; set; }
+    }
+}
