@@ -1,0 +1,439 @@
+// Stand-in for Realm .NET 10.x (not served here): the Realm instance API a session store needs (instance, write
+// transactions, add/upsert by primary key, query, find, remove), written from this app's needs. The data really
+// persists: every realm file is a JSON document <DatabasePath>.json ($HOME/.local/share/cprmeter/default.realm.json
+// by default), written when a write transaction commits and read by the first GetInstance of a process.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Realms
+{
+    public class RealmConfiguration
+    {
+        private static RealmConfiguration _default;
+
+        public RealmConfiguration(string optionalPath = null)
+        {
+            var home = Environment.GetEnvironmentVariable("HOME") ?? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            DatabasePath = Path.Combine(home, ".local", "share", "cprmeter", optionalPath ?? "default.realm");
+        }
+
+        public string DatabasePath { get; }
+
+        public ulong SchemaVersion { get; set; }
+
+        public bool ShouldDeleteIfMigrationNeeded { get; set; }
+
+        /// <summary>Built at each read (HOME is read then) unless set.</summary>
+        public static RealmConfiguration DefaultConfiguration
+        {
+            get => _default ?? new RealmConfiguration();
+            set => _default = value;
+        }
+    }
+
+    public class RealmException : Exception
+    {
+        public RealmException(string message) : base(message)
+        {
+        }
+    }
+
+    public class RealmInvalidTransactionException : RealmException
+    {
+        public RealmInvalidTransactionException(string message) : base(message)
+        {
+        }
+    }
+
+    public class RealmDuplicatePrimaryKeyValueException : RealmException
+    {
+        public RealmDuplicatePrimaryKeyValueException(string message) : base(message)
+        {
+        }
+    }
+
+    /// <summary>One realm file loaded in this process; every Realm instance for the same path shares it.</summary>
+    internal sealed class RealmStore
+    {
+        private static readonly Dictionary<string, RealmStore> _stores = new Dictionary<string, RealmStore>();
+        private readonly List<WeakReference<RealmObjectBase>> _tracked = new List<WeakReference<RealmObjectBase>>();
+        internal readonly SemaphoreSlim WriteLock = new SemaphoreSlim(1, 1);
+
+        private RealmStore(string filePath)
+        {
+            FilePath = filePath;
+            Root = new JObject();
+            if (File.Exists(filePath))
+            {
+                using (var reader = new JsonTextReader(new StreamReader(filePath)) { DateParseHandling = DateParseHandling.None })
+                {
+                    Root = JObject.Load(reader);
+                }
+            }
+        }
+
+        public string FilePath { get; }
+
+        public JObject Root { get; set; }
+
+        public Transaction Transaction { get; set; }
+
+        public static RealmStore Open(string filePath)
+        {
+            lock (_stores)
+            {
+                if (!_stores.TryGetValue(filePath, out var store))
+                {
+                    _stores[filePath] = store = new RealmStore(filePath);
+                }
+                return store;
+            }
+        }
+
+        public static void Forget(string filePath)
+        {
+            lock (_stores)
+            {
+                _stores.Remove(filePath);
+            }
+        }
+
+        public JArray Table(string name)
+        {
+            if (!(Root[name] is JArray table))
+            {
+                Root[name] = table = new JArray();
+            }
+            return table;
+        }
+
+        /// <summary>Objects with automatic properties hold values outside the row; they are written back on commit.</summary>
+        public void Track(RealmObjectBase obj)
+        {
+            lock (_tracked)
+            {
+                _tracked.RemoveAll(w => !w.TryGetTarget(out _));
+                _tracked.Add(new WeakReference<RealmObjectBase>(obj));
+            }
+        }
+
+        public void Save()
+        {
+            lock (_tracked)
+            {
+                foreach (var weak in _tracked)
+                {
+                    if (weak.TryGetTarget(out var obj) && obj.IsValid)
+                    {
+                        obj.Flush();
+                    }
+                }
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            var temp = FilePath + ".tmp";
+            File.WriteAllText(temp, Root.ToString(Formatting.None));
+            File.Move(temp, FilePath, true);
+        }
+    }
+
+    public sealed class Transaction : IDisposable
+    {
+        private readonly RealmStore _store;
+        private readonly JObject _backup;
+        private bool _done;
+
+        internal Transaction(RealmStore store)
+        {
+            _store = store;
+            _backup = (JObject)store.Root.DeepClone();
+            OwnerThread = Environment.CurrentManagedThreadId;
+        }
+
+        internal int OwnerThread { get; }
+
+        public void Commit()
+        {
+            if (_done)
+            {
+                throw new RealmInvalidTransactionException("The transaction has already been committed or rolled back.");
+            }
+            try
+            {
+                _store.Save();
+            }
+            finally
+            {
+                End();
+            }
+        }
+
+        /// <summary>Restores the data as it was when the write began; objects bound to rows made since become invalid.</summary>
+        public void Rollback()
+        {
+            if (!_done)
+            {
+                _store.Root = _backup;
+                End();
+            }
+        }
+
+        public void Dispose() => Rollback();
+
+        private void End()
+        {
+            _done = true;
+            _store.Transaction = null;
+            _store.WriteLock.Release();
+        }
+    }
+
+    public sealed class Realm : IDisposable
+    {
+        private Realm(RealmConfiguration config)
+        {
+            Config = config;
+            Store = RealmStore.Open(config.DatabasePath + ".json");
+        }
+
+        internal RealmStore Store { get; }
+
+        public RealmConfiguration Config { get; }
+
+        public bool IsInTransaction => Store.Transaction != null;
+
+        public bool IsClosed { get; private set; }
+
+        public static Realm GetInstance(string databasePath) => new Realm(new RealmConfiguration(databasePath));
+
+        public static Realm GetInstance(RealmConfiguration config = null) => new Realm(config ?? RealmConfiguration.DefaultConfiguration);
+
+        public static bool DeleteRealm(RealmConfiguration configuration)
+        {
+            var file = configuration.DatabasePath + ".json";
+            RealmStore.Forget(file);
+            if (!File.Exists(file))
+            {
+                return false;
+            }
+            File.Delete(file);
+            return true;
+        }
+
+        /// <summary>Waits for another thread's write to end; a nested write on the same thread throws, as in Realm.</summary>
+        public Transaction BeginWrite()
+        {
+            var current = Store.Transaction;
+            if (current != null && current.OwnerThread == Environment.CurrentManagedThreadId)
+            {
+                throw new RealmInvalidTransactionException("The Realm is already in a write transaction on this thread.");
+            }
+            Store.WriteLock.Wait();
+            return Store.Transaction = new Transaction(Store);
+        }
+
+        public void Write(Action action)
+        {
+            using (var transaction = BeginWrite())
+            {
+                action();
+                transaction.Commit();
+            }
+        }
+
+        public T Write<T>(Func<T> function)
+        {
+            using (var transaction = BeginWrite())
+            {
+                var result = function();
+                transaction.Commit();
+                return result;
+            }
+        }
+
+        public Task WriteAsync(Action action)
+        {
+            Write(action);
+            return Task.CompletedTask;
+        }
+
+        public Task WriteAsync(Action<Realm> action)
+        {
+            Write(() => action(this));
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Makes the object managed; with update, an object with the same primary key is overwritten.</summary>
+        public T Add<T>(T obj, bool update = false) where T : RealmObjectBase
+        {
+            EnsureInWrite();
+            if (obj.IsManaged)
+            {
+                if (obj._realm.Store == Store)
+                {
+                    return obj;
+                }
+                throw new RealmException("The object is already managed by another realm.");
+            }
+            var type = obj.GetType();
+            var table = Store.Table(type.Name);
+            var pk = RealmObjectBase.Columns(type).FirstOrDefault(c => c.IsPrimaryKey);
+            JObject row = null;
+            if (pk != null)
+            {
+                var key = ToToken(pk.Property.GetValue(obj));
+                row = table.OfType<JObject>().FirstOrDefault(r => JToken.DeepEquals(r[pk.Property.Name], key));
+                if (row != null && !update)
+                {
+                    throw new RealmDuplicatePrimaryKeyValueException($"A {type.Name} with primary key {key} already exists.");
+                }
+                row?.RemoveAll();
+            }
+            if (row == null)
+            {
+                row = new JObject();
+                table.Add(row);
+            }
+            obj.Manage(this, row);
+            return obj;
+        }
+
+        public IQueryable<T> All<T>() where T : RealmObjectBase
+        {
+            return Store.Table(typeof(T).Name).OfType<JObject>().ToList()
+                .Select(row => (T)Materialize(typeof(T), row)).ToList().AsQueryable();
+        }
+
+        public T Find<T>(string primaryKey) where T : RealmObjectBase => FindByKey<T>(primaryKey);
+
+        public T Find<T>(long? primaryKey) where T : RealmObjectBase => FindByKey<T>(primaryKey);
+
+        private T FindByKey<T>(object primaryKey) where T : RealmObjectBase
+        {
+            var pk = RealmObjectBase.Columns(typeof(T)).FirstOrDefault(c => c.IsPrimaryKey)
+                ?? throw new RealmException($"{typeof(T).Name} does not have a primary key.");
+            var key = ToToken(primaryKey);
+            var row = Store.Table(typeof(T).Name).OfType<JObject>().FirstOrDefault(r => JToken.DeepEquals(r[pk.Property.Name], key));
+            return row == null ? null : (T)Materialize(typeof(T), row);
+        }
+
+        public void Remove(RealmObjectBase obj)
+        {
+            EnsureInWrite();
+            if (obj == null || !obj.IsManaged || obj._realm.Store != Store)
+            {
+                throw new ArgumentException("The object is not managed by this realm.", nameof(obj));
+            }
+            obj._row.Remove();
+        }
+
+        public void RemoveRange<T>(IQueryable<T> range) where T : RealmObjectBase
+        {
+            foreach (var obj in range.ToList())
+            {
+                Remove(obj);
+            }
+        }
+
+        public void RemoveAll<T>() where T : RealmObjectBase
+        {
+            EnsureInWrite();
+            Store.Table(typeof(T).Name).Clear();
+        }
+
+        public void RemoveAll()
+        {
+            EnsureInWrite();
+            Store.Root.RemoveAll();
+        }
+
+        public bool Refresh() => true;
+
+        public void Dispose() => IsClosed = true;
+
+        // ---- conversions between values and stored tokens ----
+
+        internal void EnsureInWrite()
+        {
+            if (Store.Transaction == null)
+            {
+                throw new RealmInvalidTransactionException("Cannot modify managed objects outside of a write transaction.");
+            }
+        }
+
+        internal JToken ToToken(object value)
+        {
+            switch (value)
+            {
+                case null:
+                    return JValue.CreateNull();
+                case RealmValue realmValue:
+                    return realmValue.Token;
+                case RealmObjectBase obj when obj.IsManaged:
+                    return obj._row.DeepClone();
+                case RealmObjectBase obj:
+                    var row = new JObject();
+                    obj.Manage(this, row);
+                    return row;
+                case string _:
+                case byte[] _:
+                    return new JValue(value);
+                case Enum e:
+                    return new JValue(Convert.ToInt64(e));
+                case IEnumerable items:
+                    return new JArray(items.Cast<object>().Select(ToToken));
+                default:
+                    return JToken.FromObject(value);
+            }
+        }
+
+        internal object FromToken(Type type, JToken token, JObject owner = null, string column = null)
+        {
+            var element = RealmObjectBase.ListElementType(type);
+            if (element != null)
+            {
+                if (!(token is JArray array))
+                {
+                    array = new JArray();
+                    if (owner != null)
+                    {
+                        owner[column] = array;
+                    }
+                }
+                var live = typeof(RealmList<>).MakeGenericType(element);
+                if (type.IsAssignableFrom(live))
+                {
+                    return Activator.CreateInstance(live, this, array);
+                }
+                var copy = (IList)Activator.CreateInstance(type);
+                foreach (var item in array)
+                {
+                    copy.Add(FromToken(element, item));
+                }
+                return copy;
+            }
+            if (token == null || token.Type == JTokenType.Null)
+            {
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
+            }
+            if (typeof(RealmObjectBase).IsAssignableFrom(type))
+            {
+                return Materialize(type, (JObject)token);
+            }
+            return token.ToObject(type);
+        }
+
+        internal RealmObjectBase Materialize(Type type, JObject row)
+        {
+            var obj = (RealmObjectBase)Activator.CreateInstance(type, true);
+            obj.Bind(this, row);
+            return obj;
+        }
+    }
+}

@@ -1,0 +1,121 @@
+// Stand-in for SkiaSharp.Views.Forms 2.88 (not served here): SKCanvasView as a plain Forms view (team contract). It has
+// no platform renderer; the terminal screen drives it through ISKCanvasViewController: it sets the canvas size,
+// paints it into a real SKSurface (written as PNG) and delivers taps as touch events.
+using System;
+using SkiaSharp;
+using Xamarin.Forms;
+
+namespace SkiaSharp.Views.Forms
+{
+    public enum SKTouchAction
+    {
+        Entered,
+        Pressed,
+        Moved,
+        Released,
+        Cancelled,
+        Exited,
+        WheelChanged
+    }
+
+    public enum SKTouchDeviceType
+    {
+        Touch,
+        Mouse,
+        Pen
+    }
+
+    public class SKPaintSurfaceEventArgs : EventArgs
+    {
+        public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
+        {
+            Surface = surface;
+            Info = info;
+        }
+
+        public SKSurface Surface { get; }
+
+        public SKImageInfo Info { get; }
+    }
+
+    public class SKTouchEventArgs : EventArgs
+    {
+        public SKTouchEventArgs(long id, SKTouchAction type, SKPoint location, bool inContact)
+        {
+            Id = id;
+            ActionType = type;
+            Location = location;
+            InContact = inContact;
+        }
+
+        public long Id { get; }
+
+        public SKTouchAction ActionType { get; }
+
+        public SKTouchDeviceType DeviceType { get; } = SKTouchDeviceType.Touch;
+
+        public SKPoint Location { get; }
+
+        public bool InContact { get; }
+
+        public bool Handled { get; set; }
+
+        public override string ToString() => $"{{ActionType={ActionType}, Location={Location}, Handled={Handled}}}";
+    }
+
+    public interface ISKCanvasViewController : IViewController
+    {
+        /// <summary>Raised by InvalidateSurface: the canvas wants to be painted again.</summary>
+        event EventHandler SurfaceInvalidated;
+
+        void OnPaintSurface(SKPaintSurfaceEventArgs e);
+
+        void OnTouch(SKTouchEventArgs e);
+
+        void SetCanvasSize(SKSize size);
+    }
+
+    public class SKCanvasView : View, ISKCanvasViewController
+    {
+        public static readonly BindableProperty IgnorePixelScalingProperty = BindableProperty.Create(nameof(IgnorePixelScaling), typeof(bool), typeof(SKCanvasView), false);
+        public static readonly BindableProperty EnableTouchEventsProperty = BindableProperty.Create(nameof(EnableTouchEvents), typeof(bool), typeof(SKCanvasView), false);
+
+        private event EventHandler SurfaceInvalidated;
+
+        public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
+
+        public event EventHandler<SKTouchEventArgs> Touch;
+
+        public bool IgnorePixelScaling { get => (bool)GetValue(IgnorePixelScalingProperty); set => SetValue(IgnorePixelScalingProperty, value); }
+
+        public bool EnableTouchEvents { get => (bool)GetValue(EnableTouchEventsProperty); set => SetValue(EnableTouchEventsProperty, value); }
+
+        /// <summary>The size in pixels of the last surface painted (empty until the screen sets it).</summary>
+        public SKSize CanvasSize { get; private set; }
+
+        public void InvalidateSurface() => SurfaceInvalidated?.Invoke(this, EventArgs.Empty);
+
+        protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e) => PaintSurface?.Invoke(this, e);
+
+        protected virtual void OnTouch(SKTouchEventArgs e) => Touch?.Invoke(this, e);
+
+        event EventHandler ISKCanvasViewController.SurfaceInvalidated
+        {
+            add => SurfaceInvalidated += value;
+            remove => SurfaceInvalidated -= value;
+        }
+
+        void ISKCanvasViewController.OnPaintSurface(SKPaintSurfaceEventArgs e) => OnPaintSurface(e);
+
+        /// <summary>Touches reach the view only while EnableTouchEvents is on, as with the real renderers.</summary>
+        void ISKCanvasViewController.OnTouch(SKTouchEventArgs e)
+        {
+            if (EnableTouchEvents)
+            {
+                OnTouch(e);
+            }
+        }
+
+        void ISKCanvasViewController.SetCanvasSize(SKSize size) => CanvasSize = size;
+    }
+}
