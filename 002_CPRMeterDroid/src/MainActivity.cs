@@ -103,7 +103,7 @@ namespace CPRMeter.Droid
         }
         public override void OnBackPressed()
         {
-            var rootViewGroup = ((Activity)Forms.Context).Window.DecorView as ViewGroup;
+            var rootViewGroup = ((Android.App.Activity)Forms.Context).Window.DecorView as ViewGroup;
             var childCount = rootViewGroup.ChildCount;
             // Exit confirmation applies only on the root page with no modal pages; otherwise back
             // navigates normally.

@@ -10,6 +10,7 @@ using Zalrevel.Life.Charts;
 using CPRMeter.Helpers;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace CPRMeter.Pages
@@ -209,9 +210,11 @@ namespace CPRMeter.Pages
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            // A null BindingContext makes _bc null, so the next line throws. A context of another
-            // type makes the cast throw.
-            _bc = (TimelineViewModel)BindingContext;
+            // Prism sets BindingContext to null when it destroys the page, and a session that is
+            // not stored arrives later with the navigation parameters; both wait here.
+            _bc = BindingContext as TimelineViewModel;
+            if (_bc?.SessionModel == null)
+                return;
             InitializeSynchronizationContext(_bc.SessionModel);
             RateChartUpperMaskYValue = _bc.RateChartUpperMaskYValue;
             RateChartLowerMaskYValue = _bc.RateChartLowerMaskYValue;

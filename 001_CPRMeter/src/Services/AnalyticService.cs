@@ -7,7 +7,6 @@ using CPRMeter.Constants;
 using CPRMeter.Enums;
 using CPRMeter.Extensions;
 using CPRMeter.Models;
-using CPRMeter.Services.Dtos;
 using CPRMeter.Services.Interfaces;
 using I18NPortable;
 using Zalrevel.Ble;
@@ -96,7 +95,7 @@ namespace CPRMeter.Services
                         Height = Convert.ToInt32(DeviceDisplay.MainDisplayInfo.Height),
                         Width = Convert.ToInt32(DeviceDisplay.MainDisplayInfo.Width),
                     },
-                    Type = DeviceType.MobilePhone
+                    Type = Zalrevel.Events.Models.Enums.DeviceType.MobilePhone
                 },
                 SecuritySettings = new SecuritySettings() { }
             }, Zalrevel.Events.Models.Enums.EventType.ApplicationSessionStart, Preferences.Get(ApplicationPreferences.LaunchAppTime, DateTimeOffset.Now.ToUnixTimeMilliseconds())))).Forget();

@@ -9,6 +9,7 @@ using CPRMeter.Enums;
 using CPRMeter.Helpers;
 using CPRMeter.Models;
 using CPRMeter.Pages;
+using CPRMeter.Pages.Popups;
 using CPRMeter.Services.DebugImport;
 using CPRMeter.Services.Interfaces;
 using Newtonsoft.Json;
@@ -43,7 +44,7 @@ namespace CPRMeter.ViewModels
             MessagingCenter.Subscribe<PasswordPopupViewModel, PasswordResult>(this, "PasswordResult", HandlePopupButtons);
             MessagingCenter.Subscribe<DeleteConfirmationViewModel, DialogResult>(this, "DialogResult", OnDeleteDialogClosed);
             MessagingCenter.Subscribe<SessionDetailsViewModel>(this, ApplicationPreferences.SessionsLoaded, UpdateSessions);
-            MessagingCenter.Subscribe<SessionEditViewModel, DialogResult>(this, "DialogResult", UpdateSessions);
+            MessagingCenter.Subscribe<SessionEditViewModel, bool>(this, "DialogResult", UpdateSessions);
             MessagingCenter.Subscribe<HelpViewModel>(this, "HelpViewModel", UpdateSessions);
             // A sessions-loaded message from the main page also leaves selection mode before the
             // list is rebuilt.
@@ -64,7 +65,7 @@ namespace CPRMeter.ViewModels
             MessagingCenter.Unsubscribe<PasswordPopupViewModel, PasswordResult>(this, "PasswordResult");
             MessagingCenter.Unsubscribe<DeleteConfirmationViewModel, DialogResult>(this, "DialogResult");
             MessagingCenter.Unsubscribe<SessionDetailsViewModel>(this, ApplicationPreferences.SessionsLoaded);
-            MessagingCenter.Unsubscribe<SessionEditViewModel, DialogResult>(this, "DialogResult");
+            MessagingCenter.Unsubscribe<SessionEditViewModel, bool>(this, "DialogResult");
             MessagingCenter.Unsubscribe<HelpViewModel>(this, "HelpViewModel");
             MessagingCenter.Unsubscribe<MainPage>(this, ApplicationPreferences.SessionsLoaded);
             MessagingCenter.Unsubscribe<ConnectViewModel>(this, ApplicationPreferences.SessionsLoaded);
@@ -110,7 +111,8 @@ namespace CPRMeter.ViewModels
             SetSessionToUI();
         }
 
-        private void UpdateSessions(object vm, DialogResult result)
+        // SessionEditViewModel sends whether the session was saved.
+        private void UpdateSessions(object vm, bool isSaved)
         {
             SetSessionToUI();
         }
@@ -133,7 +135,7 @@ namespace CPRMeter.ViewModels
             // The page state and IsSessionsAny are both derived from the same loaded list, so the
             // empty view and the flags always agree.
             SessionsPageState = sessions.Any() 
-                ? SessionsPageState.HasSessions 
+                ? SessionsPageState.HasAnySession 
                 : SessionsPageState.NoSessions;
             
             Sessions = sessions;
@@ -311,7 +313,7 @@ namespace CPRMeter.ViewModels
                 var sessions = JsonConvert.DeserializeObject<IEnumerable<CprSession>>(json);
 
                 SessionsPageState = sessions.Any()
-                    ? SessionsPageState.HasSessions
+                    ? SessionsPageState.HasAnySession
                     : SessionsPageState.NoSessions;
 
                 Sessions = sessions.ToList();

@@ -8,6 +8,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms.Internals;
 using SQLiteNetExtensions.Extensions;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CPRMeter.Droid.Database.DatabaseConnection))]
+
 namespace CPRMeter.Droid.Database
 {
     /// <summary>

@@ -4,6 +4,8 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Editor), typeof(CPRMeter.Droid.Renderers.BorderlessEditorRenderer))]
+
 namespace CPRMeter.Droid.Renderers
 {
     /// <summary>

@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Entry), typeof(CPRMeter.Droid.Renderers.BorderlessEntryRenderer))]
+
 namespace CPRMeter.Droid.Renderers
 {
     /// <summary>

@@ -8,6 +8,8 @@ using AndroidX.Core.Content;
 using Xamarin.Forms.Platform.Android;
 using CPRMeter.Controls;
 using CPRMeter.Droid.Controls;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CPRMeter.Controls.DropDownView), typeof(CPRMeter.Droid.Renderers.DropDownViewRendere))]
  
 namespace CPRMeter.Droid.Renderers
 {

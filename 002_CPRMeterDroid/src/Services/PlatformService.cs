@@ -11,6 +11,8 @@ using Xamarin.Essentials;
 using CPRMeter.Services.Interfaces;
 using File = Java.IO.File;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CPRMeter.Droid.Services.PlatformService))]
+
 namespace CPRMeter.Droid.Services
 {
     public class PlatformService : IPlatformService

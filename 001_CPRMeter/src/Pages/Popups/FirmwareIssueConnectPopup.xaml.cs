@@ -5,7 +5,6 @@ using CPRMeter.Pages;
 
 namespace CPRMeter.Pages.Popups
 {
-    [XamlFilePath("Pages/Popups/FirmwareIssueConnectPopup.xaml")]
     public partial class FirmwareIssueConnectPopup : BaseDialogPage
     {
         public FirmwareIssueConnectPopup()

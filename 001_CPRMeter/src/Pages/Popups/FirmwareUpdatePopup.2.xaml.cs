@@ -35,9 +35,9 @@ namespace CPRMeter.Pages.Popups
                         CreateButton(nameof(FirmwareUpdateViewModel.UpdateCommand), "Strings[update]"))
                 }
             };
-            // Shown only while UpdateState equals Intro. The trigger compares the bound value with
-            // the boxed enum, so the types must match.
-            ShowWhen(intro, nameof(FirmwareUpdateViewModel.UpdateState), UpdateState.Intro);
+            // Shown only while UpdateStateSteps equals Intro. The trigger compares the bound value
+            // with the boxed enum, so the types must match.
+            ShowWhen(intro, nameof(FirmwareUpdateViewModel.UpdateStateSteps), UpdateStateSteps.Intro);
 
             var loadingIndicator = new ActivityIndicator();
             loadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(FirmwareUpdateViewModel.IsLoading));
@@ -59,9 +59,9 @@ namespace CPRMeter.Pages.Popups
                     loadingIndicator
                 }
             };
-            // This panel is keyed on UpdateStateSteps, not UpdateState, so the two panels are
+            // This panel is keyed on UpdateState, not UpdateStateSteps, so the two panels are
             // switched by separate properties.
-            ShowWhen(progress, nameof(FirmwareUpdateViewModel.UpdateStateSteps), UpdateStateSteps.Updating);
+            ShowWhen(progress, nameof(FirmwareUpdateViewModel.UpdateState), UpdateState.Updating);
 
             var step1 = new StackLayout
             {

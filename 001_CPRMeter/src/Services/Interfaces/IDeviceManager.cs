@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Device = Zalrevel.Ble.Device;
 
 namespace CPRMeter.Services.Interfaces
 {

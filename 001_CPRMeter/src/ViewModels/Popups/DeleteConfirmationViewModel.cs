@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using CPRMeter.Constants;
 using CPRMeter.Enums;
 using CPRMeter.Helpers;
-using CPRMeter.Model;
 using CPRMeter.Services;
 using CPRMeter.Services.Interfaces;
 using I18NPortable;

@@ -291,7 +291,7 @@ namespace CPRMeter.ViewModels.Popups
 			// IndexOutOfRangeException here, and an empty stored name fails the same way.
 			UpdateActionOne = string.Format(Strings["UpdateActionOne"], DeviceName.Split(' ')[1]);
 
-			AnalyticService.TrackEvent(AnalyticHelper.GetStringByKey("FirmwareUpdatePopup"));
+			AnalyticService.TrackEvent(AnalyticHelper.GetStringByKey("FirmwareUpdatePopup"), Zalrevel.Events.Models.Enums.InteractionType.VIEWED);
 		}
 
 		#endregion
@@ -487,7 +487,7 @@ namespace CPRMeter.ViewModels.Popups
 			var currentDevice = await Scanner.Instance.WaitForDeviceToAppearAsync(device.Id, -1);
 			// Only packages whose compatible device types include the found device's type are
 			// registered, so the module lookup below sees only firmware for this sensor.
-			FirmwarePackages.Add(CprMeters.Packages.Latest
+			FirmwarePackages.Add(Zalrevel.Ble.Firmware.CprMeters.Packages.Latest
 				.Concat(Enumerable.Empty<ZalrevelFirmwarePackage>())
 				.Where(x => x.CompatibleDeviceTypes.Contains(currentDevice.DeviceType))
 				.ToArray());
@@ -503,7 +503,7 @@ namespace CPRMeter.ViewModels.Popups
 				// The loop repeats while the device still reports a pending update, one module per
 				// pass, reconnecting after each install so the state is read from the new
 				// connection.
-				while (currentDevice.FirmwareUpdateState == FirmwareUpdateState.UpdateNeeded || currentDevice.FirmwareUpdateState == FirmwareUpdateState.UpdateAvailable)
+				while (currentDevice.FirmwareUpdateState == Zalrevel.Ble.Constants.Enums.FirmwareUpdateState.UpdateNeeded || currentDevice.FirmwareUpdateState == Zalrevel.Ble.Constants.Enums.FirmwareUpdateState.UpdateAvailable)
 				{
 					FirmwareModule nextModuleToUpdate;
 					try

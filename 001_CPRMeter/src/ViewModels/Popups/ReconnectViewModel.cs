@@ -172,7 +172,7 @@ namespace CPRMeter.ViewModels.Popups
             ConnectState = ConnectState.Reconnecting;
             MessagingCenter.Send(this, ApplicationPreferences.Reconnect);
 
-            var result = await _deviceManager.ConnectToDeviceAsync();
+            var result = await _deviceManager.ConnectToDeviceAsync(_deviceManager.GetDevice());
 
             if (result)
             {

@@ -77,6 +77,7 @@ namespace CPRMeter.ViewModels.Popups
         private async void ClosePopup(DialogResult result)
         {
             await NavigationService.GoBackAsync();
+            Xamarin.Forms.MessagingCenter.Send(this, "DialogResult", result);
         }
     }
 }

@@ -286,7 +286,11 @@ namespace CPRMeter.ViewModels.Popups
 
         private void OnSelectedSessionType(object obj)
         {
-            var item = ((SelectionItem) ((SelectableButton) obj).Value);
+            // The form's list sends no command parameter; its TwoWay SelectedItem has already set
+            // SelectedSessionType.
+            var item = (obj as SelectableButton)?.Value as SelectionItem ?? SelectedSessionType;
+            if (item == null)
+                return;
             _selectableSessionType = item.Value;
             _isSessionTypeSelected = true;
             if (!_isEditionMode)
@@ -299,7 +303,9 @@ namespace CPRMeter.ViewModels.Popups
 
         private void OnSelectedSurfaceType(object obj)
         {
-            var item = ((SelectedSurfaceType) ((SelectableButton) obj).Value);
+            var item = (obj as SelectableButton)?.Value as SelectedSurfaceType ?? SelectedSurfaceType;
+            if (item == null)
+                return;
             _selectableSurfaceType = item.Value;
             _isSurfaceTypeSelected = true;
 
@@ -321,13 +327,22 @@ namespace CPRMeter.ViewModels.Popups
             if (!_isEditionMode)
             {
                 if (!_isSessionTypeSelected || !_isSurfaceTypeSelected)
+                {
+                    // Saving before both types are chosen does nothing; the form stays usable.
+                    IsLocked = false;
                     return;
+                }
 
                 IsLoading = true;
                 var fullSession = await _deviceManager.GetFullSession(Session);
                 
                 if (fullSession == null)
+                {
+                    // The meter could not be read; the user may cancel or try again.
+                    IsLoading = false;
+                    IsLocked = false;
                     return;
+                }
 
                 Session = fullSession;
 

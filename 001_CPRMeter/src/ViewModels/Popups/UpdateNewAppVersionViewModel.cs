@@ -1,11 +1,10 @@
 using CPRMeter.Enums;
-using CPRMeter.Models.Network;
+using CPRMeter.Models.Rest;
 using CPRMeter.Services;
 using CPRMeter.Services.Interfaces;
 using CPRMeter.Services.Network;
 using CPRMeter.Services.PermissionManager;
 using I18NPortable;
-using Plugin.InputKit.Commands;
 using Prism.Events;
 using Prism.Navigation;
 using System;

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CPRMeter.Models;
+using CPRMeter.Services.Interfaces;
+using Realms;
+using Zalrevel.Ble.CprMeter;
+
+namespace CPRMeter.Services
+{
+    /// <summary>
+    /// Keeps the sessions, the analytic summary, the meter's summary files and the session records
+    /// in the default realm. Every change runs in its own write transaction.
+    /// </summary>
+    public class StorageManager : IStorageManager
+    {
+        private Realm Realm => Realm.GetInstance();
+
+        public List<CprSessionTable> GetSessions()
+        {
+            return Realm.All<CprSessionTable>().ToList();
+        }
+
+        public bool SaveSession(CprSessionTable session)
+        {
+            // A session without an id could never be found again, so it is refused.
+            if (string.IsNullOrWhiteSpace(session?.Id))
+            {
+                return false;
+            }
+
+            try
+            {
+                var realm = Realm;
+                // update: true replaces a stored session with the same id instead of adding a
+                // second one.
+                realm.Write(() => realm.Add(session, update: true));
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public void RemoveSessionByID(string sessionId)
+        {
+            var realm = Realm;
+            var session = realm.Find<CprSessionTable>(sessionId);
+            if (session == null)
+            {
+                return;
+            }
+
+            realm.Write(() => realm.Remove(session));
+        }
+
+        public bool EditSession(CprSessionTable session)
+        {
+            // Only a session that is already stored can be edited.
+            if (Realm.Find<CprSessionTable>(session?.Id) == null)
+            {
+                return false;
+            }
+
+            return SaveSession(session);
+        }
+
+        public void UpdateAnalyticSummary(AnalyticSummary analyticSummary)
+        {
+            // One summary at a time: the new one replaces whatever was kept before.
+            var realm = Realm;
+            realm.Write(() =>
+            {
+                foreach (var summary in realm.All<AnalyticSummary>().ToList())
+                {
+                    realm.Remove(summary);
+                }
+                realm.Add(analyticSummary);
+            });
+        }
+
+        public void ClearAnalyticSummary()
+        {
+            var realm = Realm;
+            realm.Write(() =>
+            {
+                foreach (var summary in realm.All<AnalyticSummary>().ToList())
+                {
+                    realm.Remove(summary);
+                }
+            });
+        }
+
+        public AnalyticSummary GetCurrentAnalyticSummary()
+        {
+            return Realm.All<AnalyticSummary>().ToList().LastOrDefault();
+        }
+
+        public void SaveSummaryFiles(List<CprMeterSummaryFile> summaryFiles)
+        {
+            if (summaryFiles == null)
+            {
+                return;
+            }
+
+            var realm = Realm;
+            // The list last read from a meter replaces the one kept before.
+            realm.Write(() =>
+            {
+                foreach (var stored in realm.All<CprMeterSummaryFileModel>().ToList())
+                {
+                    realm.Remove(stored);
+                }
+                foreach (var summaryFile in summaryFiles)
+                {
+                    realm.Add(CopyByName<CprMeterSummaryFileModel>(summaryFile));
+                }
+            });
+        }
+
+        public List<CprMeterSummaryFileModel> GetSummaryFiles()
+        {
+            return Realm.All<CprMeterSummaryFileModel>().ToList();
+        }
+
+        public void SaveRecords(List<CprMeterSessionFileRecord> records, string sessionId)
+        {
+            var realm = Realm;
+            var session = realm.Find<CprSessionTable>(sessionId);
+            if (session == null || records == null)
+            {
+                return;
+            }
+
+            realm.Write(() =>
+            {
+                session.Records.Clear();
+                foreach (var record in records)
+                {
+                    session.Records.Add(CopyByName<CprMeterSessionFileRecordTable>(record));
+                }
+            });
+        }
+
+        /// <summary>
+        /// The stored copies of the meter's files carry the meter's property names, so each value
+        /// is copied to the property of the same name and type.
+        /// </summary>
+        private static T CopyByName<T>(object source) where T : new()
+        {
+            var copy = new T();
+            foreach (var target in typeof(T).GetProperties().Where(p => p.CanWrite))
+            {
+                var property = source.GetType().GetProperty(target.Name);
+                if (property != null && property.CanRead && target.PropertyType.IsAssignableFrom(property.PropertyType))
+                {
+                    target.SetValue(copy, property.GetValue(source));
+                }
+            }
+            return copy;
+        }
+    }
+}

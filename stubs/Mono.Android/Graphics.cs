@@ -1,0 +1,55 @@
+// Stand-in for Mono.Android's Android.Graphics (no Android here): the value types the head passes around.
+namespace Android.Graphics
+{
+    public class Rect : Java.Lang.Object
+    {
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Right { get; set; }
+        public int Bottom { get; set; }
+    }
+
+    public struct Color
+    {
+        public Color(int argb)
+        {
+            A = (byte)(argb >> 24);
+            R = (byte)(argb >> 16);
+            G = (byte)(argb >> 8);
+            B = (byte)argb;
+        }
+
+        public byte A { get; }
+        public byte R { get; }
+        public byte G { get; }
+        public byte B { get; }
+
+        public int ToArgb() => (A << 24) | (R << 16) | (G << 8) | B;
+
+        public static Color Rgb(int red, int green, int blue) => new Color(unchecked((int)0xFF000000) | (red << 16) | (green << 8) | blue);
+
+        public static int GetRedComponent(int color) => (color >> 16) & 0xFF;
+
+        public static int GetGreenComponent(int color) => (color >> 8) & 0xFF;
+
+        public static int GetBlueComponent(int color) => color & 0xFF;
+    }
+
+    public class Typeface : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    // A drawable resource, known by its name.
+    public class Drawable : Java.Lang.Object
+    {
+        public Drawable(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+    }
+}
