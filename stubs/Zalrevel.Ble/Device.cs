@@ -216,8 +216,9 @@ namespace Zalrevel.Ble
 
         /// <summary>
         /// Opens the package's zip, reports progress on the installation's DfuInstallation over about
-        /// 1.5 s and then makes the package's version the meter's. Throws (and faults the DFU task) when
-        /// not connected, when the connection or Bluetooth goes away, or when the meter is set to fail.
+        /// 1.5 s, then makes the package's version the meter's and restarts it (the connection drops).
+        /// Throws (and faults the DFU task) when not connected, when the connection or Bluetooth goes
+        /// away, or when the meter is set to fail.
         /// </summary>
         public async Task RunFirmwareInstallationAsync(FirmwareInstallation installation)
         {
@@ -273,6 +274,9 @@ namespace Zalrevel.Ble
                     _firmware[installation.Module.ModuleType] = installation.Package.Version;
                 }
 
+                // The meter restarts into the new firmware: the connection drops (no ConnectionLost) and the
+                // app connects again.
+                Drop(false);
                 dfu.Complete();
             }
             catch (Exception e)

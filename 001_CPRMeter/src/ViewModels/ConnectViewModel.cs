@@ -183,6 +183,7 @@ namespace CPRMeter.ViewModels
             MessagingCenter.Subscribe<SessionDeleteConfirmationViewModel, DialogResult>(this, "DialogResult", OnSessionDeleteClosed);
             MessagingCenter.Subscribe<DisconnectViewModel, DialogResult>(this, "DialogResult", OnDisconnectClosed);
             MessagingCenter.Subscribe<FirmwareUpdateViewModel, DialogResult>(this, "DialogResult", OnFirmwareUpdateClosed);
+            MessagingCenter.Subscribe<BatteryLowViewModel, DialogResult>(this, "DialogResult", (_, result) => OnFirmwareUpdateClosed(null, DialogResult.Cancel));
             MessagingCenter.Subscribe<ReconnectViewModel, bool>(this, ApplicationPreferences.ConnectPage, OnReconnectFinished);
             MessagingCenter.Subscribe<FirmwareIssueConnectViewModel>(this, ApplicationPreferences.ConnectPage, OnFirmwareIssueReconnect);
             MessagingCenter.Subscribe<SessionsViewModel>(this, ApplicationPreferences.SessionsLoaded, _ => MarkDownloadedSessions());
@@ -203,6 +204,7 @@ namespace CPRMeter.ViewModels
             MessagingCenter.Unsubscribe<SessionDeleteConfirmationViewModel, DialogResult>(this, "DialogResult");
             MessagingCenter.Unsubscribe<DisconnectViewModel, DialogResult>(this, "DialogResult");
             MessagingCenter.Unsubscribe<FirmwareUpdateViewModel, DialogResult>(this, "DialogResult");
+            MessagingCenter.Unsubscribe<BatteryLowViewModel, DialogResult>(this, "DialogResult");
             MessagingCenter.Unsubscribe<ReconnectViewModel, bool>(this, ApplicationPreferences.ConnectPage);
             MessagingCenter.Unsubscribe<FirmwareIssueConnectViewModel>(this, ApplicationPreferences.ConnectPage);
             MessagingCenter.Unsubscribe<SessionsViewModel>(this, ApplicationPreferences.SessionsLoaded);
@@ -320,13 +322,14 @@ namespace CPRMeter.ViewModels
                 || current >= latest)
                 return;
 
+            // BatteryLowPopup answers like a cancelled update.
+            _isFirmwareUpdateShown = true;
             if (Preferences.Get(ApplicationPreferences.BatteryLevelPercent, 0.0) < LowBatteryLevelPercent)
             {
                 await NavigationService.NavigateAsync("BatteryLowPopup", useModalNavigation: true, animated: false);
                 return;
             }
 
-            _isFirmwareUpdateShown = true;
             await NavigationService.NavigateAsync("FirmwareUpdatePopup", useModalNavigation: true, animated: false);
         }
 

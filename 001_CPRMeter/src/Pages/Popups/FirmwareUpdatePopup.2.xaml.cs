@@ -32,7 +32,8 @@ namespace CPRMeter.Pages.Popups
                     CreateLabel("Strings[UpdatePartTwo]"),
                     CreateButtonRow(
                         CreateButton(nameof(FirmwareUpdateViewModel.CancelCommand), "Strings[cancel]"),
-                        CreateButton(nameof(FirmwareUpdateViewModel.UpdateCommand), "Strings[update]"))
+                        CreateButton(nameof(FirmwareUpdateViewModel.UpdateCommand), "Strings[update]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.NextToStep1Command), "Strings[next]"))
                 }
             };
             // Shown only while UpdateStateSteps equals Intro. The trigger compares the bound value
@@ -43,6 +44,9 @@ namespace CPRMeter.Pages.Popups
             loadingIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(FirmwareUpdateViewModel.IsLoading));
             // Visibility follows IsLoading as well, so the spinner takes no room when idle.
             loadingIndicator.SetBinding(VisualElement.IsVisibleProperty, nameof(FirmwareUpdateViewModel.IsLoading));
+
+            var percent = new Label();
+            percent.SetBinding(Label.TextProperty, nameof(FirmwareUpdateViewModel.Progress), stringFormat: "{0} %");
 
             var progress = new StackLayout
             {
@@ -55,12 +59,13 @@ namespace CPRMeter.Pages.Popups
                     CreateStepRow(nameof(FirmwareUpdateViewModel.UpdateActionOne), nameof(FirmwareUpdateViewModel.IsStep1Done)),
                     CreateStepRow("Strings[UpdateActionTwo]", nameof(FirmwareUpdateViewModel.IsStep2Done)),
                     CreateStepRow("Strings[UpdateActionThree]", nameof(FirmwareUpdateViewModel.IsStep3Done)),
+                    percent,
                     CreateButton(nameof(FirmwareUpdateViewModel.CancelCommand), "Strings[cancel]"),
                     loadingIndicator
                 }
             };
-            // This panel is keyed on UpdateState, not UpdateStateSteps, so the two panels are
-            // switched by separate properties.
+            // This panel is keyed on UpdateState, not UpdateStateSteps: the intro and the steps show
+            // only while UpdateState is UpdateNeeded (below).
             ShowWhen(progress, nameof(FirmwareUpdateViewModel.UpdateState), UpdateState.Updating);
 
             var step1 = new StackLayout
@@ -74,6 +79,7 @@ namespace CPRMeter.Pages.Popups
                         CreateButton(nameof(FirmwareUpdateViewModel.NextToStep2Command), "Strings[next]"))
                 }
             };
+            ShowWhen(step1, nameof(FirmwareUpdateViewModel.UpdateStateSteps), UpdateStateSteps.StepOne);
 
             var step2 = new StackLayout
             {
@@ -82,15 +88,70 @@ namespace CPRMeter.Pages.Popups
                     CreateLabel("Strings[Step2]"),
                     CreateLabel("Strings[Step2_Desc]"),
                     CreateLabel(nameof(FirmwareUpdateViewModel.DeviceName)),
-                    CreateButton(nameof(FirmwareUpdateViewModel.BackToStep1Command), "Strings[back]")
+                    CreateButtonRow(
+                        CreateButton(nameof(FirmwareUpdateViewModel.BackToStep1Command), "Strings[back]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.NextToStep3Command), "Strings[next]"))
                 }
             };
+            ShowWhen(step2, nameof(FirmwareUpdateViewModel.UpdateStateSteps), UpdateStateSteps.StepTwo);
 
-            // All children share one grid cell and overlap. Their IsVisible values decide what is
-            // seen.
+            var step3 = new StackLayout
+            {
+                Children =
+                {
+                    CreateLabel("Strings[Step3]"),
+                    CreateLabel("Strings[Step3_Desc]"),
+                    CreateButtonRow(
+                        CreateButton(nameof(FirmwareUpdateViewModel.BackToStep2Command), "Strings[back]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.OpenSettingsCommand), "Strings[settings]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.ConnectCommand), "Strings[connect]"))
+                }
+            };
+            ShowWhen(step3, nameof(FirmwareUpdateViewModel.UpdateStateSteps), UpdateStateSteps.StepThree);
+
+            var updated = new StackLayout
+            {
+                Children =
+                {
+                    CreateLabel("Strings[FirmwareUpdated]"),
+                    CreateButton(nameof(FirmwareUpdateViewModel.NextAfterUpdateCommand), "Strings[next]")
+                }
+            };
+            ShowWhen(updated, nameof(FirmwareUpdateViewModel.UpdateState), UpdateState.Updated);
+
+            var failed = new StackLayout
+            {
+                Children =
+                {
+                    CreateLabel("Strings[FirmwareUpdateFailed]"),
+                    CreateButtonRow(
+                        CreateButton(nameof(FirmwareUpdateViewModel.CancelCommand), "Strings[cancel]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.GetHelpCommand), "Strings[help]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.UpdateFailedCommand), "Strings[tryAgain]"))
+                }
+            };
+            ShowWhen(failed, nameof(FirmwareUpdateViewModel.UpdateState), UpdateState.UpdateFailed);
+
+            var finallyFailed = new StackLayout
+            {
+                Children =
+                {
+                    CreateLabel("Strings[FirmwareUpdateFinallyFailed]"),
+                    CreateButtonRow(
+                        CreateButton(nameof(FirmwareUpdateViewModel.CancelCommand), "Strings[cancel]"),
+                        CreateButton(nameof(FirmwareUpdateViewModel.GetHelpCommand), "Strings[help]"))
+                }
+            };
+            ShowWhen(finallyFailed, nameof(FirmwareUpdateViewModel.UpdateState), UpdateState.UpdateFinallyFailed);
+
+            // The intro and the steps are the UpdateNeeded screen, switched by UpdateStateSteps; every
+            // other UpdateState has a panel of its own. The children of a grid share one cell and
+            // overlap, so their IsVisible values decide what is seen.
+            var needed = new Grid { Children = { intro, step1, step2, step3 } };
+            ShowWhen(needed, nameof(FirmwareUpdateViewModel.UpdateState), UpdateState.UpdateNeeded);
             return new Grid
             {
-                Children = { intro, progress, step1, step2 }
+                Children = { needed, progress, updated, failed, finallyFailed }
             };
         }
 

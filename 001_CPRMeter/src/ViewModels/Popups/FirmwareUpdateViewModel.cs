@@ -522,6 +522,9 @@ namespace CPRMeter.ViewModels.Popups
 						{
 							throw new Exception($"No firmware installer implemented for device {nextModuleToUpdate.DeviceType}");
 						}
+						// The bound Progress follows the transfer, from 0 on each attempt.
+						Progress = 0;
+						ActiveDFUFirmwareInstaller.DfuInstallation.ProgressChanged += (sender, percent) => Progress = percent;
 
 						var isDfuMode = currentDevice.IsInDfuMode;
 

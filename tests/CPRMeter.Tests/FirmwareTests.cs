@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace CPRMeter.Tests
+{
+    public class FirmwareTests
+    {
+        // Three meters with application firmware 1.3: 0013 takes the update, every install on 0666 fails,
+        // 0020 has a low battery.
+        private static readonly string Meters = Path.GetFullPath(Path.Combine(AppRun.Bin, "../../../Data/firmware-meters.json"));
+
+        private const string Failed = "The update did not finish.";
+        private const string FinallyFailed = "The update failed three times.";
+
+        [Fact]
+        public void UpdatesAnOldMeterWhichReconnectsWithTheNewVersion()
+        {
+            var run = new AppRun { Meters = Meters };
+            var output = run.Run("tap No", "tap Next", "wait 2", "tap CPRmeter 0013", "wait 1.5",
+                "tap Next", "tap Back", "tap Update", "wait 2");
+
+            var intro = AppRun.After(output, "wait 1.5");
+            Assert.Contains("=== FirmwareUpdatePopup ===", intro);
+            Assert.Contains("(button) Update", intro);
+            Assert.DoesNotContain("Step 1", intro);
+            var step1 = AppRun.After(output, "tap Next");
+            Assert.Contains("Step 1", step1);
+            Assert.DoesNotContain("(button) Update", step1);
+            Assert.DoesNotContain("Step 2", step1);
+            Assert.Contains("(button) Update", AppRun.After(output, "tap Back"));
+            Assert.Contains("Installing the firmware on CPRmeter 0013", AppRun.After(output, "tap Update"));
+
+            var main = AppRun.After(output, "wait 2");
+            Assert.Contains("=== MainPage ===", main);
+            Assert.Contains("CPRmeter 0013", main);
+            Assert.Contains("(button) Disconnect", main);
+            // Written when the app connects again after the update.
+            Assert.Contains("\"FirmwareVersion\": \"1.4.31068.184\"", run.Preferences);
+        }
+
+        [Fact]
+        public void FailedInstallsAreRetriedTwiceAndALowBatteryOffersNoUpdate()
+        {
+            var run = new AppRun { Meters = Meters };
+            var output = run.Run("tap No", "tap Next", "wait 2", "tap CPRmeter 0666", "wait 1.5", "tap Update", "wait 3",
+                "tap Try again", "wait 3", "tap Try again", "wait 3", "tap Cancel", "tap Disconnect", "tap Yes", "wait 2",
+                "tap CPRmeter 0020", "wait 1", "tap OK");
+
+            var tries = output.Substring(0, output.IndexOf("> tap Cancel", StringComparison.Ordinal)).Split("> tap Try again");
+            Assert.Equal(3, tries.Length);
+            Assert.Contains(Failed, tries[0]);
+            Assert.Contains(Failed, tries[1]);
+            Assert.DoesNotContain(FinallyFailed, tries[1]);
+            Assert.Contains(FinallyFailed, tries[2]);
+            Assert.DoesNotContain("(button) Try again", tries[2].Substring(tries[2].IndexOf(FinallyFailed, StringComparison.Ordinal)));
+            Assert.Contains("=== MainPage ===", AppRun.After(output, "tap Cancel"));
+
+            var battery = output.Substring(output.IndexOf("> tap CPRmeter 0020", StringComparison.Ordinal));
+            Assert.Contains("too low to update", battery);
+            Assert.DoesNotContain("=== FirmwareUpdatePopup ===", battery);
+            var main = AppRun.After(output, "tap OK");
+            Assert.Contains("CPRmeter 0020", main);
+            Assert.Contains("(button) Disconnect", main);
+            Assert.Contains("\"FirmwareVersion\": \"1.3.30868.178\"", run.Preferences);
+        }
+    }
+}
