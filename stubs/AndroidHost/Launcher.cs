@@ -54,6 +54,8 @@ namespace AndroidHost
         // the end of input, or the app's process ends.
         public static int Run(TextReader input, TextWriter output)
         {
+            // Like an app's data folder on a phone, $HOME is the process's working folder (where a legacy CPRMeterDb.db3 is found).
+            Directory.SetCurrentDirectory(Environment.GetEnvironmentVariable("HOME") ?? ".");
             var loop = new MainLoop();
             loop.Run(async () =>
             {

@@ -35,7 +35,6 @@ namespace CPRMeter.Tests
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
-                WorkingDirectory = Home,
             };
             start.Environment["HOME"] = Home;
             start.Environment["CPRMETER_DEVICES"] = Meters;

@@ -71,7 +71,7 @@ namespace CPRMeter.Services
         }
 
         /// <summary>
-        /// Marks sessions whose date the meter lost (a year before AppConstants.BrokenSessionYear)
+        /// Marks sessions whose date the meter lost (a year up to AppConstants.BrokenSessionYear)
         /// and names the nearest good sessions recorded before and after each of them. Local lists
         /// come back newest first.
         /// </summary>
@@ -84,7 +84,7 @@ namespace CPRMeter.Services
 
             foreach (var session in tempSessions)
             {
-                session.HasBrokenDate = session.SessionEndTime.Year < AppConstants.BrokenSessionYear;
+                session.HasBrokenDate = session.SessionEndTime.Year <= AppConstants.BrokenSessionYear;
             }
 
             // The meter numbers its episodes in recording order, which still holds when the date

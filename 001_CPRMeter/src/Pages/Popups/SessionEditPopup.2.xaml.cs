@@ -40,7 +40,7 @@ namespace CPRMeter.Pages.Popups
             sessionNameLabel.SetBinding(Label.TextProperty, "Strings[sessionName]");
 
             var durationLabel = new Label();
-            durationLabel.SetBinding(Label.TextProperty, "Session.DurationTime");
+            durationLabel.SetBinding(Label.TextProperty, "Session.DurationTime", stringFormat: "{0:mm}:{0:ss}");
 
             var sessionTypeLabel = new Label();
             sessionTypeLabel.SetBinding(Label.TextProperty, "Strings[whatTypeOfSession]");
