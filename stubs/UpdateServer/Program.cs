@@ -2,6 +2,7 @@
 // answers the app's version check with the ApplicationVersionRoot JSON and serves the APK it is given.
 // Usage: dotnet run --project stubs/UpdateServer -- --port 5080 --version 2.0.0 --apk path/to/app.apk
 // Then run the app with CPRMETER_API_URL=http://127.0.0.1:5080/api/
+// --pause S stops S seconds halfway through the APK, so the download's progress can be watched.
 // GET .../version  -> {"Updates":{"Version":"<version>","Url":"http://127.0.0.1:<port>/api/CPRMeter.apk"}}
 // GET .../*.apk    -> the APK bytes (application/vnd.android.package-archive)
 using System;
@@ -19,6 +20,7 @@ namespace UpdateServer
             var port = 5080;
             var version = "1.0.0";
             string apk = null;
+            var pause = 0;
             for (var i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
@@ -26,6 +28,7 @@ namespace UpdateServer
                     case "--port": port = int.Parse(args[i + 1]); break;
                     case "--version": version = args[i + 1]; break;
                     case "--apk": apk = args[i + 1]; break;
+                    case "--pause": pause = int.Parse(args[i + 1]); break;
                     default: Console.Error.WriteLine($"Unknown option {args[i]}"); return 2;
                 }
             }
@@ -43,11 +46,11 @@ namespace UpdateServer
             while (true)
             {
                 var context = await listener.GetContextAsync();
-                _ = Task.Run(() => Answer(context, port, version, apk));
+                _ = Task.Run(() => Answer(context, port, version, apk, pause));
             }
         }
 
-        private static void Answer(HttpListenerContext context, int port, string version, string apk)
+        private static void Answer(HttpListenerContext context, int port, string version, string apk, int pause)
         {
             var path = context.Request.Url.AbsolutePath;
             var response = context.Response;
@@ -60,7 +63,7 @@ namespace UpdateServer
                 }
                 else if (path.EndsWith(".apk", StringComparison.OrdinalIgnoreCase) && apk != null)
                 {
-                    Send(response, 200, "application/vnd.android.package-archive", File.ReadAllBytes(apk));
+                    Send(response, 200, "application/vnd.android.package-archive", File.ReadAllBytes(apk), pause);
                 }
                 else
                 {
@@ -74,12 +77,16 @@ namespace UpdateServer
             }
         }
 
-        private static void Send(HttpListenerResponse response, int status, string contentType, byte[] body)
+        private static void Send(HttpListenerResponse response, int status, string contentType, byte[] body, int pause = 0)
         {
             response.StatusCode = status;
             response.ContentType = contentType;
             response.ContentLength64 = body.Length;
-            response.OutputStream.Write(body, 0, body.Length);
+            var half = pause > 0 ? body.Length / 2 : 0;
+            response.OutputStream.Write(body, 0, half);
+            response.OutputStream.Flush();
+            System.Threading.Thread.Sleep(pause * 1000);
+            response.OutputStream.Write(body, half, body.Length - half);
             response.OutputStream.Close();
         }
     }

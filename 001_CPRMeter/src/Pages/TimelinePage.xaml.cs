@@ -249,7 +249,7 @@ namespace CPRMeter.Pages
             {
                 var shiftValue = TimeSpan.FromSeconds(HalfIntervalWindow);
                 //if shifting from right
-                if ((DateTimeOffset)SynchronisationContext.CenterTime < _bc.SessionModel.SessionEndTime.AddSeconds(1) + shiftValue)
+                if (SynchronisationContext.CenterTime < _bc.SessionModel.SessionEndTime.DateTime.AddSeconds(1) + shiftValue)
                 {
                     previousCenterValue = SynchronisationContext.CenterTime;
                     // Snaps back to the first full window, from SessionEndTime to SessionEndTime
@@ -261,7 +261,7 @@ namespace CPRMeter.Pages
 
                 // The right bound is SessionEndTime plus DurationTime. For a 120 s duration the
                 // clamp fires past SessionEndTime plus 105 s.
-                if ((DateTimeOffset)SynchronisationContext.CenterTime > _bc.SessionModel.SessionEndTime.AddMilliseconds(_bc.SessionModel.DurationTime.TotalMilliseconds) - shiftValue)
+                if (SynchronisationContext.CenterTime > _bc.SessionModel.SessionEndTime.DateTime.AddMilliseconds(_bc.SessionModel.DurationTime.TotalMilliseconds) - shiftValue)
                 {
                     var newToValue = _bc.SessionModel.SessionEndTime.DateTime.AddMilliseconds(_bc.SessionModel.DurationTime.TotalMilliseconds);
                     //set new value
@@ -325,8 +325,8 @@ namespace CPRMeter.Pages
             if (_bc?.SessionModel == null)
                 return;
             // Compression StartTime values are compared as millisecond offsets from
-            // SessionEndTime.
-            var eventTimeInMs = (DateTimeOffset)eventTime - _bc.SessionModel.SessionEndTime;
+            // SessionEndTime, on its clock time like the window (not through the phone's zone).
+            var eventTimeInMs = eventTime - _bc.SessionModel.SessionEndTime.DateTime;
 
             // A compression matches from its StartTime through StartTime + TimeToStop +
             // TimeToPeak. If spans overlap, the first one in the list wins. If none matches, the

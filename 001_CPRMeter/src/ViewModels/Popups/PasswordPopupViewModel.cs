@@ -94,6 +94,10 @@ namespace CPRMeter.ViewModels.Popups
 
                 _password = value;
                 RaisePropertyChanged(nameof(Password));
+
+                // With an incident number the export goes only with a password.
+                if (PasswordState == PasswordProtectionState.PassProtectionWithIncidentNumber)
+                    CanExport = !string.IsNullOrEmpty(value);
             }
         }
 
@@ -139,9 +143,9 @@ namespace CPRMeter.ViewModels.Popups
             // cast throw.
             HasIncidentNumber = (bool)parameters["Session"];
 
-            // Only the branch with protection off and no incident number sets CanExport. In the
-            // other two states OnExport returns without closing, so only Help or Cancel can close
-            // the popup.
+            // Only the branch with protection off and no incident number sets CanExport here; with
+            // an incident number a typed password sets it. With protection on OnExport returns
+            // without closing, so only Help or Cancel can close the popup.
             if (!_isDataProtectionEnabled)
             {
                 if (HasIncidentNumber)
