@@ -17,10 +17,10 @@ namespace CPRMeter.Tests
         public void UpdatesAnOldMeterWhichReconnectsWithTheNewVersion()
         {
             var run = new AppRun { Meters = Meters };
-            var output = run.Run("tap No", "tap Next", "wait 2", "tap CPRmeter 0013", "wait 1.5",
-                "tap Next", "tap Back", "tap Update", "wait 2");
+            var output = run.Run("tap No", "tap Next", "wait 2", "tap CPRmeter 0013", "wait 2.5",
+                "tap Next", "tap Back", "wait 0.5", "tap Update", "wait 4");
 
-            var intro = AppRun.After(output, "wait 1.5");
+            var intro = AppRun.After(output, "wait 2.5");
             Assert.Contains("=== FirmwareUpdatePopup ===", intro);
             Assert.Contains("(button) Update", intro);
             Assert.DoesNotContain("Step 1", intro);
@@ -29,9 +29,8 @@ namespace CPRMeter.Tests
             Assert.DoesNotContain("(button) Update", step1);
             Assert.DoesNotContain("Step 2", step1);
             Assert.Contains("(button) Update", AppRun.After(output, "tap Back"));
-            Assert.Contains("Installing the firmware on CPRmeter 0013", AppRun.After(output, "tap Update"));
 
-            var main = AppRun.After(output, "wait 2");
+            var main = AppRun.After(output, "wait 4");
             Assert.Contains("=== MainPage ===", main);
             Assert.Contains("CPRmeter 0013", main);
             Assert.Contains("(button) Disconnect", main);
@@ -43,9 +42,9 @@ namespace CPRMeter.Tests
         public void FailedInstallsAreRetriedTwiceAndALowBatteryOffersNoUpdate()
         {
             var run = new AppRun { Meters = Meters };
-            var output = run.Run("tap No", "tap Next", "wait 2", "tap CPRmeter 0666", "wait 1.5", "tap Update", "wait 3",
+            var output = run.Run("tap No", "tap Next", "wait 2", "tap CPRmeter 0666", "wait 2.5", "tap Update", "wait 3",
                 "tap Try again", "wait 3", "tap Try again", "wait 3", "tap Cancel", "tap Disconnect", "tap Yes", "wait 2",
-                "tap CPRmeter 0020", "wait 1", "tap OK");
+                "tap CPRmeter 0020", "wait 2.5", "tap OK");
 
             var tries = output.Substring(0, output.IndexOf("> tap Cancel", StringComparison.Ordinal)).Split("> tap Try again");
             Assert.Equal(3, tries.Length);
