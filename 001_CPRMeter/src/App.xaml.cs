@@ -88,7 +88,7 @@ namespace CPRMeter
             try
             {
                 // Sessions kept by the earlier SQLite version of the app move to the current store
-                // once; the migration removes the old database afterwards.
+                // once; the migration marks itself done and keeps the old file.
                 if (dataService.IsSQLiteDBExist())
                     dataService.MigrateSQLiteDBToRealm();
             }

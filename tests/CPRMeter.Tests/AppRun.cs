@@ -24,7 +24,10 @@ namespace CPRMeter.Tests
 
         public string Meters { get; set; } = SampleMeters;
 
-        public Dictionary<string, string> Environment { get; } = new Dictionary<string, string>();
+        // The update server's address points at this machine (nothing listens there unless a test starts it).
+        public const string LocalApiUrl = "http://127.0.0.1:9/api/";
+
+        public Dictionary<string, string> Environment { get; } = new Dictionary<string, string> { ["CPRMETER_API_URL"] = LocalApiUrl };
 
         public string Preferences => File.ReadAllText(Path.Combine(Home, ".local/share/cprmeter/preferences.json"));
 

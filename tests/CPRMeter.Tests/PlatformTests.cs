@@ -50,6 +50,7 @@ namespace CPRMeter.Tests
             var home = Environment.GetEnvironmentVariable("HOME");
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("cprmeter-test-").FullName);
             Environment.SetEnvironmentVariable("CPRMETER_DEVICES", AppRun.SampleMeters);
+            Environment.SetEnvironmentVariable("CPRMETER_API_URL", AppRun.LocalApiUrl);
             var screenOutput = new StringWriter();
             bool onTimeline = true, afterTimeline = false;
             string deviceId = null;
