@@ -25,12 +25,6 @@
             // aapt resource value: 0x7f0b007f
             public const int dropdown_item = 2131427455;
         }
-        
-        public partial class Mipmap {
-            
-            // aapt resource value: 0x7f0c0000
-            public const int icon = 2131492864;
-        }
     }
 }
 #pragma warning restore 1591

@@ -38,9 +38,6 @@ namespace AndroidHost
             App = new Application((string)manifest.Root.Attribute("package"), package);
         }
 
-        // The launcher of the app running now (for tests).
-        public static Launcher Current { get; private set; }
-
         public Application App { get; }
 
         public IReadOnlyList<Activity> Activities => _stack;
@@ -73,7 +70,6 @@ namespace AndroidHost
         // A fresh process: the app's context, then the MainLauncher activity; returns once the app shows a page.
         public async Task StartAsync(TimeSpan? timeout = null)
         {
-            Current = this;
             ActivityThread.Reset();
             ActivityThread.StartActivity = StartActivity;
             ActivityThread.FinishActivity = Finish;
@@ -100,8 +96,6 @@ namespace AndroidHost
             ActivityThread.FinishActivity = null;
             ActivityThread.Resolve = null;
             Android.OS.Process.KillHandler = null;
-            if (Current == this)
-                Current = null;
         }
 
         public void Back() => TopActivity?.OnBackPressed();

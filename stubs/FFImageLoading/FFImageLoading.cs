@@ -12,12 +12,9 @@ namespace FFImageLoading.Forms.Platform
 {
     public static class CachedImageRenderer
     {
-        public static bool IsInitialized { get; private set; }
-
-        // The app shows no CachedImage; Init only records that the renderer was set up.
+        // The app shows no CachedImage; there is nothing to set up.
         public static void Init(bool? enableFastRenderer)
         {
-            IsInitialized = true;
         }
     }
 }

@@ -9,19 +9,13 @@ using System.Reflection;
 
 namespace I18NPortable
 {
-    public interface II18N : INotifyPropertyChanged, IDisposable
+    public interface II18N : INotifyPropertyChanged
     {
         string this[string key] { get; }
 
         string Locale { get; set; }
 
-        IList<string> Locales { get; }
-
         string Translate(string key, params object[] args);
-
-        II18N SetNotFoundSymbol(string symbol);
-
-        II18N SetFallbackLocale(string locale);
 
         II18N Init(Assembly hostAssembly);
     }
@@ -31,8 +25,8 @@ namespace I18NPortable
         private static readonly Lazy<II18N> _current = new Lazy<II18N>(() => new I18N());
         private readonly Dictionary<string, Dictionary<string, string>> _locales = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
         private Dictionary<string, string> _strings = new Dictionary<string, string>();
-        private string _notFoundSymbol = "?";
-        private string _fallbackLocale = "en";
+        private const string NotFoundSymbol = "?";
+        private const string FallbackLocale = "en";
         private string _requestedLocale = "en";
         private string _locale;
 
@@ -41,8 +35,6 @@ namespace I18NPortable
         public event PropertyChangedEventHandler PropertyChanged;
 
         public string this[string key] => Translate(key);
-
-        public IList<string> Locales => _locales.Keys.ToList();
 
         /// <summary>"en-US" falls back to "en", an unknown locale to the fallback locale.</summary>
         public string Locale
@@ -69,19 +61,7 @@ namespace I18NPortable
             {
                 return args.Length == 0 ? value : string.Format(value, args);
             }
-            return _notFoundSymbol + key + _notFoundSymbol;
-        }
-
-        public II18N SetNotFoundSymbol(string symbol)
-        {
-            _notFoundSymbol = symbol ?? string.Empty;
-            return this;
-        }
-
-        public II18N SetFallbackLocale(string locale)
-        {
-            _fallbackLocale = locale;
-            return this;
+            return NotFoundSymbol + key + NotFoundSymbol;
         }
 
         public II18N Init(Assembly hostAssembly)
@@ -100,18 +80,11 @@ namespace I18NPortable
             return this;
         }
 
-        public void Dispose()
-        {
-            _locales.Clear();
-            _strings = new Dictionary<string, string>();
-            _locale = null;
-        }
-
         private string Resolve(string locale)
         {
             if (string.IsNullOrEmpty(locale))
             {
-                return _locales.ContainsKey(_fallbackLocale) ? _fallbackLocale : null;
+                return _locales.ContainsKey(FallbackLocale) ? FallbackLocale : null;
             }
             if (_locales.ContainsKey(locale))
             {
@@ -122,7 +95,7 @@ namespace I18NPortable
             {
                 return Resolve(language);
             }
-            return _locales.ContainsKey(_fallbackLocale) ? _fallbackLocale : null;
+            return _locales.ContainsKey(FallbackLocale) ? FallbackLocale : null;
         }
 
         private static Dictionary<string, string> Parse(TextReader reader)

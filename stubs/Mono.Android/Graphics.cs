@@ -11,20 +11,10 @@ namespace Android.Graphics
 
     public struct Color
     {
+        // Nothing reads a colour's channels off Android.
         public Color(int argb)
         {
-            A = (byte)(argb >> 24);
-            R = (byte)(argb >> 16);
-            G = (byte)(argb >> 8);
-            B = (byte)argb;
         }
-
-        public byte A { get; }
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
-
-        public int ToArgb() => (A << 24) | (R << 16) | (G << 8) | B;
 
         public static Color Rgb(int red, int green, int blue) => new Color(unchecked((int)0xFF000000) | (red << 16) | (green << 8) | blue);
 

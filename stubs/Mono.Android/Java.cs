@@ -1,6 +1,4 @@
 // Stand-in for Mono.Android's Java bindings (no Java VM here): Java.Lang.Object as a plain managed base, Java.IO.File.
-using System.IO;
-
 namespace Java.Lang
 {
     public class Object
@@ -18,9 +16,5 @@ namespace Java.IO
         }
 
         public string AbsolutePath { get; }
-
-        public string Path => AbsolutePath;
-
-        public bool Exists() => System.IO.File.Exists(AbsolutePath) || Directory.Exists(AbsolutePath);
     }
 }

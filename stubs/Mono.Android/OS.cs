@@ -67,8 +67,6 @@ namespace Android.OS
     {
         P = 28,
         Q = 29,
-        R = 30,
-        S = 31,
         Tiramisu = 33,
     }
 

@@ -17,9 +17,6 @@ namespace Android.Runtime
 {
     public enum JniHandleOwnership
     {
-        DoNotTransfer = 0,
-        TransferLocalRef = 1,
-        TransferGlobalRef = 2,
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
@@ -35,21 +32,14 @@ namespace Android.Runtime
         }
 
         public Exception Exception { get; }
-
-        public bool Handled { get; set; }
     }
 
     public static class AndroidEnvironment
     {
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
 
-        // The host raises this for an exception that would end the app on Android; true when a handler took it.
-        public static bool RaiseThrowable(Exception exception)
-        {
-            var args = new RaiseThrowableEventArgs(exception);
-            UnhandledExceptionRaiser?.Invoke(null, args);
-            return args.Handled;
-        }
+        // The host raises this for an exception that would end the app on Android.
+        public static void RaiseThrowable(Exception exception) => UnhandledExceptionRaiser?.Invoke(null, new RaiseThrowableEventArgs(exception));
     }
 
     public static class ResourceIdManager

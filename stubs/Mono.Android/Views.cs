@@ -75,9 +75,6 @@ namespace Android.Views
         public int MeasuredWidth { get; protected set; }
         public int MeasuredHeight { get; protected set; }
 
-        // How many times the view was asked to redraw.
-        public int InvalidateCount { get; private set; }
-
         public void SetPadding(int left, int top, int right, int bottom)
         {
             PaddingLeft = left;
@@ -86,7 +83,10 @@ namespace Android.Views
             PaddingBottom = bottom;
         }
 
-        public void Invalidate() => InvalidateCount++;
+        // Nothing redraws off Android.
+        public void Invalidate()
+        {
+        }
 
         public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
 
@@ -230,17 +230,9 @@ namespace Android.Views
             {
             }
 
-            public int LeftMargin { get; set; }
-            public int TopMargin { get; set; }
-            public int RightMargin { get; set; }
-            public int BottomMargin { get; set; }
-
+            // Nothing lays out by margins off Android.
             public void SetMargins(int left, int top, int right, int bottom)
             {
-                LeftMargin = left;
-                TopMargin = top;
-                RightMargin = right;
-                BottomMargin = bottom;
             }
         }
     }

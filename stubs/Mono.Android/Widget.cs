@@ -81,18 +81,7 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
     }
 
@@ -162,10 +151,9 @@ namespace Android.Widget
         }
     }
 
+    // Nothing shows or taps the popup off Android (the screen shows the Forms DropDownView itself).
     public class ListPopupWindow : Java.Lang.Object
     {
-        IListAdapter _adapter;
-
         public ListPopupWindow(Context context)
         {
         }
@@ -174,29 +162,24 @@ namespace Android.Widget
 
         public View AnchorView { get; set; }
 
-        public Drawable Background { get; private set; }
-
-        public int ContentWidth { get; private set; }
-
-        public bool IsShowing { get; private set; }
-
-        public void SetAdapter(IListAdapter adapter) => _adapter = adapter;
-
-        public void SetBackgroundDrawable(Drawable d) => Background = d;
-
-        public void SetContentWidth(int width) => ContentWidth = width;
-
-        public void Show() => IsShowing = true;
-
-        public void Dismiss() => IsShowing = false;
-
-        // The user taps a row of the shown list.
-        public bool PerformItemClick(int position)
+        public void SetAdapter(IListAdapter adapter)
         {
-            if (!IsShowing || _adapter == null || position < 0 || position >= _adapter.Count)
-                return false;
-            ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(null, null, position, position));
-            return true;
+        }
+
+        public void SetBackgroundDrawable(Drawable d)
+        {
+        }
+
+        public void SetContentWidth(int width)
+        {
+        }
+
+        public void Show()
+        {
+        }
+
+        public void Dismiss()
+        {
         }
     }
 }

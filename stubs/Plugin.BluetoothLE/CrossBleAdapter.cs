@@ -19,8 +19,6 @@ namespace Plugin.BluetoothLE
 
     public interface IAdapter
     {
-        AdapterStatus Status { get; }
-
         /// <summary>Emits the current status on subscription, then every change.</summary>
         IObservable<AdapterStatus> WhenStatusChanged();
 

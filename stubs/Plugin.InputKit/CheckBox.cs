@@ -1,7 +1,6 @@
 // Stand-in for Plugin.InputKit 3.x (not served here): the CheckBox the session tile uses, as a plain Forms layout
-// with the bindable properties the XAML sets. A tap toggles IsChecked; every change of IsChecked raises CheckChanged
-// and executes CheckChangedCommand with CommandParameter (or IsChecked when there is none), as InputKit 3 does.
-using System;
+// with the bindable properties the XAML sets. A tap toggles IsChecked; every change of IsChecked executes
+// CheckChangedCommand with CommandParameter (or IsChecked when there is none), as InputKit 3 does.
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -12,12 +11,7 @@ namespace Plugin.InputKit.Shared.Controls
         public enum CheckType
         {
             Box,
-            Check,
-            Cross,
-            Star,
-            Material,
-            Filled,
-            Custom
+            Material
         }
 
         public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
@@ -26,8 +20,6 @@ namespace Plugin.InputKit.Shared.Controls
             propertyChanged: (bindable, oldValue, newValue) => { var box = (CheckBox)bindable; box._label.Text = (string)newValue; box._label.IsVisible = !string.IsNullOrEmpty((string)newValue); });
         public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(CheckBox), Color.Accent);
         public static readonly BindableProperty IconColorProperty = BindableProperty.Create(nameof(IconColor), typeof(Color), typeof(CheckBox), Color.Default);
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(CheckBox), Color.Default,
-            propertyChanged: (bindable, oldValue, newValue) => ((CheckBox)bindable)._label.TextColor = (Color)newValue);
         public static readonly BindableProperty TypeProperty = BindableProperty.Create(nameof(Type), typeof(CheckType), typeof(CheckBox), CheckType.Box);
         public static readonly BindableProperty BoxSizeRequestProperty = BindableProperty.Create(nameof(BoxSizeRequest), typeof(double), typeof(CheckBox), -1d);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(float), typeof(CheckBox), 0f);
@@ -43,13 +35,10 @@ namespace Plugin.InputKit.Shared.Controls
             GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => IsChecked = !IsChecked, () => IsEnabled) });
         }
 
-        public event EventHandler CheckChanged;
-
         public bool IsChecked { get => (bool)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
         public Color IconColor { get => (Color)GetValue(IconColorProperty); set => SetValue(IconColorProperty, value); }
-        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public CheckType Type { get => (CheckType)GetValue(TypeProperty); set => SetValue(TypeProperty, value); }
         public double BoxSizeRequest { get => (double)GetValue(BoxSizeRequestProperty); set => SetValue(BoxSizeRequestProperty, value); }
         public float CornerRadius { get => (float)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
@@ -58,7 +47,6 @@ namespace Plugin.InputKit.Shared.Controls
 
         private void OnCheckChanged()
         {
-            CheckChanged?.Invoke(this, EventArgs.Empty);
             var parameter = CommandParameter ?? IsChecked;
             if (CheckChangedCommand?.CanExecute(parameter) == true)
             {

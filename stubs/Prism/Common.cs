@@ -15,7 +15,7 @@ namespace Prism.Common
         Page Page { get; set; }
     }
 
-    /// <summary>Ordered key/value list behind NavigationParameters and DialogParameters; a missing key reads as null.</summary>
+    /// <summary>Ordered key/value list behind NavigationParameters; a missing key reads as null.</summary>
     public abstract class ParametersBase : IEnumerable<KeyValuePair<string, object>>
     {
         private readonly List<KeyValuePair<string, object>> _entries = new List<KeyValuePair<string, object>>();

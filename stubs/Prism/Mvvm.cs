@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Windows.Input;
 
 namespace Prism.Mvvm
@@ -18,14 +17,6 @@ namespace Prism.Mvvm
                 return false;
             storage = value;
             RaisePropertyChanged(propertyName);
-            return true;
-        }
-
-        protected virtual bool SetProperty<T>(ref T storage, T value, Action onChanged, [CallerMemberName] string propertyName = null)
-        {
-            if (!SetProperty(ref storage, value, propertyName))
-                return false;
-            onChanged?.Invoke();
             return true;
         }
 
@@ -44,9 +35,12 @@ namespace Prism.Commands
 {
     public abstract class DelegateCommandBase : ICommand
     {
-        private readonly SynchronizationContext _synchronizationContext = SynchronizationContext.Current;
-
-        public event EventHandler CanExecuteChanged;
+        /// <summary>Nothing in the app changes whether a command can run, so this is never raised.</summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
 
         bool ICommand.CanExecute(object parameter) => CanExecute(parameter);
 
@@ -55,65 +49,21 @@ namespace Prism.Commands
         protected abstract bool CanExecute(object parameter);
 
         protected abstract void Execute(object parameter);
-
-        /// <summary>Raises CanExecuteChanged on the thread the command was created on.</summary>
-        public void RaiseCanExecuteChanged()
-        {
-            var handler = CanExecuteChanged;
-            if (handler == null)
-                return;
-            if (_synchronizationContext != null && _synchronizationContext != SynchronizationContext.Current)
-                _synchronizationContext.Post(_ => handler(this, EventArgs.Empty), null);
-            else
-                handler(this, EventArgs.Empty);
-        }
-    }
-
-    public class DelegateCommand : DelegateCommandBase
-    {
-        private readonly Action _execute;
-        private readonly Func<bool> _canExecute;
-
-        public DelegateCommand(Action executeMethod) : this(executeMethod, () => true)
-        {
-        }
-
-        public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
-        {
-            _execute = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
-            _canExecute = canExecuteMethod ?? throw new ArgumentNullException(nameof(canExecuteMethod));
-        }
-
-        public void Execute() => _execute();
-
-        public bool CanExecute() => _canExecute();
-
-        protected override void Execute(object parameter) => Execute();
-
-        protected override bool CanExecute(object parameter) => CanExecute();
     }
 
     public class DelegateCommand<T> : DelegateCommandBase
     {
         private readonly Action<T> _execute;
-        private readonly Func<T, bool> _canExecute;
 
-        public DelegateCommand(Action<T> executeMethod) : this(executeMethod, _ => true)
-        {
-        }
-
-        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
+        public DelegateCommand(Action<T> executeMethod)
         {
             _execute = executeMethod ?? throw new ArgumentNullException(nameof(executeMethod));
-            _canExecute = canExecuteMethod ?? throw new ArgumentNullException(nameof(canExecuteMethod));
         }
 
         public void Execute(T parameter) => _execute(parameter);
 
-        public bool CanExecute(T parameter) => _canExecute(parameter);
-
         protected override void Execute(object parameter) => Execute(parameter == null ? default : (T)parameter);
 
-        protected override bool CanExecute(object parameter) => CanExecute(parameter == null ? default : (T)parameter);
+        protected override bool CanExecute(object parameter) => true;
     }
 }

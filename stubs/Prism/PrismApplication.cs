@@ -4,12 +4,8 @@
 using System;
 using System.Linq;
 using DryIoc;
-using Prism.AppModel;
-using Prism.Common;
-using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation;
-using Prism.Services;
 using Xamarin.Forms;
 
 namespace Prism
@@ -63,25 +59,12 @@ namespace Prism
         {
             containerRegistry.RegisterInstance<IContainerProvider>(_containerExtension);
             containerRegistry.RegisterInstance<IContainerExtension>(_containerExtension);
-            containerRegistry.RegisterSingleton<IEventAggregator, EventAggregator>();
-            containerRegistry.RegisterSingleton<IPageDialogService, PageDialogService>();
             containerRegistry.Register<INavigationService, PageNavigationService>();
         }
 
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
 
         protected abstract void OnInitialized();
-
-        protected override void OnSleep() => InvokeOnShownPages<IApplicationLifecycleAware>(aware => aware.OnSleep());
-
-        protected override void OnResume() => InvokeOnShownPages<IApplicationLifecycleAware>(aware => aware.OnResume());
-
-        private void InvokeOnShownPages<T>(Action<T> action) where T : class
-        {
-            var page = PageUtilities.GetCurrentPage(MainPage);
-            if (page != null)
-                PageUtilities.InvokeViewAndViewModelAction(page, action);
-        }
     }
 }
 

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -16,26 +15,16 @@ namespace Realms
 {
     public class RealmConfiguration
     {
-        private static RealmConfiguration _default;
-
-        public RealmConfiguration(string optionalPath = null)
+        public RealmConfiguration()
         {
             var home = Environment.GetEnvironmentVariable("HOME") ?? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            DatabasePath = Path.Combine(home, ".local", "share", "cprmeter", optionalPath ?? "default.realm");
+            DatabasePath = Path.Combine(home, ".local", "share", "cprmeter", "default.realm");
         }
 
         public string DatabasePath { get; }
 
-        public ulong SchemaVersion { get; set; }
-
-        public bool ShouldDeleteIfMigrationNeeded { get; set; }
-
-        /// <summary>Built at each read (HOME is read then) unless set.</summary>
-        public static RealmConfiguration DefaultConfiguration
-        {
-            get => _default ?? new RealmConfiguration();
-            set => _default = value;
-        }
+        /// <summary>Built at each read (HOME is read then).</summary>
+        public static RealmConfiguration DefaultConfiguration => new RealmConfiguration();
     }
 
     public class RealmException : Exception
@@ -94,14 +83,6 @@ namespace Realms
                     _stores[filePath] = store = new RealmStore(filePath);
                 }
                 return store;
-            }
-        }
-
-        public static void Forget(string filePath)
-        {
-            lock (_stores)
-            {
-                _stores.Remove(filePath);
             }
         }
 
@@ -198,33 +179,12 @@ namespace Realms
     {
         private Realm(RealmConfiguration config)
         {
-            Config = config;
             Store = RealmStore.Open(config.DatabasePath + ".json");
         }
 
         internal RealmStore Store { get; }
 
-        public RealmConfiguration Config { get; }
-
-        public bool IsInTransaction => Store.Transaction != null;
-
-        public bool IsClosed { get; private set; }
-
-        public static Realm GetInstance(string databasePath) => new Realm(new RealmConfiguration(databasePath));
-
         public static Realm GetInstance(RealmConfiguration config = null) => new Realm(config ?? RealmConfiguration.DefaultConfiguration);
-
-        public static bool DeleteRealm(RealmConfiguration configuration)
-        {
-            var file = configuration.DatabasePath + ".json";
-            RealmStore.Forget(file);
-            if (!File.Exists(file))
-            {
-                return false;
-            }
-            File.Delete(file);
-            return true;
-        }
 
         /// <summary>Waits for another thread's write to end; a nested write on the same thread throws, as in Realm.</summary>
         public Transaction BeginWrite()
@@ -245,28 +205,6 @@ namespace Realms
                 action();
                 transaction.Commit();
             }
-        }
-
-        public T Write<T>(Func<T> function)
-        {
-            using (var transaction = BeginWrite())
-            {
-                var result = function();
-                transaction.Commit();
-                return result;
-            }
-        }
-
-        public Task WriteAsync(Action action)
-        {
-            Write(action);
-            return Task.CompletedTask;
-        }
-
-        public Task WriteAsync(Action<Realm> action)
-        {
-            Write(() => action(this));
-            return Task.CompletedTask;
         }
 
         /// <summary>Makes the object managed; with update, an object with the same primary key is overwritten.</summary>
@@ -312,8 +250,6 @@ namespace Realms
 
         public T Find<T>(string primaryKey) where T : RealmObjectBase => FindByKey<T>(primaryKey);
 
-        public T Find<T>(long? primaryKey) where T : RealmObjectBase => FindByKey<T>(primaryKey);
-
         private T FindByKey<T>(object primaryKey) where T : RealmObjectBase
         {
             var pk = RealmObjectBase.Columns(typeof(T)).FirstOrDefault(c => c.IsPrimaryKey)
@@ -333,29 +269,9 @@ namespace Realms
             obj._row.Remove();
         }
 
-        public void RemoveRange<T>(IQueryable<T> range) where T : RealmObjectBase
+        public void Dispose()
         {
-            foreach (var obj in range.ToList())
-            {
-                Remove(obj);
-            }
         }
-
-        public void RemoveAll<T>() where T : RealmObjectBase
-        {
-            EnsureInWrite();
-            Store.Table(typeof(T).Name).Clear();
-        }
-
-        public void RemoveAll()
-        {
-            EnsureInWrite();
-            Store.Root.RemoveAll();
-        }
-
-        public bool Refresh() => true;
-
-        public void Dispose() => IsClosed = true;
 
         // ---- conversions between values and stored tokens ----
 

@@ -191,16 +191,5 @@ namespace Realms
     public sealed class PreserveAttribute : Attribute
     {
         public bool AllMembers;
-        public bool Conditional;
-
-        public PreserveAttribute()
-        {
-        }
-
-        public PreserveAttribute(bool allMembers, bool conditional)
-        {
-            AllMembers = allMembers;
-            Conditional = conditional;
-        }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for SkiaSharp.Views.Android (not served here): an Android view that paints into a real SKSurface of its
-// measured size when drawn.
+// Stand-in for SkiaSharp.Views.Android (not served here): the canvas view the head's SvgImage subclasses (nothing
+// draws Android views off Android).
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -10,12 +10,6 @@ namespace SkiaSharp.Views.Android
 {
     public class SKPaintSurfaceEventArgs : EventArgs
     {
-        public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
-        {
-            Surface = surface;
-            Info = info;
-        }
-
         public SKSurface Surface { get; }
 
         public SKImageInfo Info { get; }
@@ -39,19 +33,8 @@ namespace SkiaSharp.Views.Android
         {
         }
 
-        public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
-
-        // Draws the view into a surface of the given size (what Android does on a frame) and returns its image.
-        public SKImage Draw(int width, int height)
+        protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e)
         {
-            var info = new SKImageInfo(Math.Max(1, width), Math.Max(1, height));
-            using (var surface = SKSurface.Create(info))
-            {
-                OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
-                return surface.Snapshot();
-            }
         }
-
-        protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e) => PaintSurface?.Invoke(this, e);
     }
 }

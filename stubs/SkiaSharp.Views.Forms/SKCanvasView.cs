@@ -18,13 +18,6 @@ namespace SkiaSharp.Views.Forms
         WheelChanged
     }
 
-    public enum SKTouchDeviceType
-    {
-        Touch,
-        Mouse,
-        Pen
-    }
-
     public class SKPaintSurfaceEventArgs : EventArgs
     {
         public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
@@ -40,23 +33,15 @@ namespace SkiaSharp.Views.Forms
 
     public class SKTouchEventArgs : EventArgs
     {
-        public SKTouchEventArgs(long id, SKTouchAction type, SKPoint location, bool inContact)
+        public SKTouchEventArgs(SKTouchAction type, SKPoint location)
         {
-            Id = id;
             ActionType = type;
             Location = location;
-            InContact = inContact;
         }
-
-        public long Id { get; }
 
         public SKTouchAction ActionType { get; }
 
-        public SKTouchDeviceType DeviceType { get; } = SKTouchDeviceType.Touch;
-
         public SKPoint Location { get; }
-
-        public bool InContact { get; }
 
         public bool Handled { get; set; }
 
@@ -77,7 +62,6 @@ namespace SkiaSharp.Views.Forms
 
     public class SKCanvasView : View, ISKCanvasViewController
     {
-        public static readonly BindableProperty IgnorePixelScalingProperty = BindableProperty.Create(nameof(IgnorePixelScaling), typeof(bool), typeof(SKCanvasView), false);
         public static readonly BindableProperty EnableTouchEventsProperty = BindableProperty.Create(nameof(EnableTouchEvents), typeof(bool), typeof(SKCanvasView), false);
 
         private event EventHandler SurfaceInvalidated;
@@ -85,8 +69,6 @@ namespace SkiaSharp.Views.Forms
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
         public event EventHandler<SKTouchEventArgs> Touch;
-
-        public bool IgnorePixelScaling { get => (bool)GetValue(IgnorePixelScalingProperty); set => SetValue(IgnorePixelScalingProperty, value); }
 
         public bool EnableTouchEvents { get => (bool)GetValue(EnableTouchEventsProperty); set => SetValue(EnableTouchEventsProperty, value); }
 

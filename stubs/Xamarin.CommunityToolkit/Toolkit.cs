@@ -1,9 +1,7 @@
-// Stand-in for Xamarin.CommunityToolkit 1.x (not served here): InvertedBoolConverter, XCT.Init, and the toast
-// extension of the Extensions namespace (the app imports that namespace), which shows its text on the screen.
+// Stand-in for Xamarin.CommunityToolkit 1.x (not served here): InvertedBoolConverter, XCT.Init, and a type that keeps
+// the Extensions namespace the app imports (nothing in it is called).
 using System;
 using System.Globalization;
-using System.Threading.Tasks;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace Xamarin.CommunityToolkit.Converters
@@ -34,10 +32,5 @@ namespace Xamarin.CommunityToolkit.Extensions
 {
     public static class NavigableElementExtensions
     {
-        public static Task DisplayToastAsync(this VisualElement element, string message, int durationMilliseconds = 3000)
-        {
-            HostScreen.Show(message);
-            return Task.CompletedTask;
-        }
     }
 }

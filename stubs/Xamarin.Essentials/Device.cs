@@ -1,7 +1,6 @@
 // Stand-in for Xamarin.Essentials 1.x (the served package throws on this platform): AppInfo, DeviceInfo,
 // DeviceDisplay, MainThread and Platform as this app calls them, describing this host as an Android phone.
 using System;
-using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
@@ -18,7 +17,7 @@ namespace Xamarin.Essentials
         public static Version Version => System.Version.Parse(VersionString);
     }
 
-    public readonly struct DevicePlatform : IEquatable<DevicePlatform>
+    public readonly struct DevicePlatform
     {
         private readonly string _name;
 
@@ -28,23 +27,8 @@ namespace Xamarin.Essentials
         }
 
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
-        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-        public static DevicePlatform UWP { get; } = new DevicePlatform("UWP");
-        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
 
-        public bool Equals(DevicePlatform other) => _name == other._name;
-        public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
-        public override int GetHashCode() => _name?.GetHashCode() ?? 0;
         public override string ToString() => _name ?? string.Empty;
-        public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
-        public static bool operator !=(DevicePlatform left, DevicePlatform right) => !left.Equals(right);
-    }
-
-    public enum DeviceType
-    {
-        Unknown,
-        Physical,
-        Virtual
     }
 
     public static class DeviceInfo
@@ -53,44 +37,25 @@ namespace Xamarin.Essentials
 
         public static string Manufacturer => "Generic";
 
-        public static string Name => Environment.MachineName;
-
-        public static string VersionString => Environment.OSVersion.Version.ToString();
-
-        public static Version Version => Environment.OSVersion.Version;
-
         public static DevicePlatform Platform => DevicePlatform.Android;
-
-        public static DeviceType DeviceType => DeviceType.Virtual;
-    }
-
-    public enum DisplayOrientation
-    {
-        Unknown,
-        Portrait,
-        Landscape
     }
 
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width, double height, double density, DisplayOrientation orientation)
+        public DisplayInfo(double width, double height)
         {
             Width = width;
             Height = height;
-            Density = density;
-            Orientation = orientation;
         }
 
         public double Width { get; }
         public double Height { get; }
-        public double Density { get; }
-        public DisplayOrientation Orientation { get; }
     }
 
     public static class DeviceDisplay
     {
         /// <summary>A 1080 x 1920 pixel phone screen (411 x 731 dp).</summary>
-        public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 1920, 2.625, DisplayOrientation.Portrait);
+        public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 1920);
 
         public static bool KeepScreenOn { get; set; }
     }
@@ -123,35 +88,6 @@ namespace Xamarin.Essentials
             {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
             }
-        }
-
-        public static Task InvokeOnMainThreadAsync(Action action) =>
-            InvokeOnMainThreadAsync(() =>
-            {
-                action();
-                return Task.CompletedTask;
-            });
-
-        public static Task InvokeOnMainThreadAsync(Func<Task> action)
-        {
-            if (IsMainThread)
-            {
-                return action();
-            }
-            var done = new TaskCompletionSource<bool>();
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
-            {
-                try
-                {
-                    await action();
-                    done.SetResult(true);
-                }
-                catch (Exception ex)
-                {
-                    done.SetException(ex);
-                }
-            });
-            return done.Task;
         }
     }
 

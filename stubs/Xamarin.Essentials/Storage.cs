@@ -21,12 +21,6 @@ namespace Xamarin.Essentials
     {
         private static readonly object _lock = new object();
 
-        public static bool ContainsKey(string key) => Read(values => values.ContainsKey(key));
-
-        public static void Remove(string key) => Change(values => values.Remove(key));
-
-        public static void Clear() => Change(values => values.RemoveAll());
-
         public static string Get(string key, string defaultValue) => Get<string>(key, defaultValue);
         public static bool Get(string key, bool defaultValue) => Get<bool>(key, defaultValue);
         public static int Get(string key, int defaultValue) => Get<int>(key, defaultValue);

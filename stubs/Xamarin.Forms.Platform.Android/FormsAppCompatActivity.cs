@@ -14,13 +14,10 @@ namespace Xamarin.Forms
     {
         public static Context Context { get; private set; }
 
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;
             Platform.Android.Headless.Install(Platform.Android.MainLoop.Current);
-            IsInitialized = true;
         }
     }
 }

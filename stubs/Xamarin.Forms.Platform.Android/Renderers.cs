@@ -181,9 +181,6 @@ namespace Xamarin.Forms.Platform.Android
                 yield return ((Type)attribute.ConstructorArguments[0].Value, (Type)attribute.ConstructorArguments[1].Value);
         }
 
-        // The renderer made for an element, or null.
-        public IVisualElementRenderer GetRenderer(Element element) => _renderers.TryGetValue(element, out var renderer) ? renderer : null;
-
         public void Dispose()
         {
             _disposed = true;
@@ -282,8 +279,8 @@ namespace Xamarin.Forms.Platform.Android
             }
             catch (Exception e)
             {
-                if (!AndroidEnvironment.RaiseThrowable(e))
-                    Console.Error.WriteLine("Renderer failed: " + e);
+                AndroidEnvironment.RaiseThrowable(e);
+                Console.Error.WriteLine("Renderer failed: " + e);
             }
         }
     }

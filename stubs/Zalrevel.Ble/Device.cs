@@ -71,11 +71,6 @@ namespace Zalrevel.Ble
         /// </summary>
         public event EventHandler ConnectionLost;
 
-        /// <summary>
-        /// Raised on every connect and disconnect; read IsConnected for the new state.
-        /// </summary>
-        public event EventHandler ConnectionChanged;
-
         private Version MainBoardVersion
         {
             get
@@ -113,7 +108,6 @@ namespace Zalrevel.Ble
                 connection = ++_connection;
             }
 
-            ConnectionChanged?.Invoke(this, EventArgs.Empty);
             if (_dropsLeft > 0)
             {
                 _ = DropLaterAsync(connection);
@@ -156,7 +150,6 @@ namespace Zalrevel.Ble
                 _connection++;
             }
 
-            ConnectionChanged?.Invoke(this, EventArgs.Empty);
             if (lost)
             {
                 ConnectionLost?.Invoke(this, EventArgs.Empty);

@@ -25,8 +25,6 @@ namespace Zalrevel.Ble
 
         public static Scanner Instance { get; } = new Scanner();
 
-        public static event EventHandler BluetoothStateChanged;
-
         public static bool IsBluetoothOn
         {
             get => _isBluetoothOn;
@@ -47,17 +45,8 @@ namespace Zalrevel.Ble
                         device.Drop(true);
                     }
                 }
-
-                BluetoothStateChanged?.Invoke(null, EventArgs.Empty);
             }
         }
-
-        public bool IsScanning { get; private set; }
-
-        /// <summary>
-        /// Raised for each meter found by the running scan.
-        /// </summary>
-        public event EventHandler<Device> DeviceFound;
 
         /// <summary>
         /// The meters found by the running or last scan (cleared when a scan starts or Bluetooth goes off).
@@ -90,7 +79,6 @@ namespace Zalrevel.Ble
             int scan;
             lock (_lock)
             {
-                IsScanning = true;
                 scan = ++_scan;
             }
 
@@ -101,7 +89,6 @@ namespace Zalrevel.Ble
         {
             lock (_lock)
             {
-                IsScanning = false;
                 _scan++;
             }
         }
@@ -166,8 +153,6 @@ namespace Zalrevel.Ble
 
                     _found.Add(device);
                 }
-
-                DeviceFound?.Invoke(this, device);
             }
         }
 

@@ -16,6 +16,10 @@ namespace CPRMeter.Constants
         public const int CompressionLowerLimit = 50;
         public const int CompressionUpperLimit = 60;
         public const int BrokenSessionYear = 2008;
+        /// <summary>
+        /// A gap between compressions longer than this counts as a pause (ms).
+        /// </summary>
+        public const int PauseThresholdMs = 2000;
 
         /// <summary>
         /// Ordered thresholds: Bad (49) sits below Critical (74).

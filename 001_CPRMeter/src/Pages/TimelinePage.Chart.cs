@@ -6,7 +6,6 @@ using CPRMeter.Constants;
 using CPRMeter.ViewModels;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
-using Xamarin.Forms;
 
 namespace CPRMeter.Pages
 {

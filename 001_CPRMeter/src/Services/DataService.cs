@@ -31,10 +31,6 @@ namespace CPRMeter.Services
         /// </summary>
         private const string SQLiteDBMigratedKey = "IsSQLiteDBMigrated";
         private const string DateFormat = "dd MMM yyyy HH:mm";
-        /// <summary>
-        /// A gap between two compressions longer than this counts as a pause.
-        /// </summary>
-        private const int PauseThresholdMs = 2000;
 
         private readonly IStorageManager _storageManager;
         private readonly IParsingService _parsingService;
@@ -331,7 +327,7 @@ namespace CPRMeter.Services
             {
                 var from = events[i - 1].TimeStamp;
                 var to = events[i].TimeStamp;
-                if (to - from > PauseThresholdMs && !roscs.Any(r => r.StartTimeStamp <= from && r.EndTimeStamp >= to))
+                if (to - from > AppConstants.PauseThresholdMs && !roscs.Any(r => r.StartTimeStamp <= from && r.EndTimeStamp >= to))
                 {
                     pauses.Add(new CompressionInactivity { StartTime = from - firstTimeStamp, InactivityDuration = to - from });
                 }

@@ -13,7 +13,6 @@ using CPRMeter.Services.Interfaces;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Zalrevel.Ble;
-using Zalrevel.Ble.Constants.Enums;
 using Zalrevel.Ble.CprMeter;
 using Zalrevel.Events.Models.Common;
 using Device = Zalrevel.Ble.Device;
@@ -26,10 +25,6 @@ namespace CPRMeter.Services
     /// </summary>
     public class DeviceManager : IDeviceManager
     {
-        /// <summary>
-        /// A gap between compressions longer than this counts as a pause (ms).
-        /// </summary>
-        private const int PauseThresholdMs = 2000;
         /// <summary>
         /// A compression whose release depth stays above this did not release fully (mm).
         /// </summary>
@@ -236,7 +231,7 @@ namespace CPRMeter.Services
 
         /// <summary>
         /// Counts and percentages of the compressions, their means, and the pauses (gaps longer
-        /// than PauseThresholdMs, also before the first and after the last compression). Times
+        /// than AppConstants.PauseThresholdMs, also before the first and after the last compression). Times
         /// are in ms from the session start.
         /// </summary>
         private static void CalculateStatistics(CprSession session, List<CprMeterSessionFileRecord> records)
@@ -303,11 +298,11 @@ namespace CPRMeter.Services
             long previousEnd = 0;
             foreach (var record in records)
             {
-                if (record.TimeOffsetMs - previousEnd > PauseThresholdMs)
+                if (record.TimeOffsetMs - previousEnd > AppConstants.PauseThresholdMs)
                     pauses.Add(new CompressionInactivity { StartTime = previousEnd, InactivityDuration = record.TimeOffsetMs - previousEnd });
                 previousEnd = Math.Max(previousEnd, record.TimeOffsetMs + record.TimeToStopMs);
             }
-            if (sessionMs - previousEnd > PauseThresholdMs)
+            if (sessionMs - previousEnd > AppConstants.PauseThresholdMs)
                 pauses.Add(new CompressionInactivity { StartTime = previousEnd, InactivityDuration = sessionMs - previousEnd });
 
             var pauseMs = pauses.Sum(i => i.InactivityDuration);

@@ -1,4 +1,3 @@
-using System;
 using CPRMeter.Models;
 using CPRMeter.Services.Interfaces;
 using Newtonsoft.Json;
