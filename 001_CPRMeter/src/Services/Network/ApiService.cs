@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
 using CPRMeter.Models.Rest;
@@ -41,13 +42,32 @@ namespace CPRMeter.Services.Network
         }
 
         /// <summary>
-        /// Reads the file at the uri. Nothing calls it: the app update is fetched by DownloadService.
+        /// Reads the file at the uri and reports the percentage read so far when the server names
+        /// the length.
         /// </summary>
         public async Task<byte[]> LoadNewAppAsync(Uri uri, IProgress<int> progress)
         {
-            var bytes = await _client.GetByteArrayAsync(uri);
-            progress?.Report(100);
-            return bytes;
+            using (var response = await _client.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead))
+            {
+                response.EnsureSuccessStatusCode();
+                var length = response.Content.Headers.ContentLength;
+                using (var stream = await response.Content.ReadAsStreamAsync())
+                using (var memory = new MemoryStream())
+                {
+                    var buffer = new byte[81920];
+                    int read;
+                    while ((read = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+                    {
+                        memory.Write(buffer, 0, read);
+                        if (length > 0)
+                        {
+                            progress?.Report((int)(memory.Length * 100 / length.Value));
+                        }
+                    }
+                    progress?.Report(100);
+                    return memory.ToArray();
+                }
+            }
         }
     }
 }
