@@ -89,6 +89,10 @@ namespace CPRMeter.Tests
             Assert.Contains("(button) Export (disabled)", incident);
             Assert.EndsWith("[5] (button) Export", AppRun.After(output, "type 1 s3cret").TrimEnd());
             Assert.Contains("=== SessionDetailsPage ===", AppRun.After(output, "tap Export"));
+            // The reopened details show the same good rate as the ones opened from the list.
+            var goodRate = Regex.Match(cancelled, @"Good rate \(%\) \| \d+ \|");
+            Assert.True(goodRate.Success);
+            Assert.Contains(goodRate.Value, AppRun.After(output, "tap Export"));
 
             Assert.Single(Regex.Matches(output, ">> Shared "));
             var csv = Assert.Single(Exported(output, "s3cret", true));

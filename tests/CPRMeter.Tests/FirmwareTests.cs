@@ -6,7 +6,7 @@ namespace CPRMeter.Tests
 {
     public class FirmwareTests
     {
-        // Three meters with application firmware 1.3: 0013 takes the update, every install on 0666 fails,
+        // Four meters with application firmware 1.3: 0013 and 0014 take the update, every install on 0666 fails,
         // 0020 has a low battery.
         private static readonly string Meters = Path.GetFullPath(Path.Combine(AppRun.Bin, "../../../Data/firmware-meters.json"));
 
@@ -14,11 +14,13 @@ namespace CPRMeter.Tests
         private const string FinallyFailed = "The update failed three times.";
 
         [Fact]
-        public void UpdatesAnOldMeterWhichReconnectsWithTheNewVersion()
+        public void UpdatesAnOldMeterWhichReconnectsWithTheNewVersionOrReportsTheLostConnection()
         {
             var run = new AppRun { Meters = Meters };
             var output = run.Run("tap No", "tap Next", "wait 2", "tap CPRmeter 0013", "wait 2.5",
-                "tap Next", "tap Back", "wait 0.5", "tap Update", "wait 4");
+                "tap Next", "tap Back", "wait 0.5", "tap Update", "wait 4",
+                "tap Disconnect", "tap Yes", "wait 2", "tap CPRmeter 0014", "wait 2.5", "tap Update", "bluetooth off", "wait 1",
+                "bluetooth on", "tap Reconnect", "wait 2");
 
             var intro = AppRun.After(output, "wait 2.5");
             Assert.Contains("=== FirmwareUpdatePopup ===", intro);
@@ -34,6 +36,12 @@ namespace CPRMeter.Tests
             Assert.Contains("=== MainPage ===", main);
             Assert.Contains("CPRmeter 0013", main);
             Assert.Contains("(button) Disconnect", main);
+
+            // Bluetooth goes off while 0014 restarts: the app can't connect again and says the connection was lost.
+            Assert.Contains("The connection to CPRmeter 0014 was lost.", AppRun.After(output, "bluetooth off"));
+            var reconnected = AppRun.After(output, "wait 2");
+            Assert.Contains("CPRmeter 0014", reconnected);
+            Assert.Contains("(button) Disconnect", reconnected);
             // Written when the app connects again after the update.
             Assert.Contains("\"FirmwareVersion\": \"1.4.31068.184\"", run.Preferences);
         }

@@ -23,6 +23,7 @@ namespace CPRMeter.Tests
             public DateTime Date { get; set; } public string SessionType { get; set; }
             public string SurfaceType { get; set; } public string DeviceName { get; set; }
             public int DurationInMins { get; set; } public int DurationInSeconds { get; set; }
+            public long DeviceSerialNumber { get; set; }
         }
 
         [Table("Summary")]
@@ -51,7 +52,7 @@ namespace CPRMeter.Tests
             public int EpisodeId { get; set; }
         }
 
-        // A CPRMeterDb.db3 of the app's SQLite version in HOME: one episode per date, each 1:30 long with a
+        // A CPRMeterDb.db3 of the app's SQLite version in HOME: one episode per date (meter serial 1901000000 plus its day), each 1:30 long with a
         // summary of 120 compressions and five events with a 4 s gap (marked ROSC in the second episode).
         static void LegacyDb(string home, params DateTime[] dates)
         {
@@ -63,7 +64,7 @@ namespace CPRMeter.Tests
             foreach (var date in dates)
             {
                 var episode = new Episode { Name = "EP" + date.ToString("MMdd") + ".bin", Date = date, SessionType = "Clinical",
-                    SurfaceType = "Firm", DeviceName = "CPRmeter 4321", DurationInMins = 1, DurationInSeconds = 30 };
+                    SurfaceType = "Firm", DeviceName = "CPRmeter 4321", DurationInMins = 1, DurationInSeconds = 30, DeviceSerialNumber = 1901000000 + date.Day };
                 db.Insert(episode);
                 db.Insert(new Summary { EpisodeId = episode.Id, CompInactivityPercent = 12, CompCount = 120, CompCorrectReleaseCount = 108,
                     CompAdequateDepthCount = 90, CompAdequateRateCount = 60, CompWithRateInfo = 100, CompMeanRateInfo = 112 });
@@ -83,7 +84,7 @@ namespace CPRMeter.Tests
 
             var list = AppRun.After(output, "tap Sessions");
             Assert.Equal(2, Items(list));
-            Assert.Contains("(item) 2 | Clinical session | Firm surface | 01:30 | 03 Jun 2023 09:00", list);
+            Assert.Contains("(item) 1901000003 | Clinical session | Firm surface | 01:30 | 03 Jun 2023 09:00", list);
             // Counts from the summary; times from the events: a 4 s pause, unless marked as ROSC.
             Assert.Contains("Compressions | 120 | Good depth (%) | 75 | Mean depth (mm) | 54 | Good rate (%) | 60 | Mean rate (/min) | 112 | Good release (%) | 90 "
                 + "| Mean force (kg) | 40 | Compression fraction | 88 % | Compression time | 01:26 | Pause time | 00:04 | Session time | 01:30 | Longest pause | 4 s", AppRun.After(output, "tap 6"));
@@ -103,7 +104,7 @@ namespace CPRMeter.Tests
             var seen = "[10] (tap) [image CPRMeter.Assets.Images.exclamation_gray_mark.png]";
 
             var list = AppRun.After(output, "tap Sessions");
-            Assert.Contains("[8] (item) 2 | Clinical session | Firm surface | 01:30 | EP0102", list);
+            Assert.Contains("[8] (item) 1901000002 | Clinical session | Firm surface | 01:30 | EP0102", list);
             Assert.Contains("[10] (tap) [image CPRMeter.Assets.Images.exclamation_orange_mark.png]", list);
             Assert.Contains("It was recorded after 01 Jun 2023 14:05 and before 03 Jun 2023 09:00.", AppRun.After(output, "tap 10"));
             Assert.Contains(seen, AppRun.After(output, "tap OK"));
@@ -123,11 +124,11 @@ namespace CPRMeter.Tests
             Assert.Equal(3, Items(AppRun.After(output, "tap Cancel")));
             var left = AppRun.After(output, "tap Delete");
             Assert.Equal(1, Items(left));
-            Assert.Contains("(item) 2 |", left);
+            Assert.Contains("(item) 1901000002 |", left);
 
             var restarted = AppRun.After(run.Run("tap Sessions"), "tap Sessions");
             Assert.Equal(1, Items(restarted));
-            Assert.Contains("(item) 2 |", restarted);
+            Assert.Contains("(item) 1901000002 |", restarted);
         }
 
         [Fact]

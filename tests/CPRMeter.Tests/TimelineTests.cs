@@ -26,7 +26,7 @@ namespace CPRMeter.Tests
             {
                 "wait 2", "tap CPRmeter 9", "wait 3", "tap 4", "tap Training", "tap Firm", "tap Save", "wait 3", "tap Sessions", "tap 3", "wait 1",
                 "tap Timeline", "wait 1", "tap 2", "tap 2 400 100", "tap 2 200 100",
-                "tap 4", "tap 4", "tap 4", "tap 4", "tap 2", "tap 3", "tap 3", "tap 3", "tap 3", "tap 3", "tap 2"
+                "tap 4", "tap 4", "tap 4", "tap 4", "tap 4", "tap 2", "tap 3", "tap 3", "tap 3", "tap 3", "tap 3", "tap 2"
             }).ToArray());
 
             // The canvas as a PNG: the compressions are drawn as green (in target) and orange marks.
@@ -43,7 +43,7 @@ namespace CPRMeter.Tests
             // The next tap only hides the details.
             Assert.DoesNotContain("Time ", AppRun.After(output, "tap 2 200 100"));
 
-            // Later four times stops at the end, Earlier five times at the start.
+            // Later five times stays at the end (the fifth press repeats the clamped centre), Earlier five times at the start.
             var screens = output.Split("\n> tap 2\n");
             Assert.Contains("00:00 - 00:30 / 01:10", screens[1]);
             Assert.Contains("00:40 - 01:10 / 01:10", screens[2]);

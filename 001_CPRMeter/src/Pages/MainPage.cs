@@ -186,7 +186,8 @@ namespace CPRMeter.Pages
 
         private async void OnCollectDataClosed(CollectDataViewModel viewModel, DialogResult result)
         {
-            Preferences.Set(ApplicationPreferences.IsAnalyticsEnable, result == DialogResult.Yes);
+            // Through the help tab's switch, which shows the stored choice at once.
+            ((HelpViewModel)_tabViewModels[(int)PagesIndex.Help]).IsAnalyticsEnabled = result == DialogResult.Yes;
             await _navigationService.NavigateAsync("PermissionsPopup", useModalNavigation: true, animated: false);
         }
 

@@ -264,11 +264,11 @@ namespace CPRMeter.Pages
                 if (SynchronisationContext.CenterTime > _bc.SessionModel.SessionEndTime.DateTime.AddMilliseconds(_bc.SessionModel.DurationTime.TotalMilliseconds) - shiftValue)
                 {
                     var newToValue = _bc.SessionModel.SessionEndTime.DateTime.AddMilliseconds(_bc.SessionModel.DurationTime.TotalMilliseconds);
-                    //set new value
-                    previousCenterValue = SynchronisationContext.CenterTime;
                     // Pins the window to the last 30 s, e.g. SessionEndTime plus 90 s to plus 120
                     // s.
                     SynchronisationContext.Set(newToValue - TimeSpan.FromSeconds(IntervalWindow), newToValue);
+                    //set new value
+                    previousCenterValue = SynchronisationContext.CenterTime;
                     return;
                 }
             }

@@ -351,7 +351,7 @@ namespace CPRMeter.Services
                 SessionEndTime = date,
                 SessionStartDateTime = date,
                 DeviceName = episode.DeviceName,
-                DeviceNumber = episode.Id.ToString(CultureInfo.InvariantCulture),
+                DeviceNumber = episode.DeviceSerialNumber.ToString(CultureInfo.InvariantCulture),
                 DurationTime = TimeSpan.FromMilliseconds(durationMs),
                 SessionType = sessionType,
                 SurfaceType = surfaceType,

@@ -335,7 +335,7 @@ namespace CPRMeter.ViewModels
 
         /// <summary>
         /// Ok: the meter was updated and connected again, so its figures are read anew. Connect:
-        /// the user asks for the connection again.
+        /// the user asks for the connection again. A meter that can't be reached is a lost connection.
         /// </summary>
         private async void OnFirmwareUpdateClosed(FirmwareUpdateViewModel viewModel, DialogResult result)
         {
@@ -351,6 +351,8 @@ namespace CPRMeter.ViewModels
 
             if (device != null && await _deviceManager.ConnectToDeviceAsync(device))
                 await OnConnectedAsync();
+            else
+                OnDeviceDisconnected(this, EventArgs.Empty);
         }
 
         /// <summary>

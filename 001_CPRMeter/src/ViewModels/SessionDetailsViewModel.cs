@@ -224,9 +224,6 @@ namespace CPRMeter.ViewModels
                 // The stored session wins over the passed one. The parameter is used only when no
                 // stored session matches CurrentSessionId.
                 Session = session ?? (CprSession)parameters["Session"];
-                // This is the only path that sets GoodRateToPercentage. When arriving by another
-                // path, the label keeps whatever value it held before.
-                GoodRateToPercentage = Session.GoodRate.ToString();
                 if (Session.SessionType == CprSessionType.Training)
                 {
                     // Training sessions show an empty incident number whatever the model holds.
@@ -256,6 +253,7 @@ namespace CPRMeter.ViewModels
 
             // Both setup calls read Session, so they must run after one of the branches above has
             // assigned it.
+            GoodRateToPercentage = Session.GoodRate.ToString();
             SetCompressionFractionData();
             SetLabels();
             base.OnNavigatedTo(parameters);
