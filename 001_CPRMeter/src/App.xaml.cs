@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Threading.Tasks;
 using CPRMeter.Constants;
 using CPRMeter.Pages;
 using CPRMeter.Pages.Popups;
@@ -29,7 +28,6 @@ namespace CPRMeter
     public partial class App : PrismApplication
     {
         private static Thickness _safeAreaInsets;
-        private bool _isComponentInitialized;
         private IDisposable _bluetoothStatusSubscription;
 
         /// <summary>
@@ -65,11 +63,7 @@ namespace CPRMeter
         protected override async void OnInitialized()
         {
             // Prism calls this from its constructor, before the App constructor body runs.
-            if (!_isComponentInitialized)
-            {
-                _isComponentInitialized = true;
-                InitializeComponent();
-            }
+            InitializeComponent();
 
             AppContainer = Container.GetContainer();
 
@@ -99,23 +93,11 @@ namespace CPRMeter
 
             await NavigationService.NavigateAsync("/NavigationPage/MainPage");
 
-            await CheckNewAppVersionAsync(dataService);
+            if (await dataService.IsNewAppVersionAvailable())
+                await NavigationService.NavigateAsync("UpdateNewAppVersionPopup", useModalNavigation: true, animated: false);
 
             if (!Preferences.Get(ApplicationPreferences.IsPermissionPopupShowed, false))
                 await NavigationService.NavigateAsync("CollectDataPopup", useModalNavigation: true, animated: false);
-        }
-
-        private async Task CheckNewAppVersionAsync(IDataService dataService)
-        {
-            try
-            {
-                if (await dataService.IsNewAppVersionAvailable())
-                    await NavigationService.NavigateAsync("UpdateNewAppVersionPopup", useModalNavigation: true, animated: false);
-            }
-            catch (Exception)
-            {
-                // No update server reachable: the check is skipped.
-            }
         }
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
@@ -128,7 +110,6 @@ namespace CPRMeter
             containerRegistry.RegisterSingleton<IDebugService, DebugService>();
             containerRegistry.RegisterSingleton<IApiService, ApiService>();
             containerRegistry.RegisterSingleton<IDownloadService, DownloadService>();
-            containerRegistry.RegisterSingleton<IMessage, MessageService>();
 
             containerRegistry.RegisterForNavigation<NavigationPage>("NavigationPage");
             containerRegistry.RegisterForNavigation<MainPage>("MainPage");

@@ -30,22 +30,14 @@ namespace CPRMeter.Controls
 
         public BorderView()
         {
-            Content = new Frame
+            Content = StatisticRow.Card(new StackLayout
             {
-                Padding = new Thickness(15),
-                BackgroundColor = Color.White,
-                BorderColor = Color.FromHex("#CCCCCC"),
-                CornerRadius = 8,
-                HasShadow = false,
-                Content = new StackLayout
+                Children =
                 {
-                    Children =
-                    {
-                        new StackLayout { Orientation = StackOrientation.Horizontal, Children = { _image, _title } },
-                        _mainContent
-                    }
+                    new StackLayout { Orientation = StackOrientation.Horizontal, Children = { _image, _title } },
+                    _mainContent
                 }
-            };
+            });
         }
 
         public string Title

@@ -1,12 +1,11 @@
 using System;
-using I18NPortable;
 using Xamarin.Forms;
 
 namespace CPRMeter.Controls
 {
     /// <summary>
     /// The chest compression fraction of a session with its compression, pause and session
-    /// times; without data it says so instead.
+    /// times.
     /// </summary>
     public class StatisticChestCompressionFractionView : ContentView
     {
@@ -16,16 +15,11 @@ namespace CPRMeter.Controls
         public static readonly BindableProperty SessionTimeProperty = BindableProperty.Create(nameof(SessionTime), typeof(TimeSpan), typeof(StatisticChestCompressionFractionView), TimeSpan.Zero);
         public static readonly BindableProperty LongestPauseDurationProperty = BindableProperty.Create(nameof(LongestPauseDuration), typeof(int), typeof(StatisticChestCompressionFractionView), 0);
         public static readonly BindableProperty ScoreProperty = BindableProperty.Create(nameof(Score), typeof(int), typeof(StatisticChestCompressionFractionView), 0);
-        public static readonly BindableProperty IsDataAvailableProperty = BindableProperty.Create(
-            nameof(IsDataAvailable), typeof(bool), typeof(StatisticChestCompressionFractionView), false,
-            propertyChanged: (bindable, oldValue, newValue) => ((StatisticChestCompressionFractionView)bindable).UpdateDataAvailable());
-
-        private readonly StackLayout _rows;
-        private readonly Label _noData;
+        public static readonly BindableProperty IsDataAvailableProperty = BindableProperty.Create(nameof(IsDataAvailable), typeof(bool), typeof(StatisticChestCompressionFractionView), false);
 
         public StatisticChestCompressionFractionView()
         {
-            _rows = new StackLayout
+            Content = StatisticRow.Card(new StackLayout
             {
                 Children =
                 {
@@ -35,18 +29,7 @@ namespace CPRMeter.Controls
                     StatisticRow.Create(this, "sessionTime", nameof(SessionTime), "{0:mm}:{0:ss}"),
                     StatisticRow.Create(this, "longestPause", nameof(LongestPauseDuration), "{0} s")
                 }
-            };
-            _noData = new Label { Text = I18N.Current["noData"], FontSize = 16 };
-            Content = new Frame
-            {
-                Padding = new Thickness(15),
-                BackgroundColor = Color.White,
-                BorderColor = Color.FromHex("#CCCCCC"),
-                CornerRadius = 8,
-                HasShadow = false,
-                Content = new StackLayout { Children = { _rows, _noData } }
-            };
-            UpdateDataAvailable();
+            });
         }
 
         public int CompressionFractionPercent
@@ -92,12 +75,6 @@ namespace CPRMeter.Controls
         {
             get => (bool)GetValue(IsDataAvailableProperty);
             set => SetValue(IsDataAvailableProperty, value);
-        }
-
-        private void UpdateDataAvailable()
-        {
-            _rows.IsVisible = IsDataAvailable;
-            _noData.IsVisible = !IsDataAvailable;
         }
     }
 }

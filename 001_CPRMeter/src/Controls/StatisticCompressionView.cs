@@ -20,27 +20,19 @@ namespace CPRMeter.Controls
 
         public StatisticCompressionView()
         {
-            Content = new Frame
+            Content = StatisticRow.Card(new StackLayout
             {
-                Padding = new Thickness(15),
-                BackgroundColor = Color.White,
-                BorderColor = Color.FromHex("#CCCCCC"),
-                CornerRadius = 8,
-                HasShadow = false,
-                Content = new StackLayout
+                Children =
                 {
-                    Children =
-                    {
-                        StatisticRow.Create(this, "compressions", nameof(NumberOfCompressions)),
-                        StatisticRow.Create(this, "goodDepth", nameof(CompressionGoodDepth)),
-                        StatisticRow.Create(this, "meanDepth", nameof(CompressionMeanDepth)),
-                        StatisticRow.Create(this, "goodRate", nameof(CompressionGoodRatePercentage)),
-                        StatisticRow.Create(this, "meanRate", nameof(CompressionRate)),
-                        StatisticRow.Create(this, "goodRelease", nameof(CompressionGoodRelease)),
-                        StatisticRow.Create(this, "meanForce", nameof(MeanForceKg))
-                    }
+                    StatisticRow.Create(this, "compressions", nameof(NumberOfCompressions)),
+                    StatisticRow.Create(this, "goodDepth", nameof(CompressionGoodDepth)),
+                    StatisticRow.Create(this, "meanDepth", nameof(CompressionMeanDepth)),
+                    StatisticRow.Create(this, "goodRate", nameof(CompressionGoodRatePercentage)),
+                    StatisticRow.Create(this, "meanRate", nameof(CompressionRate)),
+                    StatisticRow.Create(this, "goodRelease", nameof(CompressionGoodRelease)),
+                    StatisticRow.Create(this, "meanForce", nameof(MeanForceKg))
                 }
-            };
+            });
         }
 
         public int NumberOfCompressions

@@ -5,7 +5,7 @@ namespace CPRMeter.Controls
 {
     /// <summary>
     /// Builds the "caption  value" rows of the statistic views; the value is bound to one of the
-    /// view's own properties.
+    /// view's own properties. Card builds the bordered frame they and BorderView sit in.
     /// </summary>
     internal static class StatisticRow
     {
@@ -21,6 +21,19 @@ namespace CPRMeter.Controls
                     new Label { Text = I18N.Current[captionKey], FontSize = 16, TextColor = Color.FromHex("#666666") },
                     value
                 }
+            };
+        }
+
+        public static Frame Card(View content)
+        {
+            return new Frame
+            {
+                Padding = new Thickness(15),
+                BackgroundColor = Color.White,
+                BorderColor = Color.FromHex("#CCCCCC"),
+                CornerRadius = 8,
+                HasShadow = false,
+                Content = content
             };
         }
     }

@@ -1,4 +1,5 @@
 using CPRMeter.Controls;
+using Xamarin.Forms;
 
 namespace CPRMeter.Extensions
 {
@@ -14,7 +15,20 @@ namespace CPRMeter.Extensions
         /// </summary>
         public static void EnableLogo(this DialogBoxFrame frame)
         {
-            frame.IsLogoVisible = true;
+            // The logo sits above the content through a template, so Content stays the form itself.
+            frame.ControlTemplate = new ControlTemplate(() => new StackLayout
+            {
+                Children =
+                {
+                    new Image
+                    {
+                        HeightRequest = 40,
+                        HorizontalOptions = LayoutOptions.Center,
+                        Source = ImageSource.FromResource("CPRMeter.Assets.Images.cprmeter_icon.png", typeof(DialogBoxFrame).Assembly)
+                    },
+                    new ContentPresenter()
+                }
+            });
         }
     }
 }

@@ -26,6 +26,7 @@ namespace CPRMeter.Pages
         private readonly INavigationService _navigationService;
         private readonly ViewSwitcher _viewSwitcher;
         private readonly ConnectViewModel _connectViewModel;
+        private readonly HelpViewModel _helpViewModel;
         private readonly BaseViewModel[] _tabViewModels;
         /// <summary>
         /// Which export flow opened the help tab (OpenHelpPageFromSessions or
@@ -51,19 +52,19 @@ namespace CPRMeter.Pages
 
             _connectViewModel = ResolveViewModel<ConnectViewModel>(container);
             var sessionsViewModel = ResolveViewModel<SessionsViewModel>(container);
-            var helpViewModel = ResolveViewModel<HelpViewModel>(container);
-            _tabViewModels = new BaseViewModel[] { _connectViewModel, sessionsViewModel, helpViewModel };
+            _helpViewModel = ResolveViewModel<HelpViewModel>(container);
+            _tabViewModels = new BaseViewModel[] { _connectViewModel, sessionsViewModel, _helpViewModel };
             _connectViewModel.ConnectionLost += OnConnectionLost;
 
             _viewSwitcher = new ViewSwitcher();
             _viewSwitcher.Children.Add(new ConnectPage { BindingContext = _connectViewModel });
             _viewSwitcher.Children.Add(new SessionsPage { BindingContext = sessionsViewModel });
-            _viewSwitcher.Children.Add(new HelpPage { BindingContext = helpViewModel });
+            _viewSwitcher.Children.Add(new HelpPage { BindingContext = _helpViewModel });
 
             TabHostView = new TabHostView();
-            TabHostView.Children.Add(new BottomTabItem { Label = strings["homeTab"] });
-            TabHostView.Children.Add(new BottomTabItem { Label = strings["sessionsTab"] });
-            TabHostView.Children.Add(new BottomTabItem { Label = strings["helpTab"] });
+            TabHostView.Children.Add(new BottomTabItem { Label = strings["cprMeter"] });
+            TabHostView.Children.Add(new BottomTabItem { Label = strings["sessions"] });
+            TabHostView.Children.Add(new BottomTabItem { Label = strings["help"] });
             TabHostView.PropertyChanged += OnTabHostPropertyChanged;
 
             Container = new Grid
@@ -129,12 +130,14 @@ namespace CPRMeter.Pages
             else if (index != (int)PagesIndex.Help)
             {
                 _helpOpenedFrom = null;
+                _helpViewModel.IsExportPending = false;
             }
         }
 
         private void OnOpenHelpPage(object sender, string openedFrom)
         {
             _helpOpenedFrom = openedFrom;
+            _helpViewModel.IsExportPending = true;
             SelectTab((int)PagesIndex.Help);
         }
 
@@ -147,6 +150,7 @@ namespace CPRMeter.Pages
         private void OnBackToHelpFromSessionDetails()
         {
             _helpOpenedFrom = ApplicationPreferences.OpenHelpPageFromSessionDetails;
+            _helpViewModel.IsExportPending = true;
             SelectTab((int)PagesIndex.Help);
         }
 
@@ -158,6 +162,7 @@ namespace CPRMeter.Pages
         {
             var openedFrom = _helpOpenedFrom;
             _helpOpenedFrom = null;
+            _helpViewModel.IsExportPending = false;
             if (openedFrom == ApplicationPreferences.OpenHelpPageFromSessions)
             {
                 _isExportContinuing = true;
@@ -187,7 +192,7 @@ namespace CPRMeter.Pages
         private async void OnCollectDataClosed(CollectDataViewModel viewModel, DialogResult result)
         {
             // Through the help tab's switch, which shows the stored choice at once.
-            ((HelpViewModel)_tabViewModels[(int)PagesIndex.Help]).IsAnalyticsEnabled = result == DialogResult.Yes;
+            _helpViewModel.IsAnalyticsEnabled = result == DialogResult.Yes;
             await _navigationService.NavigateAsync("PermissionsPopup", useModalNavigation: true, animated: false);
         }
 

@@ -44,7 +44,6 @@ namespace CPRMeter.Pages
             if (viewModel.IsInSelectionMode)
             {
                 session.IsSelected = !session.IsSelected;
-                viewModel.SelectedCommand.Execute(session);
                 return;
             }
 

@@ -16,8 +16,6 @@ namespace CPRMeter.Pages
     /// </summary>
     public partial class TimelinePage
     {
-        private TimelineViewModel _watchedViewModel;
-
         private double _rateMaskTop;
         public double RateMaskTop
         {
@@ -80,23 +78,6 @@ namespace CPRMeter.Pages
                     return;
                 _windowText = value;
                 OnPropertyChanged();
-            }
-        }
-
-        /// <summary>
-        /// A session that is only shown, not stored, reaches the view model with the navigation
-        /// parameters, after the BindingContext was set; the page then sets itself up again.
-        /// </summary>
-        private void TimelinePage_OnBindingContextChanged(object sender, EventArgs e)
-        {
-            if (_watchedViewModel != null)
-            {
-                _watchedViewModel.PropertyChanged -= ViewModel_OnPropertyChanged;
-            }
-            _watchedViewModel = BindingContext as TimelineViewModel;
-            if (_watchedViewModel != null)
-            {
-                _watchedViewModel.PropertyChanged += ViewModel_OnPropertyChanged;
             }
         }
 

@@ -211,8 +211,13 @@ namespace CPRMeter.Pages
         {
             base.OnBindingContextChanged();
             // Prism sets BindingContext to null when it destroys the page, and a session that is
-            // not stored arrives later with the navigation parameters; both wait here.
+            // not stored arrives later with the navigation parameters; both wait here, the latter
+            // until ViewModel_OnPropertyChanged sets the page up again.
+            if (_bc != null)
+                _bc.PropertyChanged -= ViewModel_OnPropertyChanged;
             _bc = BindingContext as TimelineViewModel;
+            if (_bc != null)
+                _bc.PropertyChanged += ViewModel_OnPropertyChanged;
             if (_bc?.SessionModel == null)
                 return;
             InitializeSynchronizationContext(_bc.SessionModel);

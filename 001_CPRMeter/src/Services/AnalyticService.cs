@@ -95,7 +95,7 @@ namespace CPRMeter.Services
                         Height = Convert.ToInt32(DeviceDisplay.MainDisplayInfo.Height),
                         Width = Convert.ToInt32(DeviceDisplay.MainDisplayInfo.Width),
                     },
-                    Type = Zalrevel.Events.Models.Enums.DeviceType.MobilePhone
+                    Type = DeviceType.MobilePhone
                 },
                 SecuritySettings = new SecuritySettings() { }
             }, Zalrevel.Events.Models.Enums.EventType.ApplicationSessionStart, Preferences.Get(ApplicationPreferences.LaunchAppTime, DateTimeOffset.Now.ToUnixTimeMilliseconds())))).Forget();

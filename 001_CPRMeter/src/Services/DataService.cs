@@ -118,6 +118,11 @@ namespace CPRMeter.Services
             var storedIds = new HashSet<string>(_storageManager.GetSessions().Select(s => s.Id));
             foreach (var session in sessions ?? new List<CprSession>())
             {
+                if (session.SessionState == SessionState.Importing)
+                {
+                    continue;
+                }
+
                 session.IsImported = storedIds.Contains(session.Id);
                 session.SessionState = session.IsImported ? SessionState.Imported : SessionState.Download;
             }
@@ -271,7 +276,7 @@ namespace CPRMeter.Services
         public void MigrateSQLiteDBToRealm()
         {
             var fileHelper = DependencyService.Get<IFileHelper>();
-            if (fileHelper == null || !fileHelper.IsSQLiteDBExist() || Preferences.Get(SQLiteDBMigratedKey, false))
+            if (fileHelper == null || Preferences.Get(SQLiteDBMigratedKey, false))
             {
                 return;
             }
@@ -445,7 +450,6 @@ namespace CPRMeter.Services
                 NumCompressionAdequateDepth = t.NumCompressionAdequateDepth,
                 NumCompressionAdequateRate = t.NumCompressionAdequateRate,
                 NumCompressionWithRateInfo = t.NumCompressionWithRateInfo,
-                Records = t.Records.ToList(),
                 IsDBOld = t.IsDBOld,
                 IsBrokenDatePopupAlreadyShowed = t.IsBrokenDatePopupShowed,
                 PreviousGoodSessionName = t.PrevoiusGoodSessionName,
@@ -515,10 +519,6 @@ namespace CPRMeter.Services
             foreach (var compression in s.Compressions ?? new List<CompressionEventModel>())
             {
                 t.Compressions.Add(compression);
-            }
-            foreach (var record in s.Records ?? new List<CprMeterSessionFileRecordTable>())
-            {
-                t.Records.Add(record);
             }
 
             return t;

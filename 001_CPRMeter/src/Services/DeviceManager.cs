@@ -10,7 +10,6 @@ using CPRMeter.Enums;
 using CPRMeter.Models;
 using CPRMeter.Models.Events;
 using CPRMeter.Services.Interfaces;
-using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Zalrevel.Ble;
 using Zalrevel.Ble.CprMeter;
@@ -60,12 +59,8 @@ namespace CPRMeter.Services
             return found;
         }
 
-        /// <summary>
-        /// Without a device, connects again to the last one (the reconnect path).
-        /// </summary>
-        public async Task<bool> ConnectToDeviceAsync(Device device = null)
+        public async Task<bool> ConnectToDeviceAsync(Device device)
         {
-            device = device ?? _currentDevice;
             if (device == null)
                 return false;
 
@@ -101,7 +96,6 @@ namespace CPRMeter.Services
 
         public async Task<bool> DisconnectAsync(Device device)
         {
-            device = device ?? _currentDevice;
             if (device == null)
                 return false;
 
@@ -137,7 +131,6 @@ namespace CPRMeter.Services
 
         public async Task<List<CprSession>> GetSimpleDataSessions(Device device)
         {
-            device = device ?? _currentDevice;
             if (device == null || !device.IsConnected)
                 return new List<CprSession>();
 
@@ -147,7 +140,7 @@ namespace CPRMeter.Services
 
         public async Task<bool> RemoveSession(BleDevice connectedDevice, string episodeFolderName)
         {
-            var device = connectedDevice?.Device ?? _currentDevice;
+            var device = connectedDevice?.Device;
             if (device == null)
                 return false;
 
@@ -204,8 +197,6 @@ namespace CPRMeter.Services
                 SessionEndTime = summary.SessionStopDateTime,
                 DurationTime = duration,
                 SessionTime = (int)duration.TotalMilliseconds,
-                // A meter whose clock was never set stamps its sessions with this year.
-                HasBrokenDate = summary.SessionStartDateTime.Year <= AppConstants.BrokenSessionYear,
                 EpisodeFolderName = summary.EpisodeFolderName,
                 EpisodeId = summary.EpisodeId,
                 VolumeNumber = summary.VolumeNumber,
@@ -220,9 +211,6 @@ namespace CPRMeter.Services
                 NumCompressionAdequateRate = summary.NumCompressionAdequateRate,
                 NumCompressionWithRateInfo = summary.NumCompressionWithRateInfo,
                 NoOfCompressions = summary.NumCompressionTotal,
-                CPRmeterSerialNumber = summary.CPRmeterSerialNumber,
-                FirmwareVersionCPRmeter = summary.FirmwareVersionCPRmeter,
-                SoftwareVersionApplication = summary.SoftwareVersionApplication,
                 Pauses = new List<CompressionInactivity>(),
                 Compressions = new List<CompressionEventModel>(),
                 SessionState = SessionState.Download
@@ -252,19 +240,6 @@ namespace CPRMeter.Services
                 HandPosition = i.HandPosition,
                 IncompleteRelease = i.ReleaseDepthMm > FullReleaseDepthMm
             }).ToList();
-            session.Records = records.Select(i => new CprMeterSessionFileRecordTable
-            {
-                TimeOffsetMs = i.TimeOffsetMs,
-                TimeToPeakMs = i.TimeToPeakMs,
-                TimeToStopMs = i.TimeToStopMs,
-                DepthMm = i.DepthMm,
-                ReleaseDepthMm = i.ReleaseDepthMm,
-                ReleaseForce = i.ReleaseForce,
-                PeakForce = i.PeakForce,
-                Rate = i.Rate,
-                HandPosition = i.HandPosition
-            }).ToList();
-            session.RecordsAsString = JsonConvert.SerializeObject(records);
 
             bool IsCorrectRelease(CprMeterSessionFileRecord i) => i.ReleaseDepthMm <= FullReleaseDepthMm;
             bool IsAdequateDepth(CprMeterSessionFileRecord i) => i.DepthMm >= AppConstants.CompressionLowerLimit && i.DepthMm <= AppConstants.CompressionUpperLimit;
@@ -281,10 +256,8 @@ namespace CPRMeter.Services
             session.NumCompressionAdequateDepth = (short)adequateDepth;
             session.NumCompressionAdequateRate = (short)adequateRate;
             session.NumCompressionWithRateInfo = (short)records.Count(i => i.Rate > 0);
-            session.NumOfPerfectCompressions = records.Count(i => IsCorrectRelease(i) && IsAdequateDepth(i) && IsAdequateRate(i) && i.HandPosition == 0);
 
             session.GoodRelease = Percent(correctRelease).ToString(CultureInfo.InvariantCulture);
-            session.GoodDepth = Percent(adequateDepth).ToString(CultureInfo.InvariantCulture);
             session.GoodRate = Percent(adequateRate);
             session.CompressionGoodRatePercentage = Percent(adequateRate);
 

@@ -9,8 +9,8 @@ using Zalrevel.Ble.CprMeter;
 namespace CPRMeter.Services
 {
     /// <summary>
-    /// Keeps the sessions, the analytic summary, the meter's summary files and the session records
-    /// in the default realm. Every change runs in its own write transaction.
+    /// Keeps the sessions and the analytic summary in the default realm. Every change runs in its
+    /// own write transaction.
     /// </summary>
     public class StorageManager : IStorageManager
     {
@@ -97,68 +97,15 @@ namespace CPRMeter.Services
             return Realm.All<AnalyticSummary>().ToList().LastOrDefault();
         }
 
-        public void SaveSummaryFiles(List<CprMeterSummaryFile> summaryFiles)
-        {
-            if (summaryFiles == null)
-            {
-                return;
-            }
-
-            var realm = Realm;
-            // The list last read from a meter replaces the one kept before.
-            realm.Write(() =>
-            {
-                foreach (var stored in realm.All<CprMeterSummaryFileModel>().ToList())
-                {
-                    realm.Remove(stored);
-                }
-                foreach (var summaryFile in summaryFiles)
-                {
-                    realm.Add(CopyByName<CprMeterSummaryFileModel>(summaryFile));
-                }
-            });
-        }
+        // Nothing in the app keeps the meter's summary files or records apart from its sessions;
+        // IStorageManager names these members, so they exist.
+        public void SaveSummaryFiles(List<CprMeterSummaryFile> summaryFiles) => throw new NotSupportedException();
 
         public List<CprMeterSummaryFileModel> GetSummaryFiles()
         {
             return Realm.All<CprMeterSummaryFileModel>().ToList();
         }
 
-        public void SaveRecords(List<CprMeterSessionFileRecord> records, string sessionId)
-        {
-            var realm = Realm;
-            var session = realm.Find<CprSessionTable>(sessionId);
-            if (session == null || records == null)
-            {
-                return;
-            }
-
-            realm.Write(() =>
-            {
-                session.Records.Clear();
-                foreach (var record in records)
-                {
-                    session.Records.Add(CopyByName<CprMeterSessionFileRecordTable>(record));
-                }
-            });
-        }
-
-        /// <summary>
-        /// The stored copies of the meter's files carry the meter's property names, so each value
-        /// is copied to the property of the same name and type.
-        /// </summary>
-        private static T CopyByName<T>(object source) where T : new()
-        {
-            var copy = new T();
-            foreach (var target in typeof(T).GetProperties().Where(p => p.CanWrite))
-            {
-                var property = source.GetType().GetProperty(target.Name);
-                if (property != null && property.CanRead && target.PropertyType.IsAssignableFrom(property.PropertyType))
-                {
-                    target.SetValue(copy, property.GetValue(source));
-                }
-            }
-            return copy;
-        }
+        public void SaveRecords(List<CprMeterSessionFileRecord> records, string sessionId) => throw new NotSupportedException();
     }
 }

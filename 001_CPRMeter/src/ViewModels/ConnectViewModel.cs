@@ -40,7 +40,6 @@ namespace CPRMeter.ViewModels
         private ConnectPageState _pageState = ConnectPageState.Searching;
         private BleConnectionStatus _connectionStatus = BleConnectionStatus.Idle;
         private ObservableCollection<CprSession> _sessions = new ObservableCollection<CprSession>();
-        private BleDevice _connectedDevice;
         private string _deviceName;
         private string _batteryLevel;
         private bool _isScanning;
@@ -186,13 +185,12 @@ namespace CPRMeter.ViewModels
             MessagingCenter.Subscribe<BatteryLowViewModel, DialogResult>(this, "DialogResult", (_, result) => OnFirmwareUpdateClosed(null, DialogResult.Cancel));
             MessagingCenter.Subscribe<ReconnectViewModel, bool>(this, ApplicationPreferences.ConnectPage, OnReconnectFinished);
             MessagingCenter.Subscribe<FirmwareIssueConnectViewModel>(this, ApplicationPreferences.ConnectPage, OnFirmwareIssueReconnect);
-            MessagingCenter.Subscribe<SessionsViewModel>(this, ApplicationPreferences.SessionsLoaded, _ => MarkDownloadedSessions());
-            MessagingCenter.Subscribe<SessionDetailsViewModel>(this, ApplicationPreferences.SessionsLoaded, _ => MarkDownloadedSessions());
+            MessagingCenter.Subscribe<SessionsViewModel>(this, ApplicationPreferences.SessionsLoaded, _ => _dataService.CheckDownloadedSessions(Sessions.ToList()));
+            MessagingCenter.Subscribe<SessionDetailsViewModel>(this, ApplicationPreferences.SessionsLoaded, _ => _dataService.CheckDownloadedSessions(Sessions.ToList()));
 
             if (_deviceManager is DeviceManager manager)
                 manager.DeviceDisconnected += OnDeviceDisconnected;
 
-            Title = Strings["cprMeter"];
             Device.BeginInvokeOnMainThread(async () => await SearchAsync());
         }
 
@@ -306,7 +304,6 @@ namespace CPRMeter.ViewModels
                 return;
             }
 
-            _connectedDevice = bleDevice;
             await OnConnectedAsync();
             await CheckFirmwareAsync();
         }
@@ -379,8 +376,8 @@ namespace CPRMeter.ViewModels
                 sessions = new List<CprSession>();
             }
 
-            Sessions = new ObservableCollection<CprSession>(sessions.OrderByDescending(i => i.SessionEndTime));
-            MarkDownloadedSessions();
+            Sessions = _dataService.GetLatestUISessions(sessions);
+            _dataService.CheckDownloadedSessions(sessions);
             UpdateSessionsState();
         }
 
@@ -390,25 +387,6 @@ namespace CPRMeter.ViewModels
                 return;
 
             PageState = Sessions.Any() ? ConnectPageState.Sessions : ConnectPageState.NoSessionsFound;
-        }
-
-        /// <summary>
-        /// Marks the meter's sessions that are already kept on the phone.
-        /// </summary>
-        private void MarkDownloadedSessions()
-        {
-            if (Sessions == null || !Sessions.Any())
-                return;
-
-            var storedIds = new HashSet<string>(_dataService.GetSessions(false).Select(i => i.Id));
-            foreach (var session in Sessions)
-            {
-                if (session.SessionState == SessionState.Importing)
-                    continue;
-
-                session.IsImported = storedIds.Contains(session.Id);
-                session.SessionState = session.IsImported ? SessionState.Imported : SessionState.Download;
-            }
         }
 
         private async Task OnDownloadSessionAsync(CprSession session)
@@ -437,7 +415,7 @@ namespace CPRMeter.ViewModels
             session.SessionState = SessionState.Download;
             if (isSaved)
             {
-                MarkDownloadedSessions();
+                _dataService.CheckDownloadedSessions(Sessions.ToList());
                 MessagingCenter.Send(this, ApplicationPreferences.SessionsLoaded);
             }
         }
@@ -456,10 +434,10 @@ namespace CPRMeter.ViewModels
         {
             var session = _sessionToRemove;
             _sessionToRemove = null;
-            if (session == null || result != DialogResult.Ok || _connectedDevice == null)
+            if (session == null || result != DialogResult.Ok || !IsConnected)
                 return;
 
-            var isRemoved = await _deviceManager.RemoveSession(_connectedDevice, session.EpisodeFolderName);
+            var isRemoved = await _deviceManager.RemoveSession(new BleDevice(_deviceManager.GetDevice()), session.EpisodeFolderName);
             if (isRemoved)
             {
                 Sessions.Remove(session);
@@ -496,7 +474,6 @@ namespace CPRMeter.ViewModels
 
         private void ResetConnection()
         {
-            _connectedDevice = null;
             _sessionInImport = null;
             ConnectionStatus = BleConnectionStatus.Disconnected;
             Sessions = new ObservableCollection<CprSession>();
@@ -548,7 +525,6 @@ namespace CPRMeter.ViewModels
                 return;
             }
 
-            _connectedDevice = Devices.FirstOrDefault(i => i.Device == device);
             await OnConnectedAsync();
         }
     }

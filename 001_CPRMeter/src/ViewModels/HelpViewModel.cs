@@ -17,26 +17,12 @@ namespace CPRMeter.ViewModels
     /// </summary>
     public class HelpViewModel : BaseViewModel
     {
-        private string _exportOrigin;
+        private bool _isExportPending;
 
         public HelpViewModel(II18N strings, INavigationService navigationService, IPlatformService platformService)
             : base(strings, navigationService, platformService)
         {
-            // The password popup's Cancel sends "HelpPage" with the place the export started from.
-            MessagingCenter.Subscribe<SessionsViewModel, string>(this, "HelpPage", OnExportPaused);
-            MessagingCenter.Subscribe<SessionDetailsViewModel, string>(this, "HelpPage", OnExportPaused);
-            // Back from session details that were reopened from here: the export is still open.
-            MessagingCenter.Subscribe<SessionDetailsViewModel>(this, ApplicationPreferences.OpenHelpPageFromSessionDetails,
-                sender => OnExportPaused(sender, ApplicationPreferences.OpenHelpPageFromSessionDetails));
             Title = Strings["help"];
-        }
-
-        protected override void Destroy()
-        {
-            MessagingCenter.Unsubscribe<SessionsViewModel, string>(this, "HelpPage");
-            MessagingCenter.Unsubscribe<SessionDetailsViewModel, string>(this, "HelpPage");
-            MessagingCenter.Unsubscribe<SessionDetailsViewModel>(this, ApplicationPreferences.OpenHelpPageFromSessionDetails);
-            base.Destroy();
         }
 
         public bool IsDataProtectionEnabled
@@ -64,21 +50,25 @@ namespace CPRMeter.ViewModels
             }
         }
 
+        /// <summary>
+        /// Set by MainPage while an export the password popup sent here waits to go on.
+        /// </summary>
         public bool IsExportPending
         {
-            get => _exportOrigin != null;
+            get => _isExportPending;
+            set
+            {
+                if (_isExportPending == value)
+                    return;
+                _isExportPending = value;
+                RaisePropertyChanged();
+            }
         }
 
         public string AppVersion => $"{AppInfo.Name} {AppInfo.Version}";
 
         public ICommand OpenHelpSiteCommand => SingleExecutionCommand.FromFunc(OnOpenHelpSiteAsync);
         public ICommand ContinueExportCommand => SingleExecutionCommand.FromFunc(OnContinueExportAsync);
-
-        private void OnExportPaused(object sender, string origin)
-        {
-            _exportOrigin = origin;
-            RaisePropertyChanged(nameof(IsExportPending));
-        }
 
         private async Task OnOpenHelpSiteAsync()
         {
@@ -92,8 +82,6 @@ namespace CPRMeter.ViewModels
         /// </summary>
         private Task OnContinueExportAsync()
         {
-            _exportOrigin = null;
-            RaisePropertyChanged(nameof(IsExportPending));
             MessagingCenter.Send(this, "HelpViewModel");
             return Task.CompletedTask;
         }
