@@ -127,7 +127,7 @@ namespace AndroidHost
             }
             var attribute = type.GetCustomAttribute<ActivityAttribute>();
             var top = TopActivity;
-            if (top != null && top.GetType() == type && (attribute?.LaunchMode == LaunchMode.SingleTop || (intent.Flags & ActivityFlags.SingleTop) != 0))
+            if (top != null && top.GetType() == type && attribute?.LaunchMode == LaunchMode.SingleTop)
             {
                 top.PerformNewIntent(intent);
                 return;
@@ -168,18 +168,9 @@ namespace AndroidHost
         }
 
         // What the phone's other apps would open for the app's implicit intents.
-        static ComponentName Resolve(Intent intent)
-        {
-            switch (intent.Action)
-            {
-                case Settings.ActionLocationSourceSettings:
-                    return new ComponentName("com.android.settings", "com.android.settings.Settings$LocationSettingsActivity");
-                case Intent.ActionInstallPackage:
-                    return new ComponentName("com.android.packageinstaller", "com.android.packageinstaller.InstallStart");
-                default:
-                    return null;
-            }
-        }
+        static ComponentName Resolve(Intent intent) => intent.Action == Intent.ActionInstallPackage
+            ? new ComponentName("com.android.packageinstaller", "com.android.packageinstaller.InstallStart")
+            : null;
 
         void OpenOtherApp(Intent intent)
         {

@@ -8,12 +8,6 @@ using System.Reflection;
 
 namespace DryIoc
 {
-    public enum IfUnresolved
-    {
-        Throw,
-        ReturnDefault,
-    }
-
     /// <summary>How long a registered service lives.</summary>
     public interface IReuse
     {
@@ -38,114 +32,63 @@ namespace DryIoc
 
     public interface IResolver
     {
-        object Resolve(Type serviceType, IfUnresolved ifUnresolved);
-
-        /// <summary>Resolves the service registered under <paramref name="serviceKey"/> (null = default);
-        /// <paramref name="args"/> are handed to the constructor of the resolved type by parameter type.</summary>
-        object Resolve(Type serviceType, object serviceKey, IfUnresolved ifUnresolved, object[] args);
+        /// <summary><paramref name="args"/> are handed to the constructor of the resolved type by parameter type.</summary>
+        object Resolve(Type serviceType, object[] args);
     }
 
     public interface IRegistrator
     {
-        void Register(Type serviceType, Type implementationType, IReuse reuse = null, object serviceKey = null);
+        void Register(Type serviceType, Type implementationType, IReuse reuse = null);
 
-        void RegisterInstance(Type serviceType, object instance, object serviceKey = null);
-
-        bool IsRegistered(Type serviceType, object serviceKey = null);
+        void RegisterInstance(Type serviceType, object instance);
     }
 
-    public interface IContainer : IResolver, IRegistrator, IDisposable
+    public interface IContainer : IResolver, IRegistrator
     {
     }
 
     public class Container : IContainer
     {
         private readonly object _sync = new object();
-        private readonly Dictionary<(Type, object), Registration> _registrations = new Dictionary<(Type, object), Registration>();
-        private readonly List<IDisposable> _ownedSingletons = new List<IDisposable>();
+        private readonly Dictionary<Type, Registration> _registrations = new Dictionary<Type, Registration>();
         [ThreadStatic] private static HashSet<Type> _resolving;
 
-        public Container()
-        {
-            RegisterInstance(typeof(IContainer), this);
-            RegisterInstance(typeof(IResolver), this);
-            RegisterInstance(typeof(IRegistrator), this);
-            RegisterInstance(typeof(Container), this);
-        }
-
-        public void Register(Type serviceType, Type implementationType, IReuse reuse = null, object serviceKey = null)
+        public void Register(Type serviceType, Type implementationType, IReuse reuse = null)
         {
             if (implementationType.IsAbstract || !serviceType.IsAssignableFrom(implementationType))
                 throw new ContainerException($"Unable to register {implementationType} as {serviceType}.");
             lock (_sync)
-                _registrations[(serviceType, serviceKey)] = new Registration { ImplementationType = implementationType, IsSingleton = reuse == Reuse.Singleton };
+                _registrations[serviceType] = new Registration { ImplementationType = implementationType, IsSingleton = reuse == Reuse.Singleton };
         }
 
-        public void RegisterInstance(Type serviceType, object instance, object serviceKey = null)
+        public void RegisterInstance(Type serviceType, object instance)
         {
             lock (_sync)
-                _registrations[(serviceType, serviceKey)] = new Registration { ImplementationType = instance?.GetType() ?? serviceType, IsSingleton = true, Instance = instance, HasInstance = true };
+                _registrations[serviceType] = new Registration { ImplementationType = instance?.GetType() ?? serviceType, IsSingleton = true, Instance = instance, HasInstance = true };
         }
 
-        public bool IsRegistered(Type serviceType, object serviceKey = null)
-        {
-            lock (_sync)
-                return _registrations.ContainsKey((serviceType, serviceKey));
-        }
-
-        public object Resolve(Type serviceType, IfUnresolved ifUnresolved) => Resolve(serviceType, null, ifUnresolved, null);
-
-        public object Resolve(Type serviceType, object serviceKey, IfUnresolved ifUnresolved, object[] args)
+        public object Resolve(Type serviceType, object[] args)
         {
             Registration registration;
             lock (_sync)
-                _registrations.TryGetValue((serviceType, serviceKey), out registration);
+                _registrations.TryGetValue(serviceType, out registration);
 
-            if (registration == null && (serviceKey != null || !IsAutoConcrete(serviceType)))
-            {
-                if (ifUnresolved == IfUnresolved.ReturnDefault)
-                    return null;
-                throw new ContainerException(serviceKey == null
-                    ? $"Unable to resolve {serviceType}: it is not registered and not a concrete class."
-                    : $"Unable to resolve {serviceType} with service key \"{serviceKey}\": nothing is registered under that key.");
-            }
+            if (registration == null && !IsAutoConcrete(serviceType))
+                throw new ContainerException($"Unable to resolve {serviceType}: it is not registered and not a concrete class.");
 
-            try
+            if (registration == null)
+                return Create(serviceType, args);
+            if (!registration.IsSingleton)
+                return Create(registration.ImplementationType, args);
+            lock (registration)
             {
-                if (registration == null)
-                    return Create(serviceType, args);
-                if (!registration.IsSingleton)
-                    return Create(registration.ImplementationType, args);
-                lock (registration)
+                if (!registration.HasInstance)
                 {
-                    if (!registration.HasInstance)
-                    {
-                        registration.Instance = Create(registration.ImplementationType, args);
-                        registration.HasInstance = true;
-                        if (registration.Instance is IDisposable disposable)
-                            lock (_sync)
-                                _ownedSingletons.Add(disposable);
-                    }
-                    return registration.Instance;
+                    registration.Instance = Create(registration.ImplementationType, args);
+                    registration.HasInstance = true;
                 }
+                return registration.Instance;
             }
-            catch (ContainerException) when (ifUnresolved == IfUnresolved.ReturnDefault)
-            {
-                return null;
-            }
-        }
-
-        public void Dispose()
-        {
-            List<IDisposable> owned;
-            lock (_sync)
-            {
-                owned = _ownedSingletons.ToList();
-                _ownedSingletons.Clear();
-                _registrations.Clear();
-            }
-            foreach (var disposable in owned)
-                disposable.Dispose();
         }
 
         private object Create(Type type, object[] args)
@@ -179,7 +122,7 @@ namespace DryIoc
             if (supplied != null)
                 return supplied;
             if (CanResolve(parameter.ParameterType, 1))
-                return Resolve(parameter.ParameterType, null, IfUnresolved.Throw, null);
+                return Resolve(parameter.ParameterType, null);
             return parameter.HasDefaultValue ? parameter.DefaultValue : null;
         }
 
@@ -192,6 +135,12 @@ namespace DryIoc
                     p.HasDefaultValue
                     || (args != null && args.Any(a => a != null && p.ParameterType.IsInstanceOfType(a)))
                     || CanResolve(p.ParameterType, depth + 1)));
+        }
+
+        private bool IsRegistered(Type serviceType)
+        {
+            lock (_sync)
+                return _registrations.ContainsKey(serviceType);
         }
 
         private bool CanResolve(Type type, int depth)
@@ -218,25 +167,6 @@ namespace DryIoc
     public static class Resolver
     {
         public static object Resolve(this IResolver resolver, Type serviceType) =>
-            resolver.Resolve(serviceType, IfUnresolved.Throw);
-
-        public static object Resolve(this IResolver resolver, Type serviceType, object serviceKey) =>
-            resolver.Resolve(serviceType, serviceKey, IfUnresolved.Throw, null);
-
-        public static TService Resolve<TService>(this IResolver resolver, IfUnresolved ifUnresolved = IfUnresolved.Throw) =>
-            (TService)resolver.Resolve(typeof(TService), ifUnresolved);
-    }
-
-    public static class Registrator
-    {
-        public static void Register<TService, TImplementation>(this IRegistrator registrator, IReuse reuse = null, object serviceKey = null)
-            where TImplementation : TService =>
-            registrator.Register(typeof(TService), typeof(TImplementation), reuse, serviceKey);
-
-        public static void Register<TService>(this IRegistrator registrator, IReuse reuse = null, object serviceKey = null) =>
-            registrator.Register(typeof(TService), typeof(TService), reuse, serviceKey);
-
-        public static void RegisterInstance<TService>(this IRegistrator registrator, TService instance, object serviceKey = null) =>
-            registrator.RegisterInstance(typeof(TService), instance, serviceKey);
+            resolver.Resolve(serviceType, null);
     }
 }

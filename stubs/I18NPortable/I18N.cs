@@ -15,8 +15,6 @@ namespace I18NPortable
 
         string Locale { get; set; }
 
-        string Translate(string key, params object[] args);
-
         II18N Init(Assembly hostAssembly);
     }
 
@@ -34,7 +32,8 @@ namespace I18NPortable
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public string this[string key] => Translate(key);
+        public string this[string key] =>
+            key != null && _strings.TryGetValue(key, out var value) ? value : NotFoundSymbol + key + NotFoundSymbol;
 
         /// <summary>"en-US" falls back to "en", an unknown locale to the fallback locale.</summary>
         public string Locale
@@ -53,15 +52,6 @@ namespace I18NPortable
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Locale)));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Item"));
             }
-        }
-
-        public string Translate(string key, params object[] args)
-        {
-            if (key != null && _strings.TryGetValue(key, out var value))
-            {
-                return args.Length == 0 ? value : string.Format(value, args);
-            }
-            return NotFoundSymbol + key + NotFoundSymbol;
         }
 
         public II18N Init(Assembly hostAssembly)

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Android.Content;
-using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 
@@ -28,27 +27,14 @@ namespace AndroidX.Core.Content
 {
     public static class ContextCompat
     {
-        // The drawable resource with that id (its file Resources/drawable/<name>.xml must exist).
-        public static Drawable GetDrawable(Context context, int id)
-        {
-            var name = context.Resources.Name(id, "drawable");
-            using (var stream = context.Resources.Open("Resources/drawable/" + name + ".xml") ?? throw new Android.Content.Res.Resources.NotFoundException("drawable/" + name))
-                return new Drawable(name);
-        }
+        // Only the head's DropDownView renderer and its unused helpers ask for these.
+        public static Drawable GetDrawable(Context context, int id) => throw new NotSupportedException();
 
-        // A colour resource such as #FF1E88E5.
-        public static int GetColor(Context context, int id)
-        {
-            var value = context.Resources.GetValue("color", context.Resources.Name(id, "color")).TrimStart('#');
-            var argb = Convert.ToUInt32(value, 16);
-            return (int)(value.Length <= 6 ? argb | 0xFF000000 : argb);
-        }
+        public static int GetColor(Context context, int id) => throw new NotSupportedException();
     }
 
     public class FileProvider : Java.Lang.Object
     {
-        static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
-
         // content://<authority>/<path name>/<file below that root>, as the provider's paths xml allows.
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
@@ -77,18 +63,12 @@ namespace AndroidX.Core.Content
             using (var stream = resources.Open("AndroidManifest.xml") ?? throw new ArgumentException("No AndroidManifest.xml in the app."))
                 manifest = XDocument.Load(stream);
             var provider = manifest.Descendants("provider").FirstOrDefault(p =>
-                ((string)p.Attribute(AndroidNs + "authorities"))?.Replace("${applicationId}", context.PackageName) == authority)
+                ((string)p.Attribute(Android.Content.Res.Resources.AndroidNs + "authorities"))?.Replace("${applicationId}", context.PackageName) == authority)
                 ?? throw new ArgumentException("Couldn't find meta-data for provider with authority " + authority);
-            var paths = (string)provider.Elements("meta-data").First(m => (string)m.Attribute(AndroidNs + "name") == "android.support.FILE_PROVIDER_PATHS").Attribute(AndroidNs + "resource");
-            var home = Environment.GetEnvironmentVariable("HOME") ?? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+            var paths = (string)provider.Elements("meta-data").First(m => (string)m.Attribute(Android.Content.Res.Resources.AndroidNs + "name") == "android.support.FILE_PROVIDER_PATHS").Attribute(Android.Content.Res.Resources.AndroidNs + "resource");
             return resources.OpenXml("xml", paths.Replace("@xml/", "")).Root.Elements().Select(e =>
             {
-                var folder = e.Name.LocalName switch
-                {
-                    "cache-path" => Path.Combine(home, ".cache", "cprmeter"),
-                    "files-path" => Path.Combine(home, ".local", "share", "cprmeter"),
-                    _ => home,
-                };
+                var folder = e.Name.LocalName == "cache-path" ? Xamarin.Essentials.FileSystem.CacheDirectory : Xamarin.Essentials.FileSystem.AppDataDirectory;
                 return ((string)e.Attribute("name"), Path.GetFullPath(Path.Combine(folder, (string)e.Attribute("path") ?? ".")));
             }).ToArray();
         }

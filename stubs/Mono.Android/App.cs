@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android's Android.App (no Android here): Activity with its lifecycle callbacks, which the host
 // drives through the Perform* entry points (Android's ActivityThread does that), and the Application context.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Android.Content;
@@ -58,7 +57,7 @@ namespace Android.App
         public Application(string packageName, Assembly package)
         {
             PackageName = packageName;
-            _resources = new Resources(package, packageName);
+            _resources = new Resources(package);
         }
 
         // Set by the host when the app's process starts.

@@ -31,7 +31,8 @@ namespace Android.Content
 
         public virtual Java.Lang.Object GetSystemService(string name) => Application.Context.GetSystemService(name);
 
-        public string GetString(int resId) => Resources.GetString(resId);
+        // The head's string lookups have no callers.
+        public string GetString(int resId) => throw new NotSupportedException();
 
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
@@ -106,7 +107,6 @@ namespace Android.Content
         GrantWriteUriPermission = 0x2,
         GrantPersistableUriPermission = 0x40,
         GrantPrefixUriPermission = 0x80,
-        SingleTop = 0x20000000,
         NewTask = 0x10000000,
     }
 

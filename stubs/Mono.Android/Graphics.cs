@@ -3,10 +3,7 @@ namespace Android.Graphics
 {
     public class Rect : Java.Lang.Object
     {
-        public int Left { get; set; }
-        public int Top { get; set; }
-        public int Right { get; set; }
-        public int Bottom { get; set; }
+        public int Top { get; }
     }
 
     public struct Color
@@ -32,14 +29,7 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    // A drawable resource, known by its name.
     public class Drawable : Java.Lang.Object
     {
-        public Drawable(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
     }
 }

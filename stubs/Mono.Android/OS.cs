@@ -66,15 +66,14 @@ namespace Android.OS
     public enum BuildVersionCodes
     {
         P = 28,
-        Q = 29,
-        Tiramisu = 33,
     }
 
     public static class Build
     {
         public static class VERSION
         {
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+            // The head's version checks have no callers.
+            public static BuildVersionCodes SdkInt => throw new NotSupportedException();
         }
     }
 }

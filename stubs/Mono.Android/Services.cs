@@ -2,7 +2,6 @@
 // Android.Provider, Android.Media. Location on/off is the host's knob (LocationManager.LocationEnabled).
 using System;
 using System.Linq;
-using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using System.Text;
 using Android.Content;
@@ -38,14 +37,13 @@ namespace Android.Net
 
     public class NetworkInfo : Java.Lang.Object
     {
-        public bool IsConnected { get; internal set; }
+        public bool IsConnected { get; }
     }
 
     public class ConnectivityManager : Java.Lang.Object
     {
-        // The machine's own network state.
-        public NetworkInfo ActiveNetworkInfo =>
-            NetworkInterface.GetIsNetworkAvailable() ? new NetworkInfo { IsConnected = true } : null;
+        // The head's network check has no callers.
+        public NetworkInfo ActiveNetworkInfo => null;
     }
 }
 

@@ -2,7 +2,6 @@
 // (Xamarin.Essentials.HostScreen.Show), adapters and the list popup as plain objects.
 using System;
 using System.Collections;
-using System.Reflection;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Runtime;
@@ -27,17 +26,7 @@ namespace Android.Widget
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 
-        // Xamarin.Essentials references this assembly, so its HostScreen is found by name.
-        public void Show()
-        {
-            var screen = Type.GetType("Xamarin.Essentials.HostScreen, Xamarin.Essentials", false);
-            var show = (screen?.GetField("Show", BindingFlags.Public | BindingFlags.Static)?.GetValue(null)
-                        ?? screen?.GetProperty("Show", BindingFlags.Public | BindingFlags.Static)?.GetValue(null)) as Action<string>;
-            if (show != null)
-                show(_text);
-            else
-                Console.WriteLine(_text);
-        }
+        public void Show() => Xamarin.Essentials.HostScreen.Show(_text);
     }
 
     public class TextView : View
@@ -47,13 +36,6 @@ namespace Android.Widget
         }
 
         public string Text { get; set; }
-
-        // About half an em per character at 14 sp.
-        internal override (int Width, int Height) ContentSize()
-        {
-            var textSize = 14 * Context.Resources.DisplayMetrics.Density;
-            return ((int)Math.Ceiling((Text?.Length ?? 0) * textSize * 0.55), (int)Math.Ceiling(textSize * 1.2));
-        }
     }
 
     public class EditText : TextView
@@ -68,9 +50,6 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context)
         {
         }
-
-        // Set on a window's decor view.
-        internal Window Window { get; set; }
     }
 
     public abstract class AdapterView : ViewGroup
@@ -96,8 +75,6 @@ namespace Android.Widget
 
     public class ArrayAdapter : Java.Lang.Object, IListAdapter
     {
-        readonly int _resource;
-        readonly int _textViewResourceId;
         readonly IList _objects;
 
         public ArrayAdapter(Context context, int resource) : this(context, resource, 0, (IList)null)
@@ -123,8 +100,6 @@ namespace Android.Widget
         public ArrayAdapter(Context context, int resource, int textViewResourceId, IList objects)
         {
             Context = context;
-            _resource = resource;
-            _textViewResourceId = textViewResourceId;
             _objects = objects ?? new ArrayList();
         }
 
@@ -139,16 +114,8 @@ namespace Android.Widget
 
         public virtual int GetItemViewType(int position) => 0;
 
-        // The row layout with the item's text in its TextView (the framework's simple_list_item_1 is one TextView).
-        public virtual View GetView(int position, View convertView, ViewGroup parent)
-        {
-            var view = convertView ?? (_resource == Android.Resource.Layout.SimpleListItem1
-                ? new TextView(Context)
-                : LayoutInflater.From(Context).Inflate(_resource, parent, false));
-            var text = _textViewResourceId != 0 ? view.FindViewById<TextView>(_textViewResourceId) : view as TextView;
-            text.Text = _objects[position]?.ToString();
-            return view;
-        }
+        // Only the head's DropDownView renderer asks for rows, and no page has a DropDownView.
+        public virtual View GetView(int position, View convertView, ViewGroup parent) => throw new NotSupportedException();
     }
 
     // Nothing shows or taps the popup off Android (the screen shows the Forms DropDownView itself).
@@ -158,7 +125,11 @@ namespace Android.Widget
         {
         }
 
-        public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
+        public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick
+        {
+            add { }
+            remove { }
+        }
 
         public View AnchorView { get; set; }
 

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.CurrentActivity 2.1 (Android build; not served here): the activity Init was given.
+// Stand-in for Plugin.CurrentActivity 2.1 (Android build; not served here): nothing reads the current activity.
 using Android.App;
 using Android.OS;
 
@@ -6,8 +6,6 @@ namespace Plugin.CurrentActivity
 {
     public interface ICurrentActivity
     {
-        Activity Activity { get; set; }
-
         void Init(Activity activity, Bundle bundle);
     }
 
@@ -17,9 +15,9 @@ namespace Plugin.CurrentActivity
 
         sealed class CurrentActivityImplementation : ICurrentActivity
         {
-            public Activity Activity { get; set; }
-
-            public void Init(Activity activity, Bundle bundle) => Activity = activity;
+            public void Init(Activity activity, Bundle bundle)
+            {
+            }
         }
     }
 }

@@ -16,8 +16,6 @@ namespace Plugin.InputKit.Shared.Controls
 
         public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
             propertyChanged: (bindable, oldValue, newValue) => ((CheckBox)bindable).OnCheckChanged());
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(CheckBox), null,
-            propertyChanged: (bindable, oldValue, newValue) => { var box = (CheckBox)bindable; box._label.Text = (string)newValue; box._label.IsVisible = !string.IsNullOrEmpty((string)newValue); });
         public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(CheckBox), Color.Accent);
         public static readonly BindableProperty IconColorProperty = BindableProperty.Create(nameof(IconColor), typeof(Color), typeof(CheckBox), Color.Default);
         public static readonly BindableProperty TypeProperty = BindableProperty.Create(nameof(Type), typeof(CheckType), typeof(CheckBox), CheckType.Box);
@@ -26,17 +24,13 @@ namespace Plugin.InputKit.Shared.Controls
         public static readonly BindableProperty CheckChangedCommandProperty = BindableProperty.Create(nameof(CheckChangedCommand), typeof(ICommand), typeof(CheckBox));
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(CheckBox));
 
-        private readonly Label _label = new Label { IsVisible = false };
-
         public CheckBox()
         {
             Orientation = StackOrientation.Horizontal;
-            Children.Add(_label);
             GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => IsChecked = !IsChecked, () => IsEnabled) });
         }
 
         public bool IsChecked { get => (bool)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
-        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
         public Color IconColor { get => (Color)GetValue(IconColorProperty); set => SetValue(IconColorProperty, value); }
         public CheckType Type { get => (CheckType)GetValue(TypeProperty); set => SetValue(TypeProperty, value); }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Prism.Navigation;
 using Xamarin.Forms;
@@ -22,63 +21,19 @@ namespace Prism.Common
 
         public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
 
-        public int Count => _entries.Count;
-
-        public IEnumerable<string> Keys => _entries.Select(e => e.Key);
-
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
 
         public bool ContainsKey(string key) => _entries.Any(e => e.Key == key);
 
-        public T GetValue<T>(string key) => TryGetValue(key, out T value) ? value : default;
-
-        public IEnumerable<T> GetValues<T>(string key) =>
-            _entries.Where(e => e.Key == key).Select(e => Convert<T>(e.Value, out var v) ? v : default).ToList();
-
-        public bool TryGetValue<T>(string key, out T value)
-        {
-            foreach (var entry in _entries)
-            {
-                if (entry.Key == key && Convert(entry.Value, out value))
-                    return true;
-            }
-            value = default;
-            return false;
-        }
-
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _entries.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        private static bool Convert<T>(object source, out T value)
-        {
-            value = default;
-            if (source is T typed)
-            {
-                value = typed;
-                return true;
-            }
-            if (source == null)
-                return !typeof(T).IsValueType || Nullable.GetUnderlyingType(typeof(T)) != null;
-            try
-            {
-                var target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-                value = (T)(target.IsEnum
-                    ? Enum.Parse(target, source.ToString())
-                    : System.Convert.ChangeType(source, target, CultureInfo.InvariantCulture));
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
     }
 
     /// <summary>Finds the shown page and calls the Prism lifecycle interfaces on pages and their view models.</summary>
     public static class PageUtilities
     {
-        /// <summary>The page on top: the last modal page (else the main page), followed into navigation, tabbed and flyout pages.</summary>
+        /// <summary>The page on top: the last modal page (else the main page), followed into navigation pages.</summary>
         public static Page GetCurrentPage(Page mainPage)
         {
             var page = mainPage?.Navigation.ModalStack.LastOrDefault() ?? mainPage;
@@ -88,12 +43,6 @@ namespace Prism.Common
                 {
                     case NavigationPage navigationPage when navigationPage.CurrentPage != null:
                         page = navigationPage.CurrentPage;
-                        break;
-                    case FlyoutPage flyoutPage when flyoutPage.Detail != null:
-                        page = flyoutPage.Detail;
-                        break;
-                    case IPageContainer<Page> container when container.CurrentPage != null && container.CurrentPage != page:
-                        page = container.CurrentPage;
                         break;
                     default:
                         return page;
@@ -124,14 +73,6 @@ namespace Prism.Common
             {
                 case NavigationPage navigationPage:
                     foreach (var child in navigationPage.Navigation.NavigationStack.Reverse().ToList())
-                        DestroyPage(child);
-                    break;
-                case FlyoutPage flyoutPage:
-                    DestroyPage(flyoutPage.Flyout);
-                    DestroyPage(flyoutPage.Detail);
-                    break;
-                case MultiPage<Page> multiPage:
-                    foreach (var child in multiPage.Children.Reverse().ToList())
                         DestroyPage(child);
                     break;
             }

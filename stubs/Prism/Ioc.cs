@@ -12,19 +12,11 @@ namespace Prism.Ioc
         IContainerRegistry RegisterSingleton(Type from, Type to);
 
         IContainerRegistry Register(Type from, Type to);
-
-        IContainerRegistry Register(Type from, Type to, string name);
-
-        bool IsRegistered(Type type);
-
-        bool IsRegistered(Type type, string name);
     }
 
     public interface IContainerProvider
     {
         object Resolve(Type type);
-
-        object Resolve(Type type, string name);
 
         /// <summary>Resolves <paramref name="type"/>, handing the given instances to its constructor.</summary>
         object Resolve(Type type, params (Type Type, object Instance)[] parameters);
@@ -54,13 +46,8 @@ namespace Prism.Ioc
         public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry containerRegistry) where TTo : TFrom =>
             containerRegistry.Register(typeof(TFrom), typeof(TTo));
 
-        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry containerRegistry, string name) where TTo : TFrom =>
-            containerRegistry.Register(typeof(TFrom), typeof(TTo), name);
-
         public static IContainerRegistry Register<T>(this IContainerRegistry containerRegistry) =>
             containerRegistry.Register(typeof(T), typeof(T));
-
-        public static bool IsRegistered<T>(this IContainerRegistry containerRegistry) => containerRegistry.IsRegistered(typeof(T));
 
         /// <summary>Registers the page under <paramref name="name"/> (default: the type name) with no view model.</summary>
         public static void RegisterForNavigation<TView>(this IContainerRegistry containerRegistry, string name = null) where TView : Page =>
@@ -74,7 +61,6 @@ namespace Prism.Ioc
         public static void RegisterForNavigation(this IContainerRegistry containerRegistry, Type viewType, Type viewModelType, string name)
         {
             name = string.IsNullOrEmpty(name) ? viewType.Name : name;
-            containerRegistry.Register(typeof(object), viewType, name);
             PageNavigationRegistry.Register(name, viewType, viewModelType);
         }
     }
@@ -82,7 +68,5 @@ namespace Prism.Ioc
     public static class IContainerProviderExtensions
     {
         public static T Resolve<T>(this IContainerProvider provider) => (T)provider.Resolve(typeof(T));
-
-        public static T Resolve<T>(this IContainerProvider provider, string name) => (T)provider.Resolve(typeof(T), name);
     }
 }

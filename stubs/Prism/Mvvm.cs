@@ -1,6 +1,5 @@
 // Stand-in for Prism.Core 7.2 (not served here): BindableBase and DelegateCommand, written from this app's calls.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
@@ -10,15 +9,6 @@ namespace Prism.Mvvm
     public abstract class BindableBase : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
-
-        protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(storage, value))
-                return false;
-            storage = value;
-            RaisePropertyChanged(propertyName);
-            return true;
-        }
 
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null) =>
             OnPropertyChanged(new PropertyChangedEventArgs(propertyName));

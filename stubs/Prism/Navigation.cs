@@ -12,8 +12,6 @@ namespace Prism.Navigation
     {
         Task<INavigationResult> GoBackAsync();
 
-        Task<INavigationResult> GoBackAsync(INavigationParameters parameters);
-
         Task<INavigationResult> NavigateAsync(string name);
 
         Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters);
@@ -47,19 +45,9 @@ namespace Prism.Navigation
     {
         object this[string key] { get; }
 
-        int Count { get; }
-
-        IEnumerable<string> Keys { get; }
-
         void Add(string key, object value);
 
         bool ContainsKey(string key);
-
-        T GetValue<T>(string key);
-
-        IEnumerable<T> GetValues<T>(string key);
-
-        bool TryGetValue<T>(string key, out T value);
     }
 
     public class NavigationParameters : ParametersBase, INavigationParameters
@@ -73,10 +61,6 @@ namespace Prism.Navigation
         void OnNavigatedTo(INavigationParameters parameters);
     }
 
-    public interface INavigationAware : INavigatedAware
-    {
-    }
-
     public interface IDestructible
     {
         void Destroy();
@@ -86,9 +70,7 @@ namespace Prism.Navigation
     {
         public static Task<INavigationResult> NavigateAsync(this INavigationService navigationService, string name,
             INavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true) =>
-            navigationService is IPlatformNavigationService platform
-                ? platform.NavigateAsync(name, parameters, useModalNavigation, animated)
-                : navigationService.NavigateAsync(name, parameters);
+            ((IPlatformNavigationService)navigationService).NavigateAsync(name, parameters, useModalNavigation, animated);
 
         public static Task<INavigationResult> NavigateAsync(this INavigationService navigationService, string name,
             params (string Key, object Value)[] parameters)
@@ -99,20 +81,9 @@ namespace Prism.Navigation
             return navigationService.NavigateAsync(name, navigationParameters);
         }
 
-        public static Task<INavigationResult> GoBackAsync(this INavigationService navigationService,
-            INavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true) =>
-            navigationService is IPlatformNavigationService platform
-                ? platform.GoBackAsync(parameters, useModalNavigation, animated)
-                : navigationService.GoBackAsync(parameters);
-
         public static Task<INavigationResult> GoBackToRootAsync(this INavigationService navigationService,
             INavigationParameters parameters = null) =>
-            navigationService is IPlatformNavigationService platform
-                ? platform.GoBackToRootAsync(parameters)
-                : Task.FromResult<INavigationResult>(new NavigationResult
-                {
-                    Exception = new NotSupportedException("GoBackToRootAsync needs Prism's page navigation service.")
-                });
+            ((IPlatformNavigationService)navigationService).GoBackToRootAsync(parameters);
     }
 
     /// <summary>Page names and the page and view model types registered for them (RegisterForNavigation).</summary>

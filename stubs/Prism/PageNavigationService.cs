@@ -29,8 +29,6 @@ namespace Prism.Navigation
 
         public Task<INavigationResult> GoBackAsync() => GoBackAsync(null, null, true);
 
-        public Task<INavigationResult> GoBackAsync(INavigationParameters parameters) => GoBackAsync(parameters, null, true);
-
         public Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters, bool? useModalNavigation, bool animated) =>
             RunAsync($"NavigateAsync({name})", async () =>
             {
@@ -111,10 +109,8 @@ namespace Prism.Navigation
         /// <summary>A navigation service bound to <paramref name="page"/>, for that page's view model.</summary>
         protected virtual INavigationService CreateNavigationService(Page page)
         {
-            var service = _container.Resolve(typeof(INavigationService)) as INavigationService;
-            if (!(service is IPageAware pageAware))
-                pageAware = (IPageAware)(service = new PageNavigationService(_container));
-            pageAware.Page = page;
+            var service = (INavigationService)_container.Resolve(typeof(INavigationService));
+            ((IPageAware)service).Page = page;
             return service;
         }
 

@@ -27,10 +27,6 @@ namespace Prism
         /// <summary>The app's navigation service: bound to no page, it works from the page on top.</summary>
         protected INavigationService NavigationService { get; set; }
 
-        protected PrismApplicationBase() : this(null)
-        {
-        }
-
         protected PrismApplicationBase(IPlatformInitializer platformInitializer)
         {
             _platformInitializer = platformInitializer;
@@ -105,37 +101,14 @@ namespace Prism.DryIoc
             return this;
         }
 
-        public IContainerRegistry Register(Type from, Type to, string name)
-        {
-            Instance.Register(from, to, Reuse.Transient, name);
-            return this;
-        }
-
-        public bool IsRegistered(Type type) => Instance.IsRegistered(type);
-
-        public bool IsRegistered(Type type, string name) => Instance.IsRegistered(type, name);
-
-        public object Resolve(Type type) => Instance.Resolve(type, null, IfUnresolved.Throw, null);
-
-        public object Resolve(Type type, string name) => Instance.Resolve(type, name, IfUnresolved.Throw, null);
+        public object Resolve(Type type) => Instance.Resolve(type, null);
 
         public object Resolve(Type type, params (Type Type, object Instance)[] parameters) =>
-            Instance.Resolve(type, null, IfUnresolved.Throw, parameters.Select(p => p.Instance).ToArray());
-    }
-
-    public static class PrismIocExtensions
-    {
-        /// <summary>The DryIoc container behind Prism's container provider.</summary>
-        public static IContainer GetContainer(this IContainerProvider containerProvider) =>
-            ((IContainerExtension<IContainer>)containerProvider).Instance;
+            Instance.Resolve(type, parameters.Select(p => p.Instance).ToArray());
     }
 
     public abstract class PrismApplication : PrismApplicationBase
     {
-        protected PrismApplication() : this(null)
-        {
-        }
-
         protected PrismApplication(IPlatformInitializer platformInitializer) : base(platformInitializer)
         {
         }

@@ -1,6 +1,6 @@
 // Stand-in for Realm .NET 10.x (not served here): the Realm instance API a session store needs (instance, write
 // transactions, add/upsert by primary key, query, find, remove), written from this app's needs. The data really
-// persists: every realm file is a JSON document <DatabasePath>.json ($HOME/.local/share/cprmeter/default.realm.json
+// persists: every realm file is a JSON document <DatabasePath>.json (default.realm.json in FileSystem.AppDataDirectory
 // by default), written when a write transaction commits and read by the first GetInstance of a process.
 using System;
 using System.Collections;
@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Xamarin.Essentials;
 
 namespace Realms
 {
@@ -17,8 +18,7 @@ namespace Realms
     {
         public RealmConfiguration()
         {
-            var home = Environment.GetEnvironmentVariable("HOME") ?? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            DatabasePath = Path.Combine(home, ".local", "share", "cprmeter", "default.realm");
+            DatabasePath = Path.Combine(FileSystem.AppDataDirectory, "default.realm");
         }
 
         public string DatabasePath { get; }
@@ -175,7 +175,7 @@ namespace Realms
         }
     }
 
-    public sealed class Realm : IDisposable
+    public sealed class Realm
     {
         private Realm(RealmConfiguration config)
         {
@@ -248,9 +248,7 @@ namespace Realms
                 .Select(row => (T)Materialize(typeof(T), row)).ToList().AsQueryable();
         }
 
-        public T Find<T>(string primaryKey) where T : RealmObjectBase => FindByKey<T>(primaryKey);
-
-        private T FindByKey<T>(object primaryKey) where T : RealmObjectBase
+        public T Find<T>(string primaryKey) where T : RealmObjectBase
         {
             var pk = RealmObjectBase.Columns(typeof(T)).FirstOrDefault(c => c.IsPrimaryKey)
                 ?? throw new RealmException($"{typeof(T).Name} does not have a primary key.");
@@ -267,10 +265,6 @@ namespace Realms
                 throw new ArgumentException("The object is not managed by this realm.", nameof(obj));
             }
             obj._row.Remove();
-        }
-
-        public void Dispose()
-        {
         }
 
         // ---- conversions between values and stored tokens ----

@@ -23,8 +23,6 @@ namespace Realms
         /// <summary>False once the object was removed from its realm (or its write was rolled back).</summary>
         public bool IsValid => _row == null || _row.Root == _realm.Store.Root;
 
-        public Realm Realm => _realm;
-
         protected RealmValue GetValue(string propertyName) => new RealmValue(_row[propertyName]);
 
         protected void SetValue(string propertyName, RealmValue val)
@@ -82,7 +80,7 @@ namespace Realms
 
         private static readonly Dictionary<Type, Column[]> _columns = new Dictionary<Type, Column[]>();
 
-        /// <summary>Persisted properties: public, readable, not [Ignored], settable or a list, declared below RealmObjectBase.</summary>
+        /// <summary>Persisted properties: public, readable, settable or a list, declared below RealmObjectBase.</summary>
         internal static Column[] Columns(Type type)
         {
             lock (_columns)
@@ -92,8 +90,8 @@ namespace Realms
                     return cols;
                 }
                 cols = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                    .Where(p => p.DeclaringType != typeof(RealmObjectBase) && p.DeclaringType != typeof(RealmObject) && p.DeclaringType != typeof(EmbeddedObject)
-                        && p.CanRead && p.GetIndexParameters().Length == 0 && p.GetCustomAttribute<IgnoredAttribute>() == null
+                    .Where(p => p.DeclaringType != typeof(RealmObjectBase) && p.DeclaringType != typeof(RealmObject)
+                        && p.CanRead && p.GetIndexParameters().Length == 0
                         && (p.CanWrite || ListElementType(p.PropertyType) != null))
                     .Select(p => new Column
                     {
@@ -173,17 +171,8 @@ namespace Realms
     {
     }
 
-    public class EmbeddedObject : RealmObjectBase
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Property)]
     public class PrimaryKeyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Property)]
-    public class IgnoredAttribute : Attribute
     {
     }
 

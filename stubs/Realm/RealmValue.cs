@@ -17,40 +17,24 @@ namespace Realms
 
         public T As<T>() => IsNull ? default : Token.ToObject<T>();
 
-        public override string ToString() => IsNull ? "<null>" : Token.ToString();
-
         private static RealmValue From(object value) => new RealmValue(value == null ? JValue.CreateNull() : new JValue(value));
 
         public static implicit operator RealmValue(string v) => From(v);
         public static implicit operator RealmValue(int v) => From(v);
-        public static implicit operator RealmValue(long v) => From(v);
         public static implicit operator RealmValue(double v) => From(v);
-        public static implicit operator RealmValue(float v) => From(v);
         public static implicit operator RealmValue(byte v) => From(v);
         public static implicit operator RealmValue(short v) => From(v);
         public static implicit operator RealmValue(bool v) => From(v);
         public static implicit operator RealmValue(byte[] v) => From(v);
         public static implicit operator RealmValue(DateTimeOffset v) => From(v);
-        public static implicit operator RealmValue(int? v) => From(v);
-        public static implicit operator RealmValue(long? v) => From(v);
-        public static implicit operator RealmValue(double? v) => From(v);
-        public static implicit operator RealmValue(bool? v) => From(v);
-        public static implicit operator RealmValue(DateTimeOffset? v) => From(v);
 
         public static explicit operator string(RealmValue v) => v.As<string>();
         public static explicit operator int(RealmValue v) => v.As<int>();
-        public static explicit operator long(RealmValue v) => v.As<long>();
         public static explicit operator double(RealmValue v) => v.As<double>();
-        public static explicit operator float(RealmValue v) => v.As<float>();
         public static explicit operator byte(RealmValue v) => v.As<byte>();
         public static explicit operator short(RealmValue v) => v.As<short>();
         public static explicit operator bool(RealmValue v) => v.As<bool>();
         public static explicit operator byte[](RealmValue v) => v.As<byte[]>();
         public static explicit operator DateTimeOffset(RealmValue v) => v.As<DateTimeOffset>();
-        public static explicit operator int?(RealmValue v) => v.As<int?>();
-        public static explicit operator long?(RealmValue v) => v.As<long?>();
-        public static explicit operator double?(RealmValue v) => v.As<double?>();
-        public static explicit operator bool?(RealmValue v) => v.As<bool?>();
-        public static explicit operator DateTimeOffset?(RealmValue v) => v.As<DateTimeOffset?>();
     }
 }

@@ -14,19 +14,15 @@ namespace Sharpnado.Tabs
     {
         public static readonly BindableProperty LabelProperty = BindableProperty.Create(nameof(Label), typeof(string), typeof(BottomTabItem), null,
             propertyChanged: (bindable, oldValue, newValue) => ((BottomTabItem)bindable)._label.Text = (string)newValue);
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(BottomTabItem), null,
-            propertyChanged: (bindable, oldValue, newValue) => ((BottomTabItem)bindable)._icon.Source = (ImageSource)newValue);
 
         private readonly Label _label = new Label { HorizontalTextAlignment = TextAlignment.Center, FontSize = 12 };
-        private readonly Image _icon = new Image { HeightRequest = 30 };
 
         public BottomTabItem()
         {
-            Content = new StackLayout { Spacing = 2, Children = { _icon, _label } };
+            Content = new StackLayout { Spacing = 2, Children = { _label } };
         }
 
         public string Label { get => (string)GetValue(LabelProperty); set => SetValue(LabelProperty, value); }
-        public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
     }
 
     public class TabHostView : Grid
@@ -43,12 +39,6 @@ namespace Sharpnado.Tabs
         protected override void OnChildAdded(Element child)
         {
             base.OnChildAdded(child);
-            ArrangeTabs();
-        }
-
-        protected override void OnChildRemoved(Element child, int oldLogicalIndex)
-        {
-            base.OnChildRemoved(child, oldLogicalIndex);
             ArrangeTabs();
         }
 

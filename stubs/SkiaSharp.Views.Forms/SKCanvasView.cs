@@ -2,7 +2,6 @@
 // no platform renderer; the terminal screen drives it through ISKCanvasViewController: it sets the canvas size,
 // paints it into a real SKSurface (written as PNG) and delivers taps as touch events.
 using System;
-using SkiaSharp;
 using Xamarin.Forms;
 
 namespace SkiaSharp.Views.Forms
@@ -42,17 +41,10 @@ namespace SkiaSharp.Views.Forms
         public SKTouchAction ActionType { get; }
 
         public SKPoint Location { get; }
-
-        public bool Handled { get; set; }
-
-        public override string ToString() => $"{{ActionType={ActionType}, Location={Location}, Handled={Handled}}}";
     }
 
     public interface ISKCanvasViewController : IViewController
     {
-        /// <summary>Raised by InvalidateSurface: the canvas wants to be painted again.</summary>
-        event EventHandler SurfaceInvalidated;
-
         void OnPaintSurface(SKPaintSurfaceEventArgs e);
 
         void OnTouch(SKTouchEventArgs e);
@@ -64,8 +56,6 @@ namespace SkiaSharp.Views.Forms
     {
         public static readonly BindableProperty EnableTouchEventsProperty = BindableProperty.Create(nameof(EnableTouchEvents), typeof(bool), typeof(SKCanvasView), false);
 
-        private event EventHandler SurfaceInvalidated;
-
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
         public event EventHandler<SKTouchEventArgs> Touch;
@@ -75,17 +65,14 @@ namespace SkiaSharp.Views.Forms
         /// <summary>The size in pixels of the last surface painted (empty until the screen sets it).</summary>
         public SKSize CanvasSize { get; private set; }
 
-        public void InvalidateSurface() => SurfaceInvalidated?.Invoke(this, EventArgs.Empty);
+        // The screen paints the canvas when it is tapped, not when it is invalidated.
+        public void InvalidateSurface()
+        {
+        }
 
         protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e) => PaintSurface?.Invoke(this, e);
 
         protected virtual void OnTouch(SKTouchEventArgs e) => Touch?.Invoke(this, e);
-
-        event EventHandler ISKCanvasViewController.SurfaceInvalidated
-        {
-            add => SurfaceInvalidated += value;
-            remove => SurfaceInvalidated -= value;
-        }
 
         void ISKCanvasViewController.OnPaintSurface(SKPaintSurfaceEventArgs e) => OnPaintSurface(e);
 

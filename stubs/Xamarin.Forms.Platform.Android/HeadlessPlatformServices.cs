@@ -1,10 +1,9 @@
 // Stand-in for Xamarin.Forms.Platform.Android's platform services (no Android here): the IPlatformServices that
-// Forms.Init installs, run on the MainLoop, and page alerts/action sheets held for the terminal screen to answer.
+// Forms.Init installs, run on the MainLoop, and page alerts held for the terminal screen to answer.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -16,7 +15,6 @@ namespace Xamarin.Forms.Platform.Android
 {
     public sealed class HeadlessPlatformServices : IPlatformServices
     {
-        static readonly HttpClient Http = new HttpClient();
         readonly MainLoop _loop;
 
         public HeadlessPlatformServices(MainLoop loop)
@@ -136,18 +134,19 @@ namespace Xamarin.Forms.Platform.Android
 
         public Color GetNamedColor(string name) => Color.Default;
 
-        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-        {
-            var response = await Http.GetAsync(uri, cancellationToken).ConfigureAwait(false);
-            response.EnsureSuccessStatusCode();
-            return await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
-        }
+        // No image is loaded from a URI in the app.
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
 
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("Isolated storage is not available headless.");
 
-        public void OpenUriAction(Uri uri) => Headless.Notify?.Invoke("Opened " + uri);
+        // Nothing in the app opens links or quits through Forms.
+        public void OpenUriAction(Uri uri)
+        {
+        }
 
-        public void QuitApplication() => Headless.Notify?.Invoke("Application quit");
+        public void QuitApplication()
+        {
+        }
 
         sealed class LoopTicker : Ticker
         {
@@ -178,15 +177,14 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    // A page alert or action sheet waiting for the user; the terminal screen shows it over the page.
+    // A page alert waiting for the user; the terminal screen shows it over the page.
     public sealed class HeadlessDialog
     {
         readonly Action<int> _answer;
 
-        internal HeadlessDialog(string kind, Page page, string title, string message, IList<string> buttons, int cancelIndex, Action<int> answer)
+        internal HeadlessDialog(string kind, string title, string message, IList<string> buttons, int cancelIndex, Action<int> answer)
         {
             Kind = kind;
-            Page = page;
             Title = title;
             Message = message;
             Buttons = buttons.ToArray();
@@ -195,7 +193,6 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public string Kind { get; }
-        public Page Page { get; }
         public string Title { get; }
         public string Message { get; }
         public IReadOnlyList<string> Buttons { get; }
@@ -216,9 +213,6 @@ namespace Xamarin.Forms.Platform.Android
         // Pending page alerts, oldest first.
         public static List<HeadlessDialog> Dialogs { get; } = new List<HeadlessDialog>();
 
-        // Where platform messages (opened links, quit) go; the terminal screen replaces it.
-        public static Action<string> Notify { get; set; } = Console.WriteLine;
-
         public static void Install(MainLoop loop)
         {
             loop = loop ?? MainLoop.Current ?? new MainLoop();
@@ -229,7 +223,6 @@ namespace Xamarin.Forms.Platform.Android
             Dialogs.Clear();
 
             MessagingCenter.Unsubscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, args) =>
             {
                 var buttons = new List<string>();
@@ -237,22 +230,8 @@ namespace Xamarin.Forms.Platform.Android
                     buttons.Add(args.Accept);
                 if (args.Cancel != null)
                     buttons.Add(args.Cancel);
-                Dialogs.Add(new HeadlessDialog("Alert", page, args.Title, args.Message, buttons, buttons.Count - 1,
+                Dialogs.Add(new HeadlessDialog("Alert", args.Title, args.Message, buttons, buttons.Count - 1,
                     i => args.SetResult(i == 0 && args.Accept != null)));
-            });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (page, args) =>
-            {
-                var buttons = (args.Buttons ?? Enumerable.Empty<string>()).Where(b => b != null).ToList();
-                if (args.Destruction != null)
-                    buttons.Add(args.Destruction);
-                var cancelIndex = -1;
-                if (args.Cancel != null)
-                {
-                    buttons.Add(args.Cancel);
-                    cancelIndex = buttons.Count - 1;
-                }
-                Dialogs.Add(new HeadlessDialog("Action sheet", page, args.Title, null, buttons, cancelIndex,
-                    i => args.SetResult(i >= 0 && i < buttons.Count ? buttons[i] : args.Cancel)));
             });
         }
 

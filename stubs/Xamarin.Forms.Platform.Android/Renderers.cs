@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Android.Content;
-using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Widget;
 using AView = Android.Views.View;
@@ -99,9 +98,6 @@ namespace Xamarin.Forms.Platform.Android
     {
         public FormsEditText(Context context) : base(context)
         {
-            // The platform's underlined text-field background.
-            Background = new Drawable("edit_text_material");
-            LayoutParameters = new AViewGroup.LayoutParams(AViewGroup.LayoutParams.MatchParent, AViewGroup.LayoutParams.WrapContent);
         }
     }
 
@@ -116,8 +112,6 @@ namespace Xamarin.Forms.Platform.Android
             base.OnElementChanged(e);
             if (Control == null)
                 SetNativeControl(new FormsEditText(Context));
-            if (e.NewElement != null)
-                Control.Text = e.NewElement.Text;
         }
     }
 
@@ -132,8 +126,6 @@ namespace Xamarin.Forms.Platform.Android
             base.OnElementChanged(e);
             if (Control == null)
                 SetNativeControl(new FormsEditText(Context));
-            if (e.NewElement != null)
-                Control.Text = e.NewElement.Text;
         }
     }
 

@@ -29,7 +29,6 @@ namespace Zalrevel.Ble.Constants.Enums
     /// </summary>
     public enum FirmwareUpdateState
     {
-        Unknown,
         UpToDate,
         UpdateAvailable,
         UpdateNeeded
@@ -69,7 +68,6 @@ namespace Zalrevel.Ble.ServiceDefinitions.Session
 
     public class EpisodeDuration
     {
-        public long DurationMs { get; set; }
     }
 }
 

@@ -49,7 +49,7 @@ namespace Zalrevel.Ble
                 return (s.ToSummary(spec, i, records), records);
             }).ToList();
             _failInstalls = spec.FailInstalls;
-            _dropsLeft = spec.DropAfterSeconds > 0 ? spec.Drops : 0;
+            _dropsLeft = spec.DropAfterSeconds > 0 ? 1 : 0;
         }
 
         public string Id { get; }

@@ -18,14 +18,12 @@ namespace Zalrevel.Ble.Firmware
         {
             Assembly = assembly;
             ZipName = zipName;
-            PackageType = packageType;
             Version = version;
             CompatibleDeviceTypes = new[] { deviceType };
         }
 
         public Assembly Assembly { get; }
         public string ZipName { get; }
-        public FirmwarePackageType PackageType { get; }
         public Version Version { get; }
         public IReadOnlyList<ZalrevelDeviceType> CompatibleDeviceTypes { get; }
 

@@ -1,5 +1,5 @@
 // Stand-in for Zalrevel.Ble (not served here): the simulated meters' file format (README.md), read with
-// System.Text.Json. Summary counts left out of the file are computed from the session's records.
+// System.Text.Json. The summary counts are computed from the session's records.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,11 +23,7 @@ namespace Zalrevel.Ble
 
         public static List<MeterSpec> Read(string path)
         {
-            var text = File.ReadAllText(path);
-            var meters = text.TrimStart().StartsWith("[")
-                ? JsonSerializer.Deserialize<List<MeterSpec>>(text, Options)
-                : JsonSerializer.Deserialize<MetersFile>(text, Options)?.Meters;
-            return meters ?? new List<MeterSpec>();
+            return JsonSerializer.Deserialize<MetersFile>(File.ReadAllText(path), Options)?.Meters ?? new List<MeterSpec>();
         }
     }
 
@@ -42,7 +38,6 @@ namespace Zalrevel.Ble
         public bool HasAedLinkService { get; set; }
         public int FailInstalls { get; set; }
         public int DropAfterSeconds { get; set; }
-        public int Drops { get; set; } = 1;
         public int FailReconnects { get; set; }
         public List<SessionSpec> Sessions { get; set; } = new List<SessionSpec>();
     }
@@ -53,11 +48,6 @@ namespace Zalrevel.Ble
         public int? EpisodeId { get; set; }
         public DateTimeOffset Start { get; set; }
         public DateTimeOffset? Stop { get; set; }
-        public short? Total { get; set; }
-        public short? CorrectRelease { get; set; }
-        public short? AdequateDepth { get; set; }
-        public short? AdequateRate { get; set; }
-        public short? Ventilations { get; set; }
         public List<RecordSpec> Records { get; set; } = new List<RecordSpec>();
 
         public List<CprMeterSessionFileRecord> ToRecords() => Records.Select(r =>
@@ -72,8 +62,8 @@ namespace Zalrevel.Ble
                 PeakForce = r.PeakForce,
                 Rate = r.Rate,
                 HandPosition = r.Hand,
-                TimeToPeakMs = r.TimeToPeak ?? cycle / 4,
-                TimeToStopMs = r.TimeToStop ?? cycle / 2
+                TimeToPeakMs = cycle / 4,
+                TimeToStopMs = cycle / 2
             };
         }).ToList();
 
@@ -100,12 +90,11 @@ namespace Zalrevel.Ble
                 StartTime = (short)(first / 1000),
                 StopTime = (short)(lengthMs / 1000),
                 CompressionInactivityPercent = (byte)Math.Min(100, Math.Round(inactiveMs * 100.0 / lengthMs)),
-                NumCompressionTotal = Total ?? (short)records.Count,
-                NumCompressionCorrectRelease = CorrectRelease ?? (short)records.Count(r => r.ReleaseDepthMm <= 5),
-                NumCompressionAdequateDepth = AdequateDepth ?? (short)records.Count(r => r.DepthMm >= 50 && r.DepthMm <= 60),
-                NumCompressionAdequateRate = AdequateRate ?? (short)records.Count(r => r.Rate >= 100 && r.Rate <= 120),
-                NumCompressionWithRateInfo = (short)records.Count(r => r.Rate > 0),
-                NumVentilations = Ventilations ?? 0
+                NumCompressionTotal = (short)records.Count,
+                NumCompressionCorrectRelease = (short)records.Count(r => r.ReleaseDepthMm <= 5),
+                NumCompressionAdequateDepth = (short)records.Count(r => r.DepthMm >= 50 && r.DepthMm <= 60),
+                NumCompressionAdequateRate = (short)records.Count(r => r.Rate >= 100 && r.Rate <= 120),
+                NumCompressionWithRateInfo = (short)records.Count(r => r.Rate > 0)
             };
             summary.SummaryDataFile = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(summary));
             return summary;
@@ -121,7 +110,5 @@ namespace Zalrevel.Ble
         public double PeakForce { get; set; }
         public int Rate { get; set; }
         public int Hand { get; set; }
-        public int? TimeToPeak { get; set; }
-        public int? TimeToStop { get; set; }
     }
 }

@@ -17,11 +17,10 @@ namespace Zalrevel.Ble
         public const string DevicesFileVariable = "CPRMETER_DEVICES";
 
         private static bool _isBluetoothOn = true;
+        private static int _bluetoothOffCount;
         private readonly object _lock = new object();
-        private readonly List<Device> _found = new List<Device>();
         private List<Device> _meters = new List<Device>();
         private string _loadedKey;
-        private int _scan;
 
         public static Scanner Instance { get; } = new Scanner();
 
@@ -38,8 +37,7 @@ namespace Zalrevel.Ble
                 _isBluetoothOn = value;
                 if (!value)
                 {
-                    Instance.StopScan();
-                    Instance.ClearFound();
+                    _bluetoothOffCount++;
                     foreach (var device in Instance.KnownDevices())
                     {
                         device.Drop(true);
@@ -49,59 +47,15 @@ namespace Zalrevel.Ble
         }
 
         /// <summary>
-        /// The meters found by the running or last scan (cleared when a scan starts or Bluetooth goes off).
-        /// </summary>
-        public IReadOnlyList<Device> Devices
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return _found.ToArray();
-                }
-            }
-        }
-
-        /// <summary>
-        /// Starts a scan: each meter of the file is found about 100 ms after the previous one.
-        /// Does nothing while Bluetooth is off.
-        /// </summary>
-        public void StartScan()
-        {
-            StopScan();
-            ClearFound();
-            if (!IsBluetoothOn)
-            {
-                return;
-            }
-
-            List<Device> meters = KnownDevices();
-            int scan;
-            lock (_lock)
-            {
-                scan = ++_scan;
-            }
-
-            _ = FindAsync(meters, scan);
-        }
-
-        public void StopScan()
-        {
-            lock (_lock)
-            {
-                _scan++;
-            }
-        }
-
-        /// <summary>
-        /// Scans for the given time and returns what was found.
+        /// Scans for the given time and returns the meters of the file; nothing when Bluetooth is off
+        /// at the start or goes off during the scan.
         /// </summary>
         public async Task<IReadOnlyList<Device>> ScanAsync(int durationMs = 1000)
         {
-            StartScan();
+            var offCount = _bluetoothOffCount;
+            var meters = IsBluetoothOn ? KnownDevices() : new List<Device>();
             await Task.Delay(durationMs);
-            StopScan();
-            return Devices;
+            return offCount == _bluetoothOffCount ? meters : new List<Device>();
         }
 
         /// <summary>
@@ -128,31 +82,6 @@ namespace Zalrevel.Ble
                 }
 
                 await Task.Delay(100);
-            }
-        }
-
-        private void ClearFound()
-        {
-            lock (_lock)
-            {
-                _found.Clear();
-            }
-        }
-
-        private async Task FindAsync(List<Device> meters, int scan)
-        {
-            foreach (var device in meters)
-            {
-                await Task.Delay(100);
-                lock (_lock)
-                {
-                    if (scan != _scan || !IsBluetoothOn)
-                    {
-                        return;
-                    }
-
-                    _found.Add(device);
-                }
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Zalrevel.Dfu (the meter maker's DFU library, not served here): one running firmware transfer.
-// Task completes when the transfer ends (faults when it fails); Progress runs 0..100.
+// Task completes when the transfer ends (faults when it fails); ProgressChanged reports 0..100.
 using System;
 using System.Threading.Tasks;
 
@@ -8,18 +8,14 @@ namespace Zalrevel.Dfu
     public class SharedDfuInstallation
     {
         private readonly TaskCompletionSource<bool> _completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-        private int _progress;
 
         public Task Task => _completion.Task;
-
-        public int Progress => _progress;
 
         public event EventHandler<int> ProgressChanged;
 
         public void ReportProgress(int percent)
         {
-            _progress = Math.Max(0, Math.Min(100, percent));
-            ProgressChanged?.Invoke(this, _progress);
+            ProgressChanged?.Invoke(this, Math.Max(0, Math.Min(100, percent)));
         }
 
         public void Complete()

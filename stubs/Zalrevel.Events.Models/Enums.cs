@@ -29,7 +29,6 @@ namespace Zalrevel.Events.Models.Enums
     public enum DeviceType
     {
         Unknown,
-        MobilePhone,
-        Tablet
+        MobilePhone
     }
 }

@@ -1,19 +1,14 @@
 // Stand-in for Zalrevel.Life.Charts (the meter maker's chart library, not served here): axis points and
 // data, and the shared time window of the timeline charts, written from the app's models and TimelinePage.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using Zalrevel.Life.Charts.Abstractions;
-using Zalrevel.Life.Charts.Interfaces;
 
 namespace Zalrevel.Life.Charts.Interfaces
 {
-    public interface ITimeWindow : INotifyPropertyChanged
+    /// <summary>DeviceModel imports this namespace and uses nothing in it; the interface keeps the namespace.</summary>
+    public interface ITimeWindow
     {
-        DateTime From { get; }
-        DateTime To { get; }
-        DateTime CenterTime { get; }
-        void Set(DateTime from, DateTime to);
     }
 }
 
@@ -21,42 +16,11 @@ namespace Zalrevel.Life.Charts.Abstractions
 {
     public interface IAxisData
     {
-        IList<AxisPoint> Points { get; }
     }
 
-    /// <summary>
-    /// A chart series that may be filled from one thread while another reads it; readers get a copy.
-    /// </summary>
+    /// <summary>A chart series; the app's models hold them but nothing fills or reads them.</summary>
     public class AsyncSafeChartData
     {
-        private readonly List<AxisPoint> _points = new List<AxisPoint>();
-
-        public void Add(AxisPoint point)
-        {
-            lock (_points)
-            {
-                _points.Add(point);
-            }
-        }
-
-        public void Clear()
-        {
-            lock (_points)
-            {
-                _points.Clear();
-            }
-        }
-
-        public IReadOnlyList<AxisPoint> Points
-        {
-            get
-            {
-                lock (_points)
-                {
-                    return _points.ToArray();
-                }
-            }
-        }
     }
 }
 
@@ -66,12 +30,7 @@ namespace Zalrevel.Life.Charts
     {
         public AxisPoint(DateTime time)
         {
-            Time = time;
         }
-
-        public DateTime Time { get; }
-
-        public double Value { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -83,14 +42,12 @@ namespace Zalrevel.Life.Charts
 
     public class AxisData : IAxisData
     {
-        public IList<AxisPoint> Points { get; } = new List<AxisPoint>();
     }
 
     /// <summary>
-    /// The visible time window shared by the charts of one page. Set moves the window; setting
-    /// CenterTime moves it and keeps its width.
+    /// The visible time window shared by the charts of one page. Set moves the window.
     /// </summary>
-    public class FixedCanvasSynchronisationContext : ITimeWindow
+    public class FixedCanvasSynchronisationContext : INotifyPropertyChanged
     {
         private DateTime _from;
         private DateTime _to;
@@ -101,15 +58,7 @@ namespace Zalrevel.Life.Charts
 
         public DateTime To => _to;
 
-        public DateTime CenterTime
-        {
-            get => _from + TimeSpan.FromTicks((_to - _from).Ticks / 2);
-            set
-            {
-                var half = TimeSpan.FromTicks((_to - _from).Ticks / 2);
-                Set(value - half, value + half);
-            }
-        }
+        public DateTime CenterTime => _from + TimeSpan.FromTicks((_to - _from).Ticks / 2);
 
         public void Set(DateTime from, DateTime to)
         {

@@ -4,7 +4,5 @@ namespace Zalrevel.LifeDesign.XamarinQcpr.Components.Common
 {
     public class Limits
     {
-        public double Lower { get; set; }
-        public double Upper { get; set; }
     }
 }

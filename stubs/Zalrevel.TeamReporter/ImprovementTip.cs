@@ -4,6 +4,5 @@ namespace Zalrevel.TeamReporter.SummaryVideoLabelCreator.Improvement
 {
     public class ImprovementTip
     {
-        public string Text { get; set; }
     }
 }

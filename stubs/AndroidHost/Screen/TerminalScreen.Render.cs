@@ -1,7 +1,6 @@
 // Stand-in for the Android renderers (no Android here): walks the shown Xamarin.Forms page and writes its texts,
-// images and numbered controls; stand-in controls (InputKit CheckBox, Sharpnado tabs, SKCanvasView) are found by name.
+// images and numbered controls, with the stand-in controls (InputKit CheckBox, Sharpnado tabs, SKCanvasView).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -10,9 +9,12 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
+using Sharpnado.Tabs;
 using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using InputKitCheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 
 namespace AndroidHost
 {
@@ -70,8 +72,6 @@ namespace AndroidHost
             {
                 if (page is NavigationPage navigation && navigation.CurrentPage != null)
                     page = navigation.CurrentPage;
-                else if (page is FlyoutPage flyout && flyout.Detail != null)
-                    page = flyout.Detail;
                 else
                     return page;
             }
@@ -95,30 +95,8 @@ namespace AndroidHost
 
         void RenderPage(Page page)
         {
-            var content = page;
-            if (page is TabbedPage tabbed)
-            {
-                content = tabbed.CurrentPage ?? tabbed;
-                Line("=== " + Title(content) + " ===");
-                foreach (var child in tabbed.Children.ToList())
-                    AddControl(child == tabbed.CurrentPage ? "tab*" : "tab", Title(child), false, _ =>
-                    {
-                        tabbed.CurrentPage = child;
-                        return Done;
-                    });
-                while (content is NavigationPage navigation && navigation.CurrentPage != null)
-                    content = navigation.CurrentPage;
-            }
-            else
-                Line("=== " + Title(page) + " ===");
-            foreach (var item in content.ToolbarItems.ToList())
-                AddControl("toolbar", item.Text, !item.IsEnabled, _ =>
-                {
-                    ((IMenuItemController)item).Activate();
-                    return Done;
-                });
-            if (!(content is TabbedPage))
-                VisitChildren(content, false, false);
+            Line("=== " + Title(page) + " ===");
+            VisitChildren(page, false, false);
         }
 
         static string Title(Page page) => string.IsNullOrWhiteSpace(page.Title) ? page.GetType().Name : page.Title;
@@ -164,27 +142,9 @@ namespace AndroidHost
                 case ItemsView items:
                     VisitItems(items, controlsOnly, blocked);
                     return;
-                case ListView list:
-                    VisitList(list, blocked);
+                case TabHostView tabs:
+                    VisitTabs(tabs, controlsOnly, blocked);
                     return;
-            }
-            if (IsType(element, "ViewSwitcher") && GetProperty(element, "SelectedIndex") is int shown)
-            {
-                var children = Children(element);
-                if (shown >= 0 && shown < children.Count)
-                    Visit(children[shown], controlsOnly, blocked);
-                return;
-            }
-            if (IsType(element, "TabHostView"))
-            {
-                VisitTabs(element, controlsOnly, blocked);
-                return;
-            }
-            if (element.GetType().Name.Contains("ProgressBar") && (GetProperty(element, "BarValue") ?? GetProperty(element, "Progress")) is double value)
-            {
-                if (!controlsOnly)
-                    Line("(progress " + Math.Round(value * 100) + "%)");
-                return;
             }
             VisitChildren(element, controlsOnly, blocked);
         }
@@ -217,16 +177,6 @@ namespace AndroidHost
                         return Done;
                     });
                     return true;
-                case ImageButton imageButton:
-                    AddControl("button", imageButton.Source == null ? "" : ImageText(imageButton.Source), blocked, _ =>
-                    {
-                        ((IButtonController)imageButton).SendClicked();
-                        return Done;
-                    });
-                    return true;
-                case SearchBar search:
-                    AddInput("search", search, search.Text, search.Placeholder, false, blocked, () => search.OnSearchButtonPressed());
-                    return true;
                 case Entry entry:
                     AddInput("entry", entry, entry.Text, entry.Placeholder, entry.IsPassword, blocked, () => ((IEntryController)entry).SendCompleted());
                     return true;
@@ -247,50 +197,18 @@ namespace AndroidHost
                         return Done;
                     });
                     return true;
-                case Picker picker:
-                    var pickerItems = picker.Items.ToList();
-                    var pickerControl = AddControl("picker", picker.SelectedIndex >= 0 && picker.SelectedIndex < pickerItems.Count ? pickerItems[picker.SelectedIndex] : "<" + picker.Title + ">", blocked, _ =>
+                case SKCanvasView canvas:
+                    var size = CanvasSize(canvas);
+                    var number = _building.Count + 1;
+                    AddControl("canvas", size.Width + "x" + size.Height, blocked, args => Task.FromResult(TapCanvas(canvas, number, args)));
+                    return true;
+                case InputKitCheckBox box:
+                    AddControl(box.IsChecked ? "checkbox on" : "checkbox off", "", blocked, _ =>
                     {
-                        if (pickerItems.Count > 0)
-                            picker.SelectedIndex = (picker.SelectedIndex + 1) % pickerItems.Count;
+                        RunGestures(box);
                         return Done;
                     });
-                    pickerControl.Type = text =>
-                    {
-                        var index = pickerItems.FindIndex(i => string.Equals(i, text, StringComparison.OrdinalIgnoreCase));
-                        if (index < 0)
-                            return "No choice '" + text + "': " + string.Join(", ", pickerItems);
-                        picker.SelectedIndex = index;
-                        return null;
-                    };
                     return true;
-                case Slider slider:
-                    AddNumber("slider", slider.Value, blocked, v => slider.Value = v);
-                    return true;
-                case Stepper stepper:
-                    AddNumber("stepper", stepper.Value, blocked, v => stepper.Value = v);
-                    return true;
-            }
-            var canvas = view.GetType().GetInterfaces().FirstOrDefault(i => i.Name == "ISKCanvasViewController");
-            if (canvas != null)
-            {
-                var size = CanvasSize(view);
-                var number = _building.Count + 1;
-                AddControl("canvas", size.Width + "x" + size.Height, blocked, args => Task.FromResult(TapCanvas(view, canvas, number, args)));
-                return true;
-            }
-            if (IsType(view, "CheckBox") && view.GetType().Namespace?.StartsWith("Plugin.InputKit", StringComparison.Ordinal) == true)
-            {
-                var isChecked = GetProperty(view, "IsChecked") as bool? == true;
-                AddControl(isChecked ? "checkbox on" : "checkbox off", GetProperty(view, "Text") as string ?? "", blocked, _ =>
-                {
-                    var before = GetProperty(view, "IsChecked");
-                    RunGestures(view);
-                    if (Equals(before, GetProperty(view, "IsChecked")))
-                        view.GetType().GetProperty("IsChecked")?.SetValue(view, !isChecked);
-                    return Done;
-                });
-                return true;
             }
             return false;
         }
@@ -311,40 +229,28 @@ namespace AndroidHost
             };
         }
 
-        void AddNumber(string kind, double value, bool blocked, Action<double> set)
+        void VisitTabs(TabHostView host, bool controlsOnly, bool blocked)
         {
-            var control = AddControl(kind, value.ToString(CultureInfo.InvariantCulture), blocked, null);
-            control.Type = text =>
-            {
-                if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number))
-                    return "Not a number: " + text;
-                set(number);
-                return null;
-            };
-        }
-
-        void VisitTabs(Element host, bool controlsOnly, bool blocked)
-        {
-            var selected = GetProperty(host, "SelectedIndex") as int? ?? -1;
+            var selected = host.SelectedIndex;
             var index = 0;
             foreach (var child in Children(host))
             {
-                if (!IsType(child, "TabItem"))
+                if (!(child is TabItem tab))
                 {
                     Visit(child, controlsOnly, blocked);
                     continue;
                 }
                 var tabIndex = index++;
-                if (child is VisualElement visual && !visual.IsVisible)
+                if (!tab.IsVisible)
                     continue;
-                var label = GetProperty(child, "Label") as string;
+                var label = (tab as BottomTabItem)?.Label;
                 if (string.IsNullOrEmpty(label))
-                    label = Summary(child);
+                    label = Summary(tab);
                 if (string.IsNullOrEmpty(label))
-                    label = child.GetType().Name;
+                    label = tab.GetType().Name;
                 AddControl(tabIndex == selected ? "tab*" : "tab", label, blocked, _ =>
                 {
-                    host.GetType().GetProperty("SelectedIndex")?.SetValue(host, tabIndex);
+                    host.SelectedIndex = tabIndex;
                     return Done;
                 });
             }
@@ -352,65 +258,30 @@ namespace AndroidHost
 
         void VisitItems(ItemsView items, bool controlsOnly, bool blocked)
         {
-            if (items is StructuredItemsView structured)
-                VisitHeader(structured.Header, controlsOnly, blocked);
             var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            if (source.Count == 0)
-            {
-                VisitHeader(items.EmptyView, controlsOnly, blocked);
-            }
-            var grouped = items is GroupableItemsView groupable && groupable.IsGrouped;
             var views = _itemViews.GetOrCreateValue(items);
             var used = new HashSet<object>();
-            foreach (var entry in source)
+            foreach (var item in source)
             {
-                var members = grouped && entry is IEnumerable group && !(entry is string) ? group.Cast<object>().ToList() : new List<object> { entry };
-                if (grouped)
+                var view = ItemView(items, items.ItemTemplate, item, views, used);
+                if (view is VisualElement visual && !visual.IsVisible)
+                    continue;
+                var selectable = items as SelectableItemsView;
+                var selected = selectable?.SelectionMode == SelectionMode.Single && Equals(selectable.SelectedItem, item);
+                var itemBlocked = blocked || (view is VisualElement itemVisual && (!itemVisual.IsEnabled || itemVisual.InputTransparent));
+                AddControl(selected ? "item*" : "item", view != null ? Summary(view) : item?.ToString(), itemBlocked, _ =>
                 {
-                    var header = ItemView(items, ((GroupableItemsView)items).GroupHeaderTemplate, entry, views, used);
-                    if (!controlsOnly)
-                        Line(header != null ? Summary(header) : entry?.ToString());
-                }
-                foreach (var item in members)
-                {
-                    var view = ItemView(items, items.ItemTemplate, item, views, used);
-                    if (view is VisualElement visual && !visual.IsVisible)
-                        continue;
-                    var selectable = items as SelectableItemsView;
-                    var selected = selectable != null && (selectable.SelectionMode == SelectionMode.Single ? Equals(selectable.SelectedItem, item)
-                        : selectable.SelectionMode == SelectionMode.Multiple && selectable.SelectedItems != null && selectable.SelectedItems.Contains(item));
-                    var itemBlocked = blocked || (view is VisualElement itemVisual && (!itemVisual.IsEnabled || itemVisual.InputTransparent));
-                    AddControl(selected ? "item*" : "item", view != null ? Summary(view) : item?.ToString(), itemBlocked, _ =>
-                    {
-                        if (selectable?.SelectionMode == SelectionMode.Single)
-                            selectable.SelectedItem = item;
-                        else if (selectable?.SelectionMode == SelectionMode.Multiple)
-                        {
-                            var list = selectable.SelectedItems.ToList();
-                            if (!list.Remove(item))
-                                list.Add(item);
-                            selectable.SelectedItems = list;
-                        }
-                        if (view is View itemView)
-                            RunGestures(itemView);
-                        return Done;
-                    });
-                    if (view != null)
-                        VisitChildren(view, true, itemBlocked);
-                }
+                    if (selectable?.SelectionMode == SelectionMode.Single)
+                        selectable.SelectedItem = item;
+                    if (view is View itemView)
+                        RunGestures(itemView);
+                    return Done;
+                });
+                if (view != null)
+                    VisitChildren(view, true, itemBlocked);
             }
             foreach (var stale in views.Keys.Where(k => !used.Contains(k)).ToList())
                 views.Remove(stale);
-            if (items is StructuredItemsView footer)
-                VisitHeader(footer.Footer, controlsOnly, blocked);
-        }
-
-        void VisitHeader(object header, bool controlsOnly, bool blocked)
-        {
-            if (header is View view)
-                Visit(view, controlsOnly, blocked);
-            else if (header != null && !controlsOnly)
-                Line(header.ToString());
         }
 
         // The view a renderer would build for an item: the template's content bound to the item, kept per item.
@@ -418,55 +289,16 @@ namespace AndroidHost
         {
             if (template == null || item == null)
                 return null;
-            if (template is DataTemplateSelector selector)
-                template = selector.SelectTemplate(item, owner);
             used.Add(item);
             if (views.TryGetValue(item, out var existing))
                 return existing;
-            var content = template?.CreateContent();
-            Element element = content as View ?? content as Cell as Element;
+            var element = template.CreateContent() as View;
             if (element == null)
                 return null;
             element.BindingContext = item;
             element.Parent = owner;
             views[item] = element;
             return element;
-        }
-
-        void VisitList(ListView list, bool blocked)
-        {
-            var views = _itemViews.GetOrCreateValue(list);
-            var used = new HashSet<object>();
-            var index = 0;
-            foreach (var item in list.ItemsSource?.Cast<object>().ToList() ?? new List<object>())
-            {
-                var row = index++;
-                var cell = ItemView(list, list.ItemTemplate, item, views, used) as Cell;
-                string text;
-                if (cell is ViewCell viewCell && viewCell.View != null)
-                    text = Summary(viewCell.View);
-                else if (cell is TextCell textCell)
-                    text = string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t)));
-                else
-                    text = item?.ToString();
-                AddControl(Equals(list.SelectedItem, item) ? "item*" : "item", text, blocked || (cell != null && !cell.IsEnabled), _ =>
-                {
-                    var notify = typeof(ListView).GetMethod("NotifyRowTapped", AnyInstance, null, new[] { typeof(int), typeof(Cell) }, null);
-                    try
-                    {
-                        notify?.Invoke(list, new object[] { row, cell });
-                    }
-                    catch (TargetInvocationException)
-                    {
-                        notify = null;
-                    }
-                    if (notify == null)
-                        list.SelectedItem = item;
-                    return Done;
-                });
-                if (cell is ViewCell withView && withView.View != null)
-                    VisitChildren(withView.View, true, blocked);
-            }
         }
 
         static bool IsTap(IGestureRecognizer gesture) => gesture is TapGestureRecognizer || gesture is ClickGestureRecognizer;
@@ -526,15 +358,7 @@ namespace AndroidHost
                         images.Add(ImageText(image.Source));
                     return;
                 case ItemsView _:
-                case ListView _:
                     return;
-            }
-            if (IsType(element, "ViewSwitcher") && GetProperty(element, "SelectedIndex") is int shown)
-            {
-                var children = Children(element);
-                if (shown >= 0 && shown < children.Count)
-                    Collect(children[shown], texts, images);
-                return;
             }
             foreach (var child in Children(element))
                 Collect(child, texts, images);
@@ -553,15 +377,6 @@ namespace AndroidHost
             string name = null;
             switch (source)
             {
-                case FileImageSource file:
-                    name = file.File;
-                    break;
-                case UriImageSource uri:
-                    name = uri.Uri?.ToString();
-                    break;
-                case FontImageSource font:
-                    name = "glyph " + font.Glyph;
-                    break;
                 case StreamImageSource stream:
                     name = FindName(stream.Stream, 0);
                     break;
@@ -605,20 +420,19 @@ namespace AndroidHost
         }
 
         // tap N: paint into a real surface and save it as a PNG; tap N x y: a Pressed touch at that pixel.
-        string TapCanvas(View view, Type controller, int number, string[] args)
+        string TapCanvas(SKCanvasView view, int number, string[] args)
         {
             var size = CanvasSize(view);
             if (view.Width <= 0 || view.Height <= 0)
                 view.Layout(new Rectangle(0, 0, size.Width, size.Height));
-            controller.GetMethod("SetCanvasSize").Invoke(view, new object[] { new SKSize(size.Width, size.Height) });
+            var controller = (ISKCanvasViewController)view;
+            controller.SetCanvasSize(new SKSize(size.Width, size.Height));
             if (args.Length == 0)
             {
                 var info = new SKImageInfo(size.Width, size.Height, SKImageInfo.PlatformColorType, SKAlphaType.Premul);
                 using (var surface = SKSurface.Create(info))
                 {
-                    var paint = controller.GetMethod("OnPaintSurface");
-                    var argsType = paint.GetParameters()[0].ParameterType;
-                    paint.Invoke(view, new[] { Construct(argsType, new Dictionary<Type, object> { [typeof(SKSurface)] = surface, [typeof(SKImageInfo)] = info }) });
+                    controller.OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
                     surface.Canvas.Flush();
                     var home = Environment.GetEnvironmentVariable("HOME") ?? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
                     var path = Path.Combine(home, "screen-canvas-" + number + ".png");
@@ -633,56 +447,8 @@ namespace AndroidHost
             if (args.Length != 2 || !float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
                 || !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
                 return "Usage: tap N (save the canvas) or tap N x y (touch it)";
-            var touch = controller.GetMethod("OnTouch");
-            var touchType = touch.GetParameters()[0].ParameterType;
-            var point = new SKPoint(x, y);
-            var touchArgs = Construct(touchType, new Dictionary<Type, object> { [typeof(SKPoint)] = point, [typeof(long)] = 1L, [typeof(bool)] = true });
-            SetIfDifferent(touchArgs, "Location", point);
-            var action = touchType.GetProperty("ActionType")?.PropertyType;
-            if (action != null && action.IsEnum)
-                SetIfDifferent(touchArgs, "ActionType", Enum.Parse(action, "Pressed"));
-            touch.Invoke(view, new[] { touchArgs });
+            controller.OnTouch(new SKTouchEventArgs(SKTouchAction.Pressed, new SKPoint(x, y)));
             return null;
-        }
-
-        // Builds an event-args object from the constructor whose parameters can all be filled.
-        static object Construct(Type type, Dictionary<Type, object> values)
-        {
-            object Fill(Type t)
-            {
-                if (values.TryGetValue(t, out var v))
-                    return v;
-                if (t.IsEnum)
-                {
-                    foreach (var name in new[] { "Pressed", "Touch", "Left" })
-                        if (Enum.IsDefined(t, name))
-                            return Enum.Parse(t, name);
-                    return Activator.CreateInstance(t);
-                }
-                if (t == typeof(float))
-                    return 1f;
-                if (t.IsValueType)
-                    return Activator.CreateInstance(t);
-                return null;
-            }
-            var ctor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Count(p => values.ContainsKey(p.ParameterType)))
-                .ThenByDescending(c => c.GetParameters().Length).First();
-            return ctor.Invoke(ctor.GetParameters().Select(p => Fill(p.ParameterType)).ToArray());
-        }
-
-        static void SetIfDifferent(object target, string name, object value)
-        {
-            var property = target.GetType().GetProperty(name);
-            if (property != null && property.CanWrite && !Equals(property.GetValue(target), value))
-                property.SetValue(target, value);
-        }
-
-        static bool IsType(object value, string name)
-        {
-            for (var type = value?.GetType(); type != null; type = type.BaseType)
-                if (type.Name == name)
-                    return true;
-            return false;
         }
 
         static object GetProperty(object target, string name)

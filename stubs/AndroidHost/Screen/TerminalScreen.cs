@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -27,23 +26,16 @@ namespace AndroidHost
 
         public TerminalScreen(TextReader input, TextWriter output, IScreenHost host)
         {
-            _input = input ?? TextReader.Null;
-            _output = output ?? TextWriter.Null;
+            _input = input;
+            _output = output;
             _host = host;
-            Headless.Notify = Show;
-            var loop = MainLoop.Current;
-            if (loop != null)
-                loop.UnhandledException += e =>
-                {
-                    Print("!! " + e.GetType().Name + ": " + e.Message);
-                    Console.Error.WriteLine(e);
-                };
-            var hostScreen = System.Type.GetType("Xamarin.Essentials.HostScreen, Xamarin.Essentials", false);
-            if (hostScreen != null)
+            MainLoop.Current.UnhandledException += e =>
             {
-                SetStatic(hostScreen, "Show", new Action<string>(Show));
-                SetStatic(hostScreen, "Ask", new Func<string, Task<string>>(Ask));
-            }
+                Print("!! " + e.GetType().Name + ": " + e.Message);
+                Console.Error.WriteLine(e);
+            };
+            Xamarin.Essentials.HostScreen.Show = Show;
+            Xamarin.Essentials.HostScreen.Ask = Ask;
         }
 
         // How long the app must stay quiet before the screen prints, and the most a command waits for that.
@@ -53,7 +45,7 @@ namespace AndroidHost
 
         public async Task RunAsync()
         {
-            await SettleAsync();
+            Settle();
             Write(Render());
             while (true)
             {
@@ -95,7 +87,7 @@ namespace AndroidHost
             }
             if (verb == "quit" || verb == "exit")
                 return;
-            await SettleAsync();
+            Settle();
             Write(Render());
         }
 
@@ -113,10 +105,8 @@ namespace AndroidHost
                         var dialog = Headless.Dialogs[Headless.Dialogs.Count - 1];
                         dialog.Answer(dialog.CancelIndex);
                     }
-                    else if (_host != null)
-                        _host.Back();
                     else
-                        await GoBackAsync();
+                        _host.Back();
                     return null;
                 case "pick":
                     if (_pick == null)
@@ -135,8 +125,6 @@ namespace AndroidHost
                         on = false;
                     else
                         return "Usage: " + verb + " on|off";
-                    if (_host == null)
-                        return "No host to switch " + verb + ".";
                     if (verb == "bluetooth")
                         _host.Bluetooth(on);
                     else
@@ -145,11 +133,7 @@ namespace AndroidHost
                 case "wait":
                     if (!double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) || seconds < 0)
                         return "Usage: wait <seconds>";
-                    var loop = MainLoop.Current;
-                    if (loop != null && loop.IsCurrent)
-                        loop.Pump(null, TimeSpan.FromSeconds(seconds));
-                    else
-                        await Task.Delay(TimeSpan.FromSeconds(seconds));
+                    MainLoop.Current.Pump(null, TimeSpan.FromSeconds(seconds));
                     return null;
                 case "screen":
                 case "quit":
@@ -203,17 +187,6 @@ namespace AndroidHost
             return control.Type(text);
         }
 
-        async Task GoBackAsync()
-        {
-            var main = Application.Current?.MainPage;
-            if (main == null)
-                return;
-            if (main.Navigation.ModalStack.Count > 0)
-                await main.Navigation.PopModalAsync();
-            else if (TopPage() is Page page && page.Navigation.NavigationStack.Count > 1)
-                await page.Navigation.PopAsync();
-        }
-
         Task<string> Ask(string prompt)
         {
             _pick?.TrySetResult(null);
@@ -224,16 +197,9 @@ namespace AndroidHost
         }
 
         // Lets posted work, bindings, short timers and animations run until the app is quiet.
-        async Task SettleAsync()
+        void Settle()
         {
             var loop = MainLoop.Current;
-            if (loop == null || !loop.IsCurrent)
-            {
-                EnablePages();
-                await Task.Delay(Idle);
-                EnablePages();
-                return;
-            }
             var clock = System.Diagnostics.Stopwatch.StartNew();
             do
             {
@@ -283,10 +249,6 @@ namespace AndroidHost
             IEnumerable<Page> children = Enumerable.Empty<Page>();
             if (page is NavigationPage navigation)
                 children = navigation.Navigation.NavigationStack;
-            else if (page is FlyoutPage flyout)
-                children = new[] { flyout.Flyout, flyout.Detail };
-            else if (page is TabbedPage tabbed)
-                children = tabbed.Children;
             foreach (var child in children.ToList())
                 foreach (var p in AllPages(child))
                     yield return p;
@@ -311,16 +273,6 @@ namespace AndroidHost
                 _output.Write(text);
                 _output.Flush();
             }
-        }
-
-        static void SetStatic(Type type, string name, object value)
-        {
-            const BindingFlags flags = BindingFlags.Public | BindingFlags.Static;
-            var field = type.GetField(name, flags);
-            if (field != null)
-                field.SetValue(null, value);
-            else
-                type.GetProperty(name, flags)?.SetValue(null, value);
         }
     }
 }
