@@ -62,8 +62,8 @@ namespace CPRMeter.Droid
                 Resources.GetIdentifier("status_bar_height", "dimen",
                     "android");
             var statusBarHeightPx = 0;
-            // GetIdentifier returns 0 when the resource is absent; the top of the visible frame is
-            // used instead.
+            // GetIdentifier returns 0 when the resource is absent; the top of the visible frame,
+            // converted the same way, is used instead.
             if (statusBarHeightResId > 0)
             {
                 // Converted to density-independent units for Thickness, e.g. 63 px at density
@@ -74,7 +74,7 @@ namespace CPRMeter.Droid
             {
                 var visibleRect = new Android.Graphics.Rect();
                 Window.DecorView.GetWindowVisibleDisplayFrame(visibleRect);
-                statusBarHeightPx = visibleRect.Top;
+                statusBarHeightPx = (int)visibleRect.Top.PixelsToDp();
             }
             
             // A height of zero keeps whatever insets App already holds.

@@ -73,8 +73,8 @@ namespace CPRMeter.Droid.Controls
             // Throws when the adapter was built with a constructor that leaves itemSource unset.
             var item = itemSource[position];
             var inflater = LayoutInflater.From(Context);
-            var view = inflater.Inflate(2131427455, parent, false);
-            var textView = view.FindViewById<TextView>(2131231231);
+            var view = inflater.Inflate(Resource.Layout.dropdown_item, parent, false);
+            var textView = view.FindViewById<TextView>(Resource.Id.dropdown_item_text);
             // A null item gives an empty row instead of an exception.
             textView.Text = itemSource[position]?.ToString();
 

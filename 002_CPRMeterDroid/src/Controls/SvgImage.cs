@@ -23,6 +23,9 @@ namespace CPRMeter.Droid.Controls
             set
             {
                 svgSource = value;
+                // A source shows the view again after a paint without one hid it.
+                if (svgSource != null)
+                    Visibility = ViewStates.Visible;
                 // Any change to the source, including null, triggers a redraw.
                 Invalidate();
             }
@@ -55,8 +58,7 @@ namespace CPRMeter.Droid.Controls
             
             if (SvgSource == null)
             {
-                // With no source the view hides itself. Setting a source later does not make it
-                // visible again.
+                // With no source the view hides itself until a source is set.
                 Visibility = ViewStates.Gone;
                 return;
             }

@@ -36,11 +36,16 @@ namespace CPRMeter.Droid.Renderers
                 SetNativeControl(new View(Context));
             }
 
-            // Only the tap handler is detached from the old element here. The item-click and tap
-            // subscriptions are otherwise managed by attach and detach to the window.
+            // The tap handler moves from the old element to the new one here while the view is in
+            // a window; otherwise attach and detach to the window manage the subscriptions.
             if (e.OldElement != null)
             {
                 e.OldElement.ViewTapped -= OnElementViewTapped;
+            }
+
+            if (e.NewElement != null && IsAttachedToWindow)
+            {
+                e.NewElement.ViewTapped += OnElementViewTapped;
             }
 
             if (Element != null)
@@ -107,7 +112,7 @@ namespace CPRMeter.Droid.Renderers
             selectedAdapter.SetSelection((int) elementPosition);
             popupWindow.AnchorView = Control;
             popupWindow.SetAdapter(selectedAdapter);
-            var drawable = ContextCompat.GetDrawable(Context, 2131165539);
+            var drawable = ContextCompat.GetDrawable(Context, Resource.Drawable.popup_background);
             popupWindow.SetBackgroundDrawable(drawable);
             // The popup width comes from the widest item rather than from the anchor, because the
             // anchor view is an empty placeholder.
@@ -116,6 +121,9 @@ namespace CPRMeter.Droid.Renderers
 
         private void OnElementViewTapped(object sender, EventArgs e)
         {
+            // Without a source the popup has no adapter or anchor to show.
+            if (Element?.ItemsSource == null) { return; }
+
             isSpinnerOpened = true;
             popupWindow.Show();
         }
