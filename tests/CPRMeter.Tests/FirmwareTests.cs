@@ -6,8 +6,8 @@ namespace CPRMeter.Tests
 {
     public class FirmwareTests
     {
-        // Four meters with application firmware 1.3: 0013 and 0014 take the update, every install on 0666 fails,
-        // 0020 has a low battery.
+        // Six meters with application firmware 1.3: 0013 and 0014 take the update, every install on 0666 fails,
+        // 0020 has a low battery; Meter15 and Meter21 (low battery) have names without a space.
         private static readonly string Meters = Path.GetFullPath(Path.Combine(AppRun.Bin, "../../../Data/firmware-meters.json"));
 
         private const string Failed = "The update did not finish.";
@@ -70,6 +70,12 @@ namespace CPRMeter.Tests
             Assert.Contains("CPRmeter 0020", main);
             Assert.Contains("(button) Disconnect", main);
             Assert.Contains("\"FirmwareVersion\": \"1.3.30868.178\"", run.Preferences);
+
+            // A name without a space goes into the texts whole.
+            output = run.Run("wait 2", "tap Meter15", "wait 2.5", "tap Cancel", "tap Disconnect", "tap Yes", "wait 2", "tap Meter21", "wait 2.4");
+            Assert.Contains("=== FirmwareUpdatePopup ===", AppRun.After(output, "wait 2.5"));
+            Assert.Contains("Do you want to disconnect CPRmeter Meter15?", AppRun.After(output, "tap Disconnect"));
+            Assert.Contains("The battery of CPRmeter Meter21 is too low", AppRun.After(output, "wait 2.4"));
         }
     }
 }

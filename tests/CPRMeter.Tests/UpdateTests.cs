@@ -10,14 +10,15 @@ namespace CPRMeter.Tests
 {
     public class UpdateTests
     {
-        // stubs/UpdateServer on a free port; the APK stalls halfway for 4 s, so the progress shows.
+        // stubs/UpdateServer on a free port; the APK stalls halfway for 4 s, so the progress shows. Without an APK
+        // its download answers 404.
         sealed class Server : IDisposable
         {
             readonly Process _process;
             public readonly byte[] Apk = Enumerable.Range(0, 200000).Select(i => (byte)(i * 7)).ToArray();
             public readonly string Url;
 
-            public Server(string home, string version)
+            public Server(string home, string version, bool servesApk = true)
             {
                 var listener = new TcpListener(IPAddress.Loopback, 0);
                 listener.Start();
@@ -26,7 +27,7 @@ namespace CPRMeter.Tests
                 var apk = Path.Combine(home, "served.apk");
                 File.WriteAllBytes(apk, Apk);
                 Url = $"http://127.0.0.1:{port}/api/";
-                _process = Process.Start(new ProcessStartInfo("dotnet", $"exec \"{Path.Combine(AppRun.Bin, "UpdateServer.dll")}\" --port {port} --version {version} --apk \"{apk}\" --pause 4")
+                _process = Process.Start(new ProcessStartInfo("dotnet", $"exec \"{Path.Combine(AppRun.Bin, "UpdateServer.dll")}\" --port {port} --version {version} " + (servesApk ? $"--apk \"{apk}\" " : "") + "--pause 4")
                 {
                     RedirectStandardOutput = true,
                 });
@@ -56,17 +57,19 @@ namespace CPRMeter.Tests
         }
 
         [Fact]
-        public void SameVersionOffersNothingAndCancelClosesTheOffer()
+        public void SameVersionOffersNothingAFailedDownloadInstallsNothingAndCancelClosesTheOffer()
         {
             var run = new AppRun();
-            using var server = new Server(run.Home, "2.0.0");
+            using var server = new Server(run.Home, "2.0.0", servesApk: false);
             run.Environment["CPRMETER_API_URL"] = server.Url;
             run.Environment["CPRMETER_APP_VERSION"] = "2.0.0";
             Assert.Contains("=== MainPage ===", AppRun.After(run.Run(AppRun.FirstRun), "tap Next"));
 
             run.Environment["CPRMETER_APP_VERSION"] = "1.9.9";
-            var output = run.Run("wait 1", "tap Cancel");
+            var output = run.Run("wait 1", "tap DOWNLOAD", "wait 2", "tap Cancel");
             Assert.Contains("=== UpdateNewAppVersionPopup ===", AppRun.After(output, "wait 1"));
+            Assert.Contains("=== UpdateNewAppVersionPopup ===", AppRun.After(output, "wait 2"));
+            Assert.DoesNotContain("Package installer", output);
             Assert.Contains("=== MainPage ===", AppRun.After(output, "tap Cancel"));
             Assert.False(File.Exists(Path.Combine(run.Home, ".cache/cprmeter/CPRMeter.apk")));
         }

@@ -533,10 +533,10 @@ namespace CPRMeter.Models
 
         /// <summary>
         /// Takes the text before the first dot, or the whole name when there is no dot. Example:
-        /// "ep7.old.bin" gives "ep7", "ep7" gives "ep7", and ".bin" gives an empty string. Reading
-        /// this while EpisodeFolderName is null throws.
+        /// "ep7.old.bin" gives "ep7", "ep7" gives "ep7", and ".bin" gives an empty string. With no
+        /// EpisodeFolderName it is null.
         /// </summary>
-        public string BrokenName => EpisodeFolderName.Split('.').Length > 1
+        public string BrokenName => EpisodeFolderName?.Split('.').Length > 1
             ? EpisodeFolderName.Split('.')[0]
             : EpisodeFolderName;
 

@@ -231,6 +231,8 @@ namespace CPRMeter.Pages
             base.OnAppearing();
 
             XamarinHelper.SetupDisplayMode(true);
+            // Hidden again when a page pushed over this one is popped.
+            _statusBarService.HideStatusBar();
         }
 
         protected override void OnDisappearing()

@@ -106,11 +106,10 @@ namespace CPRMeter.Services
             try
             {
                 // Percentages are floored, for example 47 of 60 correct releases gives 78. With
-                // zero compressions the double division gives NaN or infinity and no exception is
-                // thrown.
-                double fullRelease = Math.Floor((double)session.NumCompressionCorrectRelease / session.NoOfCompressions * 100);
-                double adqDepth = Math.Floor((double)session.NumCompressionAdequateDepth / session.NoOfCompressions * 100);
-                double adqRate = Math.Floor((double)session.NumCompressionAdequateRate / session.NoOfCompressions * 100);
+                // zero compressions they are 0.
+                double fullRelease = session.NoOfCompressions == 0 ? 0 : Math.Floor((double)session.NumCompressionCorrectRelease / session.NoOfCompressions * 100);
+                double adqDepth = session.NoOfCompressions == 0 ? 0 : Math.Floor((double)session.NumCompressionAdequateDepth / session.NoOfCompressions * 100);
+                double adqRate = session.NoOfCompressions == 0 ? 0 : Math.Floor((double)session.NumCompressionAdequateRate / session.NoOfCompressions * 100);
                 // Max throws when Pauses is empty. The outer catch then drops the whole event.
                 var totalSec = session.Pauses.Max(i => i.InactivityDuration);
                 long totalMsec = totalSec;
@@ -165,7 +164,7 @@ namespace CPRMeter.Services
                         DurationMs = (int)session.DurationTime.TotalMilliseconds,
                         Type = sessionType,
                         Name = session.Id,
-                        SessionTimestampMs = (int)session.SessionEndTime.Ticks,
+                        SessionTimestampMs = session.SessionEndTime.ToUnixTimeMilliseconds(),
                     },
                     CprScore = new CprScore
                     {

@@ -33,21 +33,22 @@ namespace CPRMeter.Services
         #region Methods
         public async Task DownloadFileAsync(string url, IProgress<double> progress, CancellationToken token)
         {
+            string path = Path.Combine(FileSystem.CacheDirectory, ApplicationPreferences.ExecutiveFileAsApk);
             try
             {
                 _progress = progress;
                 _processMessageHander.HttpReceiveProgress += ProcessMessageHanderOnHttpReceiveProgress;
-                Stream stream = await _client.GetStreamAsync(url);
-
-                string path = Path.Combine(FileSystem.CacheDirectory, ApplicationPreferences.ExecutiveFileAsApk);
+                using (Stream stream = await _client.GetStreamAsync(url, token))
                 using (var fileStream = File.Create(path))
                 {
-                    await stream.CopyToAsync(fileStream);
+                    await stream.CopyToAsync(fileStream, token);
                 }
             }
             catch (Exception)
             {
-                return;
+                // A failed or cancelled download leaves no partial file, and the caller is told.
+                File.Delete(path);
+                throw;
             }
             finally
             {

@@ -261,12 +261,11 @@ namespace CPRMeter.ViewModels
 
         private void SetLabels()
         {
-            // The device name is expected to have at least two space-separated words. Only the
-            // second word is kept and shown after the localized "cprMeter" label. A single-word
-            // name throws IndexOutOfRangeException.
+            // Only the second space-separated word of the device name is kept and shown after the
+            // localized "cprMeter" label; a single-word name is shown whole.
             var parts = Session.DeviceName.Split(' ');
 
-            DeviceName = Strings["cprMeter"] + " " + parts[1];
+            DeviceName = Strings["cprMeter"] + " " + (parts.ElementAtOrDefault(1) ?? Session.DeviceName);
 
             // Any session or surface type not listed below leaves the corresponding label
             // unchanged.

@@ -185,8 +185,9 @@ namespace CPRMeter.ViewModels
                      tempIssue = Sessions;
 
                         // When every session was selected, the list is simply replaced with an
-                        // empty one instead of removing items one by one.
-                        if (_selectedSessions.Count() == Sessions.Count)
+                        // empty one instead of removing items one by one. With no selection (a
+                        // delete confirmed on the details page) nothing is removed here.
+                        if (_selectedSessions?.Count() == Sessions.Count)
                         {
                             Sessions = new List<CprSession>();
                         }
@@ -209,8 +210,9 @@ namespace CPRMeter.ViewModels
 
                         MessagingCenter.Send(this, ApplicationPreferences.SessionsLoaded);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    Console.WriteLine($"Updating the list after a delete failed: {e}");
                 }
             }
         }
@@ -310,8 +312,10 @@ namespace CPRMeter.ViewModels
             using (var streamReader = new StreamReader(await fileData.OpenReadAsync()))
             {
                 var json = streamReader.ReadToEnd();
-                var sessions = JsonConvert.DeserializeObject<IEnumerable<CprSession>>(json);
+                // An empty file reads as an empty list.
+                var sessions = JsonConvert.DeserializeObject<IEnumerable<CprSession>>(json) ?? Enumerable.Empty<CprSession>();
 
+                IsSessionsAny = sessions.Any();
                 SessionsPageState = sessions.Any()
                     ? SessionsPageState.HasAnySession
                     : SessionsPageState.NoSessions;

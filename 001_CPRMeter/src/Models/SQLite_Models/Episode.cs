@@ -20,6 +20,7 @@ namespace CPRMeter.Models.SQLite_Models
         private Color _btnTransferBorderColor;
         private string _estimatedTimeString;
         private Color _btnTransferBGColor;
+        private Color _flowFractionPercentage;
 
         private string __transferredDate, __transferredDateOnly;
         private string _transferredTime;
@@ -144,10 +145,10 @@ namespace CPRMeter.Models.SQLite_Models
         [Ignore]
         public Color FlowFractionPercentage
         {
-            get { return _btnTransferTextColor; }
+            get { return _flowFractionPercentage; }
             set
             {
-                _btnTransferTextColor = value;
+                _flowFractionPercentage = value;
                 OnPropertyChanged("FlowFractionPercentage");
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CPRMeter.Constants;
@@ -50,10 +51,9 @@ namespace CPRMeter.ViewModels.Popups
         ) : base(strings, navigationService, platformService)
         {
             var deviceName = Preferences.Get(ApplicationPreferences.DeviceName, string.Empty);
-            // Takes the second space-separated word of the stored device name, so a name with no
-            // space (including the empty default) throws IndexOutOfRangeException here, inside the
-            // constructor.
-            FirmwareBatteryLowDescription = string.Format(Strings["FirmwareBatteryLowDescription"], deviceName.Split(' ')[1]);
+            // Takes the second space-separated word of the stored device name, or the whole name
+            // when it has no space.
+            FirmwareBatteryLowDescription = string.Format(Strings["FirmwareBatteryLowDescription"], deviceName.Split(' ').ElementAtOrDefault(1) ?? deviceName);
 
             AnalyticService.TrackEvent(AnalyticHelper.GetStringByKey("BatteryLowPopup"), InteractionType.VIEWED);
         }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CPRMeter.Constants;
@@ -54,9 +55,9 @@ namespace CPRMeter.ViewModels.Popups
         {
             DeviceName = Preferences.Get(ApplicationPreferences.DeviceName, string.Empty);
 
-            // The stored name must contain a space. Only its second word fills the placeholder,
-            // e.g. "Meter 42A" gives "42A".
-            DisconnectMessage = string.Format(Strings["askDisconnect"], DeviceName.Split(' ')[1]);
+            // Only the stored name's second word fills the placeholder, e.g. "Meter 42A" gives
+            // "42A"; a name without a space goes in whole.
+            DisconnectMessage = string.Format(Strings["askDisconnect"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
 
             AnalyticService.TrackEvent(AnalyticHelper.GetStringByKey("DisconnectPopup"),
                 InteractionType.SWIPE);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CPRMeter.Constants;
@@ -97,8 +98,8 @@ namespace CPRMeter.ViewModels.Popups
             DeviceName = Preferences.Get(ApplicationPreferences.DeviceName, string.Empty);
 
             // This and the description strings use the second space-separated word of the stored
-            // name, so the name must contain a space.
-            FirmwareIssueTitle = string.Format(Strings["firmwareIssueTitle"], DeviceName.Split(' ')[1]);
+            // name, or the whole name when it has no space.
+            FirmwareIssueTitle = string.Format(Strings["firmwareIssueTitle"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
 
             var firmewareIssuePartOne = string.Empty;
             // On platforms other than Android and iOS this stays empty, so part one formats to an
@@ -108,9 +109,9 @@ namespace CPRMeter.ViewModels.Popups
             else if (Device.RuntimePlatform == Device.iOS)
                 firmewareIssuePartOne = Strings["firmwareIssueDescription_PT1_2"];
 
-            FirmwareIssueDescriptionPartOne = string.Format(firmewareIssuePartOne, DeviceName.Split(' ')[1]);
+            FirmwareIssueDescriptionPartOne = string.Format(firmewareIssuePartOne, DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
 
-            FirmwareIssueDescriptionPartTwo = string.Format(Strings["firmwareIssueDescription_PT2"], DeviceName.Split(' ')[1]);
+            FirmwareIssueDescriptionPartTwo = string.Format(Strings["firmwareIssueDescription_PT2"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
 
             // Tracked on construction, so each creation of the popup records one event.
             AnalyticService.TrackEvent(AnalyticHelper.GetStringByKey("FirmwareIssueConnectPopup"),

@@ -287,14 +287,19 @@ namespace CPRMeter.ViewModels.Popups
 			_deviceManager = deviceManager;
 			_currentAttempt = 1;
 			DeviceName = Preferences.Get(ApplicationPreferences.DeviceName, string.Empty);
-			// DeviceName must contain a space-separated second word; a name with no space throws
-			// IndexOutOfRangeException here, and an empty stored name fails the same way.
-			UpdateActionOne = string.Format(Strings["UpdateActionOne"], DeviceName.Split(' ')[1]);
+			// The second space-separated word of DeviceName, or the whole name when it has no space.
+			UpdateActionOne = string.Format(Strings["UpdateActionOne"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
 
 			AnalyticService.TrackEvent(AnalyticHelper.GetStringByKey("FirmwareUpdatePopup"), Zalrevel.Events.Models.Enums.InteractionType.VIEWED);
 		}
 
 		#endregion
+
+		protected override void Destroy()
+		{
+			MessagingCenter.Unsubscribe<App>(this, ApplicationPreferences.IsBluetoothOn);
+			base.Destroy();
+		}
 
 		private void ChangeBluetooth(App obj)
 		{
@@ -474,8 +479,8 @@ namespace CPRMeter.ViewModels.Popups
 
 		/// <summary>
 		/// Returns true only if at least one module was installed and the device reconnected
-		/// afterwards. Any exception, including a missing installer, ends the loop and is
-		/// swallowed, so the result reflects only the modules finished before the failure.
+		/// afterwards. Any exception, including a missing installer, ends the loop and fails the
+		/// whole update, even when earlier modules went in.
 		/// </summary>
 		private async Task<bool> UpdateFirmwareAsync()
 		{
@@ -510,11 +515,11 @@ namespace CPRMeter.ViewModels.Popups
 					{
 						nextModuleToUpdate = currentDevice.GetNextModuleToUpdate();
 
-						// Skipping with continue does not change the device state, so if the next
-						// module never has an update available this loop does not end.
+						// Nothing more can be installed while the next module has no update
+						// available, so the loop ends.
 						if (nextModuleToUpdate.IsUpdateAvailable != true)
 						{
-							continue;
+							break;
 						}
 
 						ActiveDFUFirmwareInstaller = FirmwareInstallation.ForModule(nextModuleToUpdate);
@@ -559,7 +564,8 @@ namespace CPRMeter.ViewModels.Popups
 			}
 			catch (Exception)
 			{
-				// ignored
+				// The caller reports and logs the failure.
+				MaintenanceNeeded = false;
 			}
 
 			return MaintenanceNeeded;

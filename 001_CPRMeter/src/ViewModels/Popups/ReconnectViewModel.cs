@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Prism.Navigation;
@@ -150,12 +151,11 @@ namespace CPRMeter.ViewModels.Popups
             var dialogDescription = Preferences.Get(ApplicationPreferences.ConnectionFailedTitle, string.Empty);
             // Falls back to the localized title when the saved one is empty or whitespace.
             ConnectionFailedTitle = string.IsNullOrWhiteSpace(dialogDescription) ? Strings["connectionFailedTwo"] : dialogDescription;
-            // DeviceName must contain a space, and the second word is put into the text, e.g. "a
-            // b" gives "b". A name without a space, including the empty default, throws here and
-            // the constructor fails.
-            ConnectionFailedDescription = string.Format(Strings["connectionFailedDescription"], DeviceName.Split(' ')[1]);
-            ConnectionFinallyFailedDescription= string.Format(Strings["reconnectingDescription2"], DeviceName.Split(' ')[1]);
-            ReconnectingDescription = string.Format(Strings["reconnectingDescription"], DeviceName.Split(' ')[1]);
+            // The second word of DeviceName is put into the text, e.g. "a b" gives "b"; a name
+            // without a space goes in whole.
+            ConnectionFailedDescription = string.Format(Strings["connectionFailedDescription"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
+            ConnectionFinallyFailedDescription= string.Format(Strings["reconnectingDescription2"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
+            ReconnectingDescription = string.Format(Strings["reconnectingDescription"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
             AnalyticService.TrackEvent(AnalyticHelper.GetStringByKey("ReconnectPopup"), InteractionType.Appear, null, EventType.Popup, null);
         }
 

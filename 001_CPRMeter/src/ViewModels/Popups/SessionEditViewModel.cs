@@ -244,6 +244,12 @@ namespace CPRMeter.ViewModels.Popups
         }
         
         #endregion
+
+        protected override void Destroy()
+        {
+            MessagingCenter.Unsubscribe<MainPage>(this, ApplicationPreferences.ConnectPage);
+            base.Destroy();
+        }
         
         private void ClosePopup(MainPage obj)
         {

@@ -118,17 +118,20 @@ namespace CPRMeter.ViewModels.Popups
                 var progress = new Progress<double>(ReportProgress);
                 var cancellationTokenSource = new CancellationTokenSource();
                 await _downloadService.DownloadFileAsync(uri.AbsoluteUri, progress, cancellationTokenSource.Token);
-            }
-            catch (OperationCanceledException)
-            {
-            }
-            finally
-            {
-                IsDownloading = false;
+                // Only a complete download goes to the installer.
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     _platformService.InstallNewApk();
                 });
+            }
+            catch (OperationCanceledException)
+            {
+                // A cancelled or timed-out download did not finish: the popup stays open.
+                throw;
+            }
+            finally
+            {
+                IsDownloading = false;
             }
         }
 
