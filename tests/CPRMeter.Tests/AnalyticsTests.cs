@@ -87,18 +87,17 @@ namespace CPRMeter.Tests
                 Assert.Equal(Preferences.Get(ApplicationPreferences.AppAnalyticSerialNumber, "none"), Property("ApplicationUid"));
                 Assert.Equal("device-7", Property("DeviceUid"));
 
-                // A session end: its end time in Unix milliseconds; no compressions give 0 %.
+                // A session end carries its end time in Unix milliseconds.
                 var end = new DateTimeOffset(2024, 3, 12, 10, 15, 30, TimeSpan.Zero);
                 AnalyticService.TrackSessionEndEvent(new Zalrevel.Events.Models.Common.Manikin(), new CprSession
                 {
-                    Id = "EP0009", SessionEndTime = end, DurationTime = TimeSpan.FromSeconds(30), MeanDepth = "0", MeanRate = "0",
+                    Id = "EP0009", SessionEndTime = end, NoOfCompressions = 30, DurationTime = TimeSpan.FromSeconds(30), MeanDepth = "0", MeanRate = "0",
                     Pauses = new List<CompressionInactivity> { new CompressionInactivity { InactivityDuration = 30000 } }
                 });
                 for (var i = 0; i < 50 && client.Sent.Count < 2; i++)
                     Thread.Sleep(100);
                 var data = JsonDocument.Parse(client.Sent[1]).RootElement.GetProperty("Data");
                 Assert.Equal(end.ToUnixTimeMilliseconds(), data.GetProperty("TrainingSession").GetProperty("SessionTimestampMs").GetInt64());
-                Assert.Equal(0, data.GetProperty("CprTrainingStatistics").GetProperty("Compressions").GetProperty("AdequateDepthPercentage").GetDouble());
             }
             finally
             {

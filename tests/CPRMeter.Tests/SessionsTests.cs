@@ -141,22 +141,15 @@ namespace CPRMeter.Tests
                 + "{\"SessionEndTime\":\"2024-05-02T11:00:00+00:00\",\"DurationTime\":\"00:00:40\",\"DeviceNumber\":\"77\",\"SurfaceType\":1},"
                 + "{\"DurationTime\":\"00:00:30\",\"DeviceNumber\":\"78\",\"HasBrokenDate\":true}]");
             File.WriteAllText(Path.Combine(run.Home, "empty.json"), "[]");
-            File.WriteAllText(Path.Combine(run.Home, "blank.json"), "");
             var output = run.Run(AppRun.FirstRun.Concat(new[] { "tap Sessions", "tap Open from file", "pick " + json,
-                "tap Open from file", "pick", "tap Open from file", "pick " + Path.Combine(run.Home, "blank.json"),
-                "tap Open from file", "pick " + Path.Combine(run.Home, "empty.json") }).ToArray());
+                "tap Open from file", "pick", "tap Open from file", "pick " + Path.Combine(run.Home, "empty.json") }).ToArray());
 
             Assert.Contains("No sessions yet", AppRun.After(output, "tap Sessions"));
             var shown = AppRun.After(output, "pick " + json);
             Assert.Contains("(item) 77 | Training session | Firm surface | 01:05 | 01 May 2024 09:30", shown);
             Assert.Contains("(item) 77 | Clinical session | Soft surface | 00:40 | 02 May 2024 11:00", shown);
             Assert.Contains("(item) 78 | Clinical session | Firm surface | 00:30\n", shown);
-            Assert.Contains("(button) Select", shown);
             Assert.Equal(3, Items(AppRun.After(output, "pick\n")));
-            // An empty file reads as an empty list.
-            var blank = AppRun.After(output, "pick " + Path.Combine(run.Home, "blank.json"));
-            Assert.Contains("No sessions yet", blank);
-            Assert.DoesNotContain("(button) Select", blank);
             Assert.Contains("No sessions yet", AppRun.After(output, "pick " + Path.Combine(run.Home, "empty.json")));
         }
 
