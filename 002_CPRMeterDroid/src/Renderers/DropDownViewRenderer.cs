@@ -9,7 +9,7 @@ using Xamarin.Forms.Platform.Android;
 using CPRMeter.Controls;
 using CPRMeter.Droid.Controls;
 
-[assembly: Xamarin.Forms.ExportRenderer(typeof(CPRMeter.Controls.DropDownView), typeof(CPRMeter.Droid.Renderers.DropDownViewRendere))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CPRMeter.Controls.DropDownView), typeof(CPRMeter.Droid.Renderers.DropDownViewRenderer))]
  
 namespace CPRMeter.Droid.Renderers
 {
@@ -17,13 +17,13 @@ namespace CPRMeter.Droid.Renderers
     /// Draws an empty placeholder view and shows a ListPopupWindow of the element's ItemsSource
     /// when the element reports a tap.
     /// </summary>
-    public class DropDownViewRendere : ViewRenderer<DropDownView, View>
+    public class DropDownViewRenderer : ViewRenderer<DropDownView, View>
     {
         private bool isSpinnerOpened;
         private ListPopupWindow popupWindow;
         private SelectedAdapter selectedAdapter;
         
-        public DropDownViewRendere(Context context) : base(context)
+        public DropDownViewRenderer(Context context) : base(context)
         {
         }
 
