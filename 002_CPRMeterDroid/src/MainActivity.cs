@@ -61,26 +61,26 @@ namespace CPRMeter.Droid
             var statusBarHeightResId =
                 Resources.GetIdentifier("status_bar_height", "dimen",
                     "android");
-            var statusBarHeightPx = 0;
+            var statusBarHeight = 0;
             // GetIdentifier returns 0 when the resource is absent; the top of the visible frame,
             // converted the same way, is used instead.
             if (statusBarHeightResId > 0)
             {
                 // Converted to density-independent units for Thickness, e.g. 63 px at density
                 // 2.625 gives 24.
-                statusBarHeightPx = (int)Resources.GetDimensionPixelSize(statusBarHeightResId).PixelsToDp();
+                statusBarHeight = (int)Resources.GetDimensionPixelSize(statusBarHeightResId).PixelsToDp();
             }
             else
             {
                 var visibleRect = new Android.Graphics.Rect();
                 Window.DecorView.GetWindowVisibleDisplayFrame(visibleRect);
-                statusBarHeightPx = (int)visibleRect.Top.PixelsToDp();
+                statusBarHeight = (int)visibleRect.Top.PixelsToDp();
             }
             
             // A height of zero keeps whatever insets App already holds.
-            if (statusBarHeightPx > 0)
+            if (statusBarHeight > 0)
             {
-                App.SafeAreaInsets = new Thickness(0, statusBarHeightPx, 0, 0);
+                App.SafeAreaInsets = new Thickness(0, statusBarHeight, 0, 0);
             }
         }
         /// <summary>

@@ -166,18 +166,18 @@ namespace CPRMeter.Droid.Utils
         /// </summary>
         public static bool IsAndroidQOrHigher(this object o)
         {
-            return o.IsHigherThanCurrent(BuildVersionCodes.P);
+            return o.IsCurrentHigherThan(BuildVersionCodes.P);
         }
 
         /// <summary>
-        /// True only when the running SDK is strictly above the given level, despite the name.
+        /// True only when the running SDK is strictly above the given level.
         /// </summary>
-        public static bool IsHigherThanCurrent(this object o, BuildVersionCodes codes)
+        public static bool IsCurrentHigherThan(this object o, BuildVersionCodes codes)
         {
             return (int) Build.VERSION.SdkInt > (int) codes;
         }
 
-        public static bool IsHigherOrEqualThanCurrent(this object o, BuildVersionCodes codes)
+        public static bool IsCurrentHigherOrEqualTo(this object o, BuildVersionCodes codes)
         {
             return (int) Build.VERSION.SdkInt >= (int) codes;
         }
