@@ -76,7 +76,7 @@ namespace CPRMeter.Droid.Controls
             var view = inflater.Inflate(Resource.Layout.dropdown_item, parent, false);
             var textView = view.FindViewById<TextView>(Resource.Id.dropdown_item_text);
             // A null item gives an empty row instead of an exception.
-            textView.Text = itemSource[position]?.ToString();
+            textView.Text = item?.ToString();
 
             return view;
         }

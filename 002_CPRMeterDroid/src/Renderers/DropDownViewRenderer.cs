@@ -76,7 +76,6 @@ namespace CPRMeter.Droid.Renderers
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var element = Element;
             // Replacing the source rebuilds the adapter so the popup lists the new items.
             if (e.PropertyName == "ItemsSource")
             {
@@ -87,7 +86,7 @@ namespace CPRMeter.Droid.Renderers
             {
                 // When there is no source, the index falls back to 0. When the item is not found,
                 // IndexOf gives -1.
-                int? selectedIndex = element?.ItemsSource?.IndexOf(Element?.SelectedItem);
+                int? selectedIndex = Element?.ItemsSource?.IndexOf(Element?.SelectedItem);
                 selectedAdapter?.SetSelection(selectedIndex ?? default);
             }
 
@@ -142,14 +141,13 @@ namespace CPRMeter.Droid.Renderers
             }
         }
 
-        private int MeasureContentWidth(SelectedAdapter listAdapter)
+        private int MeasureContentWidth(SelectedAdapter adapter)
         {
             ViewGroup mMeasureParent = null;
             var maxWidth = 0;
             View itemView = null;
             var itemType = 0;
 
-            var adapter = listAdapter;
             // With unspecified specs each row reports its natural width, unclamped.
             var widthMeasureSpec = MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
             var heightMeasureSpec = MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);

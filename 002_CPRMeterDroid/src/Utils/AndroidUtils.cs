@@ -123,14 +123,14 @@ namespace CPRMeter.Droid.Utils
         /// </summary>
         public static int DpToPx(this int dp)
         {
-            return (int) Math.Round((double) (dp * Application.Context.Resources.DisplayMetrics.Density));
+            return (int) Math.Round(dp * Application.Context.Resources.DisplayMetrics.Density);
         }
         
         public static int PxToDp(this int px)
         {
             // The int division is done in float because Density is a float, so 45 px at density
             // 2.75 gives 16.36, which rounds to 16 dp.
-            return (int) Math.Round((double) (px / Application.Context.Resources.DisplayMetrics.Density));
+            return (int) Math.Round(px / Application.Context.Resources.DisplayMetrics.Density);
         }
         
         public static int DpToPx(this double dp)
@@ -174,12 +174,12 @@ namespace CPRMeter.Droid.Utils
         /// </summary>
         public static bool IsCurrentHigherThan(this object o, BuildVersionCodes codes)
         {
-            return (int) Build.VERSION.SdkInt > (int) codes;
+            return Build.VERSION.SdkInt > codes;
         }
 
         public static bool IsCurrentHigherOrEqualTo(this object o, BuildVersionCodes codes)
         {
-            return (int) Build.VERSION.SdkInt >= (int) codes;
+            return Build.VERSION.SdkInt >= codes;
         }
 
         /// <summary>
