@@ -1,5 +1,5 @@
 // Stand-in for Zalrevel.TeamReporter (the meter maker's reporter, not served here): the tip type
-// TraningSessionDataModel lists.
+// TrainingSessionDataModel lists.
 namespace Zalrevel.TeamReporter.SummaryVideoLabelCreator.Improvement
 {
     public class ImprovementTip

@@ -3,7 +3,7 @@ namespace CPRMeter.Constants
     public static class AppConstants
     {
         /// <summary>
-        /// Same numbers as ChestСompressionTargetType (70 and 80); change both together.
+        /// Same numbers as ChestCompressionTargetType (70 and 80); change both together.
         /// </summary>
         public const int GoodCCFScoreSingleRescuer = 70;
         public const int GoodCCFScoreTwoRescuer = 80;

@@ -15,7 +15,7 @@ namespace CPRMeter.DataTemplates
     {
         public II18N Strings { get; } = I18N.Current;
 
-        public event EventHandler<Tuple<Coordinates, CprSession>> InforationTapped;
+        public event EventHandler<Tuple<Coordinates, CprSession>> InformationTapped;
         public event EventHandler<CprSession> DetailsTapped;
 
         public DetailedSessionTile()
@@ -32,7 +32,7 @@ namespace CPRMeter.DataTemplates
             {
                 CoordinateX = viewCoordinates.CoordinateX, CoordinateY = viewCoordinates.CoordinateY
             };
-            this.InforationTapped?.Invoke(this, new Tuple<Coordinates, CprSession>(coordinates, session));
+            this.InformationTapped?.Invoke(this, new Tuple<Coordinates, CprSession>(coordinates, session));
 
             // Marks the warning as seen, which switches the icon trigger from orange to gray;
             // saving keeps that after the list reloads.
@@ -40,14 +40,14 @@ namespace CPRMeter.DataTemplates
 
             // Direct cast throws unless the registered IDataService is a DataService; the null
             // check only covers a null resolve.
-            var dataSevice = (DataService) DryIoc.Resolver.Resolve((IResolver) App.AppContainer, typeof(IDataService));
-            dataSevice?.SaveSession(session);
+            var dataService = (DataService) DryIoc.Resolver.Resolve((IResolver) App.AppContainer, typeof(IDataService));
+            dataService?.SaveSession(session);
         }
 
         private void TapGestureRecognizer_OnTapped(object sender, EventArgs e)
         {
             // Handlers must accept a null argument here.
-            this.InforationTapped?.Invoke(this, null); // should tell to hide the popup
+            this.InformationTapped?.Invoke(this, null); // should tell to hide the popup
         }
 
         private void Details_OnTapped(object sender, EventArgs e)

@@ -14,7 +14,7 @@ namespace CPRMeter.DataTemplates
 	{
 		public II18N Strings { get; } = I18N.Current;
 		
-		public event EventHandler<Tuple<Coordinates, CprSession>> InforationTapped;
+		public event EventHandler<Tuple<Coordinates, CprSession>> InformationTapped;
 
 		public SessionTile()
 		{
@@ -32,7 +32,7 @@ namespace CPRMeter.DataTemplates
 				CoordinateY = coordinates.CoordinateY
 			};
 			
-			InforationTapped?.Invoke(this, new Tuple<Coordinates, CprSession>(result, tile));
+			InformationTapped?.Invoke(this, new Tuple<Coordinates, CprSession>(result, tile));
 			// Marks the warning as seen, so the XAML triggers swap the orange icon for the gray
 			// one.
 			tile.IsBrokenDatePopupAlreadyShowed = true;
@@ -42,7 +42,7 @@ namespace CPRMeter.DataTemplates
         {
             // Tapping the tile itself raises the event with null arguments, so handlers must
             // accept a null tuple.
-            InforationTapped?.Invoke(this, null);
+            InformationTapped?.Invoke(this, null);
         }
 	}
 }

@@ -22,7 +22,7 @@ namespace CPRMeter.Pages
         /// A tap on the tile itself (null arguments) starts its download; a tap on the broken date
         /// mark only marks it seen.
         /// </summary>
-        private void SessionTile_OnInforationTapped(object sender, Tuple<Coordinates, CprSession> e)
+        private void SessionTile_OnInformationTapped(object sender, Tuple<Coordinates, CprSession> e)
         {
             if (e != null || !(BindingContext is ConnectViewModel viewModel))
                 return;

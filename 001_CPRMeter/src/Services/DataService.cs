@@ -185,7 +185,7 @@ namespace CPRMeter.Services
         /// One CSV file per session, zipped (encrypted when a password is given), saved in the cache
         /// folder and handed to the platform's share sheet.
         /// </summary>
-        public async Task ExportDataAsync(string password, TraningSessionDataModel model)
+        public async Task ExportDataAsync(string password, TrainingSessionDataModel model)
         {
             var sessions = model?.Sessions?.ToList() ?? new List<CprSession>();
             if (!sessions.Any() && model?.Session != null)

@@ -16,7 +16,7 @@ namespace CPRMeter.Services
 
         private HttpClient _client;
         private IPlatformService _platformService;
-        private readonly ProgressMessageHandler _processMessageHander;
+        private readonly ProgressMessageHandler _progressMessageHandler;
         private IProgress<double> _progress;
         private string _rootPath;
         #endregion
@@ -25,8 +25,8 @@ namespace CPRMeter.Services
         public DownloadService(IPlatformService platformService)
         {
             _platformService = platformService;
-            _processMessageHander = new ProgressMessageHandler(new HttpClientHandler());
-            _client = new HttpClient(_processMessageHander);
+            _progressMessageHandler = new ProgressMessageHandler(new HttpClientHandler());
+            _client = new HttpClient(_progressMessageHandler);
         }
         #endregion
 
@@ -37,7 +37,7 @@ namespace CPRMeter.Services
             try
             {
                 _progress = progress;
-                _processMessageHander.HttpReceiveProgress += ProcessMessageHanderOnHttpReceiveProgress;
+                _progressMessageHandler.HttpReceiveProgress += ProgressMessageHandlerOnHttpReceiveProgress;
                 using (Stream stream = await _client.GetStreamAsync(url, token))
                 using (var fileStream = File.Create(path))
                 {
@@ -52,11 +52,11 @@ namespace CPRMeter.Services
             }
             finally
             {
-                _processMessageHander.HttpReceiveProgress -= ProcessMessageHanderOnHttpReceiveProgress;
+                _progressMessageHandler.HttpReceiveProgress -= ProgressMessageHandlerOnHttpReceiveProgress;
             }
         }
 
-        private void ProcessMessageHanderOnHttpReceiveProgress(object sender, HttpProgressEventArgs e)
+        private void ProgressMessageHandlerOnHttpReceiveProgress(object sender, HttpProgressEventArgs e)
         {
             _progress.Report(e.ProgressPercentage);
         }

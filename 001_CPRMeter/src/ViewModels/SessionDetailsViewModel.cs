@@ -440,7 +440,7 @@ namespace CPRMeter.ViewModels
 
                     // The export wraps only the current session, protected by the password entered
                     // in the popup.
-                    var userList = new TraningSessionDataModel
+                    var userList = new TrainingSessionDataModel
                     {
                         Sessions = new ObservableCollection<CprSession> { Session }
                     };

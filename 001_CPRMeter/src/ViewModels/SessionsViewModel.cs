@@ -340,7 +340,7 @@ namespace CPRMeter.ViewModels
             
             if (answerAsEnum == PasswordResult.Export)
             {
-                var session = new TraningSessionDataModel();
+                var session = new TrainingSessionDataModel();
                 // The export gets a snapshot of the deferred selection query taken at this moment.
                 session.Sessions = new System.Collections.ObjectModel.ObservableCollection<CprSession>(_selectedSessions);
                 

@@ -30,7 +30,7 @@ namespace CPRMeter.Models.SQLite_Models
             return db.InsertAll(list, true);
         }
 
-        public static List<CPEvents> FetchCPEventsist(SQLiteConnection db, int episodeId)
+        public static List<CPEvents> FetchCPEventsList(SQLiteConnection db, int episodeId)
         {
             // This returns an empty list when the episode has no events. The row order is not
             // specified.

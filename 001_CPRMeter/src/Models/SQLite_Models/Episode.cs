@@ -32,13 +32,13 @@ namespace CPRMeter.Models.SQLite_Models
 
         /// <summary>
         /// SQLite assigns this on Insert. Update and DeleteRecord find the row by this value, so it
-        /// must be set first, e.g. by AddEpisode or CheckIfRecordExits.
+        /// must be set first, e.g. by AddEpisode or CheckIfRecordExists.
         /// </summary>
         [PrimaryKey, AutoIncrement] public int Id { get; set; }
         public string Name { get; set; }
 
         /// <summary>
-        /// Setting the session id also overwrites Name. CheckIfRecordExits matches rows by Name, so
+        /// Setting the session id also overwrites Name. CheckIfRecordExists matches rows by Name, so
         /// both values stay the same.
         /// </summary>
         public string Sessionid
@@ -292,8 +292,8 @@ namespace CPRMeter.Models.SQLite_Models
         }
 
 
-        //Check if record exits
-        public bool CheckIfRecordExits()
+        //Check if record exists
+        public bool CheckIfRecordExists()
         {
             // Uses the connection from IFileHelper, not one passed in like the other methods.
             var episode = DependencyService.Get<IFileHelper>().DbConnection().Table<Episode>()

@@ -32,7 +32,7 @@ namespace CPRMeter.Services.Interfaces
         bool SaveSession(CprSession session);
         ObservableCollection<CprSession> CheckDownloadedSessions(List<CprSession> sessions);
         void RemoveSessionByID(string sessionId);
-        Task ExportDataAsync(string password, TraningSessionDataModel model);
+        Task ExportDataAsync(string password, TrainingSessionDataModel model);
         bool IsSQLiteDBExist();
         /// <summary>
         /// Returns the good depth as text rather than a number.

@@ -101,15 +101,15 @@ namespace CPRMeter.ViewModels.Popups
             // name, or the whole name when it has no space.
             FirmwareIssueTitle = string.Format(Strings["firmwareIssueTitle"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
 
-            var firmewareIssuePartOne = string.Empty;
+            var firmwareIssuePartOne = string.Empty;
             // On platforms other than Android and iOS this stays empty, so part one formats to an
             // empty string.
             if (Device.RuntimePlatform == Device.Android)
-                firmewareIssuePartOne = Strings["firmwareIssueDescription_PT1_2_Android"];
+                firmwareIssuePartOne = Strings["firmwareIssueDescription_PT1_2_Android"];
             else if (Device.RuntimePlatform == Device.iOS)
-                firmewareIssuePartOne = Strings["firmwareIssueDescription_PT1_2"];
+                firmwareIssuePartOne = Strings["firmwareIssueDescription_PT1_2"];
 
-            FirmwareIssueDescriptionPartOne = string.Format(firmewareIssuePartOne, DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
+            FirmwareIssueDescriptionPartOne = string.Format(firmwareIssuePartOne, DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
 
             FirmwareIssueDescriptionPartTwo = string.Format(Strings["firmwareIssueDescription_PT2"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);
 

@@ -30,7 +30,7 @@ namespace CPRMeter.ViewModels.Popups
 		private readonly IPlatformService _platformService;
 		FirmwareModule module = null;
 		MaintenanceOperationState maintenanceOperationState = null;
-		private const int MaxAttemts = 3;
+		private const int MaxAttempts = 3;
 		private int _currentAttempt;
 		private int _bluetoothChangesAttempts;
 		private Zalrevel.Ble.Device _currentDevice;
@@ -454,7 +454,7 @@ namespace CPRMeter.ViewModels.Popups
 				// The 2 second pause keeps the failure screen from appearing at the instant the
 				// attempt ends.
 				await Task.Delay(2000);
-				if (_currentAttempt > MaxAttemts)
+				if (_currentAttempt > MaxAttempts)
 				{
 					UpdateState = UpdateState.UpdateFinallyFailed;
 				}

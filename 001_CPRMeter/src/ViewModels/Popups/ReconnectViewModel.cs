@@ -16,7 +16,7 @@ using CPRMeter.Helpers;
 namespace CPRMeter.ViewModels.Popups
 {
     /// <summary>
-    /// Reconnect popup for a lost device. It allows MaxAttemts failed attempts, then closes and
+    /// Reconnect popup for a lost device. It allows MaxAttempts failed attempts, then closes and
     /// sends the user back to the connect page.
     /// </summary>
     public class ReconnectViewModel : BaseViewModel
@@ -29,7 +29,7 @@ namespace CPRMeter.ViewModels.Popups
         /// Counts from 1, so it always holds the number of the attempt about to be made.
         /// </summary>
         private int _currentAttempt = 1;
-        private const int MaxAttemts = 3;
+        private const int MaxAttempts = 3;
         private bool _isReconnected = false;
         private string _connectionFailedTitle;
         private string _deviceName;
@@ -189,7 +189,7 @@ namespace CPRMeter.ViewModels.Popups
             {
                 // Pre-increment. The first two failures raise the count 1→2 and 2→3 and leave the
                 // popup open. The third failure makes it 4 > 3 and closes it.
-                if (++CurrentAttempt > MaxAttemts)
+                if (++CurrentAttempt > MaxAttempts)
                 {
                     MessagingCenter.Send(this, ApplicationPreferences.ConnectPage, false);
                     ClosePopup(DialogResult.Back);

@@ -15,13 +15,13 @@ namespace CPRMeter.Models
     /// Everything kept for one training session: its settings, scoring, raw events and chart
     /// series. It is serialized with Newtonsoft.Json.
     /// </summary>
-    public class TraningSessionDataModel
+    public class TrainingSessionDataModel
     {
         public int? Id { get; set; }
         public string Title { get; set; }
 
         public ResuscitationProtocolType Protocol { get; set; }
-        public ChestСompressionTargetType ChestСompressionTarget { get; set; }
+        public ChestCompressionTargetType ChestCompressionTarget { get; set; }
         public string ManikinType { get; set; }
         public DateTime CreatedAt { get; set; }
 
