@@ -163,7 +163,7 @@ namespace DryIoc
         }
     }
 
-    /// <summary>DryIoc's resolve extensions (called in static form by the app too).</summary>
+    /// <summary>DryIoc's resolve extensions.</summary>
     public static class Resolver
     {
         public static object Resolve(this IResolver resolver, Type serviceType) =>

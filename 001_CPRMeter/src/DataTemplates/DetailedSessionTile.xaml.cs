@@ -27,11 +27,7 @@ namespace CPRMeter.DataTemplates
         {
             var session = (CprSession) this.BindingContext;
 
-            var viewCoordinates = XamarinHelper.GetViewCoordinates(sender as View);
-            var coordinates = new Coordinates
-            {
-                CoordinateX = viewCoordinates.CoordinateX, CoordinateY = viewCoordinates.CoordinateY
-            };
+            var coordinates = XamarinHelper.GetViewCoordinates(sender as View);
             this.InformationTapped?.Invoke(this, new Tuple<Coordinates, CprSession>(coordinates, session));
 
             // Marks the warning as seen, which switches the icon trigger from orange to gray;
@@ -40,7 +36,7 @@ namespace CPRMeter.DataTemplates
 
             // Direct cast throws unless the registered IDataService is a DataService; the null
             // check only covers a null resolve.
-            var dataService = (DataService) DryIoc.Resolver.Resolve((IResolver) App.AppContainer, typeof(IDataService));
+            var dataService = (DataService) App.AppContainer.Resolve(typeof(IDataService));
             dataService?.SaveSession(session);
         }
 

@@ -23,19 +23,14 @@ namespace CPRMeter.DataTemplates
 
 		private void Tap_OnTapped(object sender, EventArgs e)
 		{
-			var tile = (CprSession) BindingContext;
+			var session = (CprSession) BindingContext;
 			
 			Coordinates coordinates = XamarinHelper.GetViewCoordinates(sender as View);
-			var result = new Coordinates()
-			{
-				CoordinateX = coordinates.CoordinateX,
-				CoordinateY = coordinates.CoordinateY
-			};
 			
-			InformationTapped?.Invoke(this, new Tuple<Coordinates, CprSession>(result, tile));
+			InformationTapped?.Invoke(this, new Tuple<Coordinates, CprSession>(coordinates, session));
 			// Marks the warning as seen, so the XAML triggers swap the orange icon for the gray
 			// one.
-			tile.IsBrokenDatePopupAlreadyShowed = true;
+			session.IsBrokenDatePopupAlreadyShowed = true;
         }
         
         private void TapGestureRecognizer_OnTapped(object sender, EventArgs e)

@@ -76,28 +76,28 @@ namespace CPRMeter.Pages
 
         }
 
-        double chartPositionChanging;
+        double _rateChartLowerMaskYValue;
         public double RateChartLowerMaskYValue
         {
-            get => chartPositionChanging;
+            get => _rateChartLowerMaskYValue;
             set
             {
-                if (chartPositionChanging == value)
+                if (_rateChartLowerMaskYValue == value)
                     return;
-                chartPositionChanging = value;
+                _rateChartLowerMaskYValue = value;
                 OnPropertyChanged();
             }
         }
 
-        double _chartPositionUpperChanging;
+        double _rateChartUpperMaskYValue;
         public double RateChartUpperMaskYValue
         {
-            get => _chartPositionUpperChanging;
+            get => _rateChartUpperMaskYValue;
             set
             {
-                if (_chartPositionUpperChanging == value)
+                if (_rateChartUpperMaskYValue == value)
                     return;
-                _chartPositionUpperChanging = value;
+                _rateChartUpperMaskYValue = value;
                 OnPropertyChanged();
             }
         }

@@ -111,13 +111,12 @@ namespace CPRMeter.Services
                 double adqDepth = session.NoOfCompressions == 0 ? 0 : Math.Floor((double)session.NumCompressionAdequateDepth / session.NoOfCompressions * 100);
                 double adqRate = session.NoOfCompressions == 0 ? 0 : Math.Floor((double)session.NumCompressionAdequateRate / session.NoOfCompressions * 100);
                 // Max throws when Pauses is empty. The outer catch then drops the whole event.
-                var totalSec = session.Pauses.Max(i => i.InactivityDuration);
-                long totalMsec = totalSec;
+                var longestPauseMs = session.Pauses.Max(i => i.InactivityDuration);
                 DateTime date = DateTime.MinValue;
                 // The pause value is treated as milliseconds and turned into whole seconds by
                 // rounding, for example 2600 ms gives 3.
-                date = date.AddMilliseconds(totalMsec);
-                int totalPauseTimeMsec = (int)Math.Round(TimeSpan.FromTicks(date.Ticks).TotalSeconds, 0);
+                date = date.AddMilliseconds(longestPauseMs);
+                int longestPauseSeconds = (int)Math.Round(TimeSpan.FromTicks(date.Ticks).TotalSeconds, 0);
 
                 string sessionType = String.Empty;
                 string locale = Strings.Locale;
@@ -181,7 +180,7 @@ namespace CPRMeter.Services
                             AdequateCompressionReleasePercentage = fullRelease,
                             AverageCompressionRate = Double.Parse(session.MeanRate),
                             CompressionCount = session.NoOfCompressions,
-                            LongestPauseInSeconds = (int)totalPauseTimeMsec
+                            LongestPauseInSeconds = longestPauseSeconds
                         },
                         Others = new CprTrainingStatisticsOthers
                         {
@@ -270,12 +269,12 @@ namespace CPRMeter.Services
         /// ApplicationUid is read from preferences on every call, so it matches the serial number
         /// that Configure stored.
         /// </summary>
-        private static Event<T> CreateEvent<T>(T data, Zalrevel.Events.Models.Enums.EventType eventType, long dateTimeOffset) where T : class
+        private static Event<T> CreateEvent<T>(T data, Zalrevel.Events.Models.Enums.EventType eventType, long timestampMs) where T : class
         {
             return new Event<T>
             {
                 EventUid = Guid.NewGuid().ToString(),
-                EventTimestampMs = dateTimeOffset,
+                EventTimestampMs = timestampMs,
                 ApplicationName = _commonProperties.ApplicationName,
                 ApplicationNamespace = _commonProperties.ApplicationNamespace,
                 ApplicationOnline = _commonProperties.ApplicationOnline,

@@ -71,21 +71,21 @@ namespace CPRMeter.Services
         /// and names the nearest good sessions recorded before and after each of them. Local lists
         /// come back newest first.
         /// </summary>
-        public List<CprSession> CheckBrokenSessions(List<CprSession> tempSessions, bool isLocal = false)
+        public List<CprSession> CheckBrokenSessions(List<CprSession> sessions, bool isLocal = false)
         {
-            if (tempSessions == null)
+            if (sessions == null)
             {
                 return new List<CprSession>();
             }
 
-            foreach (var session in tempSessions)
+            foreach (var session in sessions)
             {
                 session.HasBrokenDate = session.SessionEndTime.Year <= AppConstants.BrokenSessionYear;
             }
 
             // The meter numbers its episodes in recording order, which still holds when the date
             // does not.
-            var inRecordingOrder = tempSessions.OrderBy(s => s.EpisodeId).ToList();
+            var inRecordingOrder = sessions.OrderBy(s => s.EpisodeId).ToList();
             for (var i = 0; i < inRecordingOrder.Count; i++)
             {
                 var session = inRecordingOrder[i];
@@ -101,8 +101,8 @@ namespace CPRMeter.Services
             }
 
             return isLocal
-                ? tempSessions.OrderByDescending(s => s.SessionEndTime).ThenByDescending(s => s.EpisodeId).ToList()
-                : tempSessions;
+                ? sessions.OrderByDescending(s => s.SessionEndTime).ThenByDescending(s => s.EpisodeId).ToList()
+                : sessions;
         }
 
         public ObservableCollection<CprSession> GetLatestUISessions(List<CprSession> sessions)

@@ -440,12 +440,12 @@ namespace CPRMeter.ViewModels
 
                     // The export wraps only the current session, protected by the password entered
                     // in the popup.
-                    var userList = new TrainingSessionDataModel
+                    var exportModel = new TrainingSessionDataModel
                     {
                         Sessions = new ObservableCollection<CprSession> { Session }
                     };
 
-                    await _dataService.ExportDataAsync(viewModel.Password, userList);
+                    await _dataService.ExportDataAsync(viewModel.Password, exportModel);
                     break;
 
                 case PasswordResult.Cancel:

@@ -95,8 +95,8 @@ namespace CPRMeter.ViewModels
             
             // If any selected session carries an incident number, the password popup is told so
             // through the "Session" parameter.
-            var isImportSession = _selectedSessions.FirstOrDefault(i => !string.IsNullOrWhiteSpace(i.IncidentNumber)) != null;
-            var navParameters = new NavigationParameters {{ "Session", isImportSession  }};
+            var hasIncidentNumber = _selectedSessions.FirstOrDefault(i => !string.IsNullOrWhiteSpace(i.IncidentNumber)) != null;
+            var navParameters = new NavigationParameters {{ "Session", hasIncidentNumber  }};
 
             Device.BeginInvokeOnMainThread(async () =>
             {
@@ -178,11 +178,10 @@ namespace CPRMeter.ViewModels
                      }
               
                 
-                     var tempIssue = new List<CprSession>();
-                     // tempIssue is the same list instance as Sessions, not a copy. RemoveMany
+                     // remainingSessions is the same list instance as Sessions, not a copy. RemoveMany
                      // below changes it in place, and only the new list built from it changes the
                      // reference the setter compares.
-                     tempIssue = Sessions;
+                     var remainingSessions = Sessions;
 
                         // When every session was selected, the list is simply replaced with an
                         // empty one instead of removing items one by one. With no selection (a
@@ -193,11 +192,11 @@ namespace CPRMeter.ViewModels
                         }
                         else
                         {
-                            tempIssue.RemoveMany(Sessions.Where(s => s.IsSelected));
+                            remainingSessions.RemoveMany(Sessions.Where(s => s.IsSelected));
                             // A fresh list is assigned because the setter skips notification when
                             // the reference is unchanged. Assigning the mutated instance back
                             // would not refresh the view.
-                            Sessions = new List<CprSession>(tempIssue);
+                            Sessions = new List<CprSession>(remainingSessions);
                         }
 
                         if (!Sessions.Any())
@@ -340,11 +339,11 @@ namespace CPRMeter.ViewModels
             
             if (answerAsEnum == PasswordResult.Export)
             {
-                var session = new TrainingSessionDataModel();
+                var exportModel = new TrainingSessionDataModel();
                 // The export gets a snapshot of the deferred selection query taken at this moment.
-                session.Sessions = new System.Collections.ObjectModel.ObservableCollection<CprSession>(_selectedSessions);
+                exportModel.Sessions = new System.Collections.ObjectModel.ObservableCollection<CprSession>(_selectedSessions);
                 
-                await _dataService.ExportDataAsync(viewModel.Password, session);
+                await _dataService.ExportDataAsync(viewModel.Password, exportModel);
             }
             else if (answerAsEnum == PasswordResult.Cancel)
             {

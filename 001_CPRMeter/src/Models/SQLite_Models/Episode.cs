@@ -22,13 +22,13 @@ namespace CPRMeter.Models.SQLite_Models
         private Color _btnTransferBGColor;
         private Color _flowFractionPercentage;
 
-        private string __transferredDate, __transferredDateOnly;
+        private string _transferredDate, _transferredDateOnly;
         private string _transferredTime;
         private double _progressUpdate;
         private bool _isSessionTransferredDateVisible;
         private string _inactivityPercent;
         private string _pauseCount;
-        private string _averagePausetime;
+        private string _averagePauseTime;
 
         /// <summary>
         /// SQLite assigns this on Insert. Update and DeleteRecord find the row by this value, so it
@@ -184,20 +184,20 @@ namespace CPRMeter.Models.SQLite_Models
         /// </summary>
         public string TransferredDate
         {
-            get { return __transferredDate; }
+            get { return _transferredDate; }
             set
             {
-                __transferredDate = value;
+                _transferredDate = value;
                 OnPropertyChanged("TransferredDate");
             }
         }
 
         public string TransferredDateOnly
         {
-            get { return __transferredDateOnly; }
+            get { return _transferredDateOnly; }
             set
             {
-                __transferredDateOnly = value;
+                _transferredDateOnly = value;
                 OnPropertyChanged("TransferredDateOnly");
             }
         }
@@ -239,10 +239,10 @@ namespace CPRMeter.Models.SQLite_Models
 
         public string AveragePauseTime
         {
-            get { return _averagePausetime; }
+            get { return _averagePauseTime; }
             set
             {
-                _averagePausetime = value;
+                _averagePauseTime = value;
                 OnPropertyChanged("AveragePauseTime");
             }
         }

@@ -19,7 +19,7 @@ namespace CPRMeter.Services.Interfaces
         /// Both CheckBrokenSessions and GetSessions default isLocal to false, so pass true
         /// explicitly.
         /// </summary>
-        List<CprSession> CheckBrokenSessions(List<CprSession> tempSessions, bool isLocal = false);
+        List<CprSession> CheckBrokenSessions(List<CprSession> sessions, bool isLocal = false);
         string GetSessionAsString(string path);
         Task<bool> IsNewAppVersionAvailable();
         /// <summary>

@@ -499,7 +499,7 @@ namespace CPRMeter.ViewModels.Popups
 
 			ActiveDFUFirmwareInstaller = null;
 
-			var MaintenanceNeeded = false;
+			var isUpdated = false;
 			await currentDevice.ReadFirmwareInformationAsync();
 			_ = currentDevice.FirmwareUpdateState;
 
@@ -543,12 +543,12 @@ namespace CPRMeter.ViewModels.Popups
 						if (currentDevice == null)
 						{
 							// If the device does not come back, the loop stops with
-							// MaintenanceNeeded still showing whether an earlier module was
+							// isUpdated still showing whether an earlier module was
 							// installed.
 							break;
 						}
 
-						MaintenanceNeeded = true;
+						isUpdated = true;
 					}
 
 					finally
@@ -565,10 +565,10 @@ namespace CPRMeter.ViewModels.Popups
 			catch (Exception)
 			{
 				// The caller reports and logs the failure.
-				MaintenanceNeeded = false;
+				isUpdated = false;
 			}
 
-			return MaintenanceNeeded;
+			return isUpdated;
 		}
 
 		private async Task<Zalrevel.Ble.Device> ReconnectAsync(string deviceBluetoothAddress)

@@ -148,9 +148,9 @@ namespace CPRMeter.ViewModels.Popups
             CurrentAttempt = 1;
 
             DeviceName =  Preferences.Get(ApplicationPreferences.DeviceName, string.Empty);
-            var dialogDescription = Preferences.Get(ApplicationPreferences.ConnectionFailedTitle, string.Empty);
+            var savedTitle = Preferences.Get(ApplicationPreferences.ConnectionFailedTitle, string.Empty);
             // Falls back to the localized title when the saved one is empty or whitespace.
-            ConnectionFailedTitle = string.IsNullOrWhiteSpace(dialogDescription) ? Strings["connectionFailedTwo"] : dialogDescription;
+            ConnectionFailedTitle = string.IsNullOrWhiteSpace(savedTitle) ? Strings["connectionFailedTwo"] : savedTitle;
             // The second word of DeviceName is put into the text, e.g. "a b" gives "b"; a name
             // without a space goes in whole.
             ConnectionFailedDescription = string.Format(Strings["connectionFailedDescription"], DeviceName.Split(' ').ElementAtOrDefault(1) ?? DeviceName);

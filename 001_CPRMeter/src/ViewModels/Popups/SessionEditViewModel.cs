@@ -16,8 +16,8 @@ using CPRMeter.Enums;
 using CPRMeter.Helpers;
 using CPRMeter.Controls.SelectionCustomView;
 using Xamarin.Forms;
-using SelectionItem = global::CPRMeter.Models.SelectionItem<global::CPRMeter.Enums.CprSessionType>;
-using SelectedSurfaceType = global::CPRMeter.Models.SelectionItem<global::CPRMeter.Enums.SurfaceType>;
+using SessionTypeItem = CPRMeter.Models.SelectionItem<CPRMeter.Enums.CprSessionType>;
+using SurfaceTypeItem = CPRMeter.Models.SelectionItem<CPRMeter.Enums.SurfaceType>;
 using Prism.Mvvm;
 using CPRMeter.Utils;
 using Zalrevel.Events.Models;
@@ -146,8 +146,8 @@ namespace CPRMeter.ViewModels.Popups
             }
         }
         
-        private SelectionItem _selectedSessionType;
-        public SelectionItem SelectedSessionType
+        private SessionTypeItem _selectedSessionType;
+        public SessionTypeItem SelectedSessionType
         {
             get => _selectedSessionType;
             set
@@ -162,8 +162,8 @@ namespace CPRMeter.ViewModels.Popups
             }
         }
 
-        private SelectedSurfaceType _selectedSurfaceType;
-        public SelectedSurfaceType SelectedSurfaceType
+        private SurfaceTypeItem _selectedSurfaceType;
+        public SurfaceTypeItem SelectedSurfaceType
         {
             get => _selectedSurfaceType;
             set
@@ -177,8 +177,8 @@ namespace CPRMeter.ViewModels.Popups
             }
         }
 
-        private ObservableCollection<SelectionItem> _sessionTypes;
-        public ObservableCollection<SelectionItem> SessionTypes
+        private ObservableCollection<SessionTypeItem> _sessionTypes;
+        public ObservableCollection<SessionTypeItem> SessionTypes
         {
             get => _sessionTypes;
             set
@@ -192,8 +192,8 @@ namespace CPRMeter.ViewModels.Popups
             }
         }
 
-        private ObservableCollection<SelectedSurfaceType> _surfaceTypes;
-        public ObservableCollection<SelectedSurfaceType> SurfaceTypes
+        private ObservableCollection<SurfaceTypeItem> _surfaceTypes;
+        public ObservableCollection<SurfaceTypeItem> SurfaceTypes
         {
             get => _surfaceTypes;
             set
@@ -294,7 +294,7 @@ namespace CPRMeter.ViewModels.Popups
         {
             // The form's list sends no command parameter; its TwoWay SelectedItem has already set
             // SelectedSessionType.
-            var item = (obj as SelectableButton)?.Value as SelectionItem ?? SelectedSessionType;
+            var item = (obj as SelectableButton)?.Value as SessionTypeItem ?? SelectedSessionType;
             if (item == null)
                 return;
             _selectableSessionType = item.Value;
@@ -309,7 +309,7 @@ namespace CPRMeter.ViewModels.Popups
 
         private void OnSelectedSurfaceType(object obj)
         {
-            var item = (obj as SelectableButton)?.Value as SelectedSurfaceType ?? SelectedSurfaceType;
+            var item = (obj as SelectableButton)?.Value as SurfaceTypeItem ?? SelectedSurfaceType;
             if (item == null)
                 return;
             _selectableSurfaceType = item.Value;
@@ -397,15 +397,15 @@ namespace CPRMeter.ViewModels.Popups
 
         private void InitSelectors()
         {
-            SessionTypes = new ObservableCollection<SelectionItem>
+            SessionTypes = new ObservableCollection<SessionTypeItem>
             {
-                new SelectionItem {Id = 1, Value = CprSessionType.Clinical, Name = Strings["clinical"]},
-                new SelectionItem {Id = 2, Value = CprSessionType.Training, Name = Strings["training"]}
+                new SessionTypeItem {Id = 1, Value = CprSessionType.Clinical, Name = Strings["clinical"]},
+                new SessionTypeItem {Id = 2, Value = CprSessionType.Training, Name = Strings["training"]}
             };
-            SurfaceTypes = new ObservableCollection<SelectedSurfaceType>
+            SurfaceTypes = new ObservableCollection<SurfaceTypeItem>
             {
-                new SelectedSurfaceType {Id = 1, Value = SurfaceType.Firm, Name = Strings["firm"]},
-                new SelectedSurfaceType {Id = 2, Value = SurfaceType.Soft, Name = Strings["soft"]}
+                new SurfaceTypeItem {Id = 1, Value = SurfaceType.Firm, Name = Strings["firm"]},
+                new SurfaceTypeItem {Id = 2, Value = SurfaceType.Soft, Name = Strings["soft"]}
             };
         }
     }
