@@ -374,7 +374,7 @@ namespace CPRMeter.Pages
         {
             // The extension is run directly with a null service provider, so it gets no XAML
             // context and must resolve Source alone.
-            return (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = source }).ProvideValue(null);
+            return new ImageResourceExtension { Source = source }.ProvideValue(null);
         }
     }
 }

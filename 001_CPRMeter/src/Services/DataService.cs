@@ -343,7 +343,7 @@ namespace CPRMeter.Services
             {
                 durationMs = events.Last().TimeStamp - firstTimeStamp;
             }
-            var pauseMs = (int)pauses.Sum(p => (long)p.InactivityDuration);
+            var pauseMs = (int)pauses.Sum(p => p.InactivityDuration);
 
             Enum.TryParse(episode.SessionType, true, out CprSessionType sessionType);
             Enum.TryParse(episode.SurfaceType, true, out SurfaceType surfaceType);

@@ -214,7 +214,7 @@ namespace CPRMeter.ViewModels
 
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var result = await NavigationService.NavigateAsync("PasswordPopup", navParameters, true, false);
+                    await NavigationService.NavigateAsync("PasswordPopup", navParameters, true, false);
                 });
             }
             else if (parameters.ContainsKey("Session"))
@@ -355,7 +355,7 @@ namespace CPRMeter.ViewModels
 
             // The timeline page can find the session by id as well as through the parameter.
             Preferences.Set(ApplicationPreferences.CurrentSessionId, Session.Id);
-            await NavigationService.NavigateAsync("TimelinePage", ("Session", (object)Session));
+            await NavigationService.NavigateAsync("TimelinePage", ("Session", Session));
         }
 
         private async Task OnDeleteSessionAsync()

@@ -263,7 +263,7 @@ namespace CPRMeter.ViewModels
             // This query stays deferred. It is bound to the list instance Sessions holds now, but
             // IsSelected is read again each time it is enumerated, so later consumers see the
             // flags as they are then.
-            _selectedSessions = Sessions.Where(i => (i.IsSelected == true));
+            _selectedSessions = Sessions.Where(i => i.IsSelected);
             CanDoAction = _selectedSessions.Any();
         }
 

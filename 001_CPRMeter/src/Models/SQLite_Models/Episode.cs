@@ -280,8 +280,7 @@ namespace CPRMeter.Models.SQLite_Models
         public static List<Episode> FetchAllRecordsofEpisode(SQLiteConnection db)
         {
             // Loads every row into memory. An empty table gives an empty list.
-            var episode = db.Table<Episode>();
-            return episode.ToList();
+            return db.Table<Episode>().ToList();
         }
 
         //Updating a current record Episode

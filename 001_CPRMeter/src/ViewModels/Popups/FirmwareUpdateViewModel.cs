@@ -501,7 +501,6 @@ namespace CPRMeter.ViewModels.Popups
 
 			var isUpdated = false;
 			await currentDevice.ReadFirmwareInformationAsync();
-			_ = currentDevice.FirmwareUpdateState;
 
 			try
 			{
@@ -530,8 +529,6 @@ namespace CPRMeter.ViewModels.Popups
 						// The bound Progress follows the transfer, from 0 on each attempt.
 						Progress = 0;
 						ActiveDFUFirmwareInstaller.DfuInstallation.ProgressChanged += (sender, percent) => Progress = percent;
-
-						var isDfuMode = currentDevice.IsInDfuMode;
 
 						await currentDevice.RunFirmwareInstallationAsync(ActiveDFUFirmwareInstaller);
 						// The installation call can return before the DFU transfer finishes;
