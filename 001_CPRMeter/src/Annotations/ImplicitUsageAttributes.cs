@@ -5,10 +5,7 @@ namespace CPRMeter.Annotations
     [Flags]
     public enum ImplicitUseKindFlags
     {
-        /// <summary>
-        /// 7 is Access | Assign | InstantiatedWithFixedConstructorSignature (1 | 2 | 4).
-        /// </summary>
-        Default = 7,
+        Default = Access | Assign | InstantiatedWithFixedConstructorSignature,
         Access = 1,
         Assign = 2,
         InstantiatedWithFixedConstructorSignature = 4,
@@ -18,13 +15,10 @@ namespace CPRMeter.Annotations
     [Flags]
     public enum ImplicitUseTargetFlags
     {
-        Default = 1,
+        Default = Itself,
         Itself = 1,
         Members = 2,
         WithInheritors = 4,
-        /// <summary>
-        /// 3 combines Itself (1) and Members (2).
-        /// </summary>
-        WithMembers = 3
+        WithMembers = Itself | Members
     }
 }

@@ -403,7 +403,7 @@ namespace CPRMeter.Services
 
         /// <summary>
         /// Row to page model, name by name. The row keeps the end time as text, the duration as
-        /// text and the two types as numbers; three columns carry other names (B.24).
+        /// text and the two types as numbers; three columns carry other names.
         /// </summary>
         private static CprSession ToCprSession(CprSessionTable t)
         {

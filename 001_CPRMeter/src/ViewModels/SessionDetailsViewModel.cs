@@ -333,9 +333,9 @@ namespace CPRMeter.ViewModels
             }
             else
             {
-                // Page index 1 is the value this page writes before returning to the session list.
-                // The Cancel path writes 2.
-                Preferences.Set(ApplicationPreferences.PageIndex, 1);
+                // The Sessions tab is what this page stores before returning to the session list.
+                // The Cancel path stores the Help tab.
+                Preferences.Set(ApplicationPreferences.PageIndex, (int) PagesIndex.Sessions);
                 MessagingCenter.Send(this, "SessionDetailsViewModel");
                 await NavigationService.GoBackAsync();
             }
@@ -413,7 +413,7 @@ namespace CPRMeter.ViewModels
                 // list that no longer contains it. Session.Id is still readable afterwards because
                 // only the stored copy is removed.
                 _dataService.RemoveSessionByID(Session.Id);
-                Preferences.Set(ApplicationPreferences.PageIndex, 1);
+                Preferences.Set(ApplicationPreferences.PageIndex, (int) PagesIndex.Sessions);
                 MessagingCenter.Send(this, ApplicationPreferences.SessionsLoaded);
                 MessagingCenter.Send(this, "DialogResult", Session.Id);
                 MessagingCenter.Send(this, "SessionDetailsViewModel");
@@ -452,7 +452,7 @@ namespace CPRMeter.ViewModels
 
                     // On cancel, the app returns to the root page and asks it to open the help
                     // page, indicating that the request came from session details.
-                    Preferences.Set(ApplicationPreferences.PageIndex, 2);
+                    Preferences.Set(ApplicationPreferences.PageIndex, (int) PagesIndex.Help);
                     MessagingCenter.Send(this, "HelpPage", ApplicationPreferences.OpenHelpPageFromSessionDetails);
                     await NavigationService.GoBackToRootAsync();
                     break;
